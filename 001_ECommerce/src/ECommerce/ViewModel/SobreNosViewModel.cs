@@ -1,0 +1,35 @@
+using System;
+using System.Threading.Tasks;
+using Model;
+using Util;
+using Xamarin.Forms;
+
+namespace eCommerce.ViewModel
+{
+    public class SobreNosViewModel : ViewModelBase
+    {
+
+        private FormattedString _texto;
+        public FormattedString Texto { get => _texto; set { _texto = value; Notify("Texto"); } }
+
+        public SobreNosViewModel()
+        {
+            BuscarSobreNos();
+        }
+
+        private async Task BuscarSobreNos()
+        {
+            try
+            {
+                var sobreNos = await Api.Ecommerce.MenusRodapeOpcaoHtmlGetAsync(Global.CdEmpresa, Global.UsuarioGlobal.CdMenuOpcaoSobreNos);
+                Texto = sobreNos;
+            }
+            catch (Exception ex)
+            {
+                await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
+            }
+        }
+
+
+    }
+}

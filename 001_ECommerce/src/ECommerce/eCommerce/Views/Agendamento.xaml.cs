@@ -1,0 +1,15 @@
+using Xamarin.CommunityToolkit.ObjectModel;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace eCommerce.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Agendamento : ContentPage
+    {
+        public Agendamento()
+        {
+            InitializeComponent();
+        }
+    }
+}

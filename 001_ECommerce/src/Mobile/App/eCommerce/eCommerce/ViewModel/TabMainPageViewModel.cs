@@ -1,0 +1,12 @@
+namespace eCommerce.ViewModel
+{
+    public class TabMainPageViewModel : ViewModelBase
+    {
+        #region Commands
+        #endregion Commands
+
+        public TabMainPageViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace eCommerce.Views;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class Produto : ContentView
+{
+	public Produto()
+	{
+		InitializeComponent();
+	}
+}

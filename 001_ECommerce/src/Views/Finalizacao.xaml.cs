@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using Api;
+using Model;
+using Util;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace eCommerce.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Finalizacao : ContentPage
+    {
+        private readonly EcomPedido _carrinho;
+        private byte? QtdParcelas;
+        private EcomBeneficio _beneficio;
+        private string IdSessaoClearSale;
+
+        public Finalizacao(EcomPedido carrinho, Dictionary<string, string> finalizar, byte? qtdParcelas, EcomBeneficio beneficio)
+        {
+            InitializeComponent();
+            _carrinho = carrinho;
+            QtdParcelas = qtdParcelas;
+            _beneficio = beneficio;
+            BackgroundColor = new Color(0, 0, 0, 0.5);
+            BindableLayout.SetItemsSource(layout, finalizar);
+        }
+
+        private async void FecharModal_Clicked(object sender, EventArgs e)
+        {
+            await Application.Current.MainPage.Navigation.PopModalAsync();
+        }
+
+        private async void Finalizar_Clicked(object sender, EventArgs e)
+        {
+            try
+            {
+                if (!ActivityIndicator.IsVisible)
+                {
+                    ActivityIndicator.IsVisible = true;
+                    ActivityIndicator.IsRunning = true;
+                }
+
+                EcomTransacao result = null;
+                bool outstanding = false;
+                if (_carrinho.Pagamento.Online)
+                {
+                    if (_carrinho.Pagamento.CdFormaPagamento == 2)
+                    {
+                        string fingerprint = null;
+                        if (Global.ClearSale != null)
+                        {
+                            string result2 = Global.ClearSale.GenerateSessionId();
+                            Global.ClearSale.CollectDeviceInformation(result2);
+                            fingerprint = result2;
+                        }
+
+                        if (_beneficio == null)
+                        {
+                            _beneficio = await Ecommerce.CalculaBeneficiosPostAsync(null);
+                        }
+                        decimal value = _beneficio?.VlReserva ?? _carrinho?.VlReserva ?? _carrinho.Valor;
+                        EcomTransacao transacao = new EcomTransacao
+                        {
+                            Valor = value,
+                            QtParcelas = QtdParcelas,
+                            CodigoPedido = _carrinho.CdPedido.ToString(),
+                            NumeroPedido = _carrinho.CdPedido.ToString(),
+                            cdOrigem = (byte)1,
+                            Fingerprint = fingerprint
+                        };
+
+
+                        transacao.CartaoCredito = new EcomPgto
+                        {
+                            CdTefCartao = _carrinho.Pagamento.CdTefCartao,
+                            Token = _carrinho.Pagamento.Token,
+                            CodigoSeguranca = _carrinho.Pagamento.CodigoSeguranca
+                        };
+
+                        EcomTransacao transacao2 = await Ecommerce.EnviaTransacaoPostAsync(Global.EcomEndereco.CdFilialEcom, transacao);
+                        outstanding = string.IsNullOrEmpty(transacao2?.NSU);
+                    }
+                    else if (_carrinho.Pagamento.CdFormaPagamento == 70)
+                    {
+                        PagamentoPIX pix = new PagamentoPIX
+                        {
+                            Valor = _carrinho.VlTotal,
+                            Descricao = $"Pagamento via PIX: Pedido {_carrinho.CdPedido}"
+                        };
+
+                        EcomTransacao transacao = new EcomTransacao
+                        {
+                            Valor = _carrinho.VlReserva,
+                            QtParcelas = QtdParcelas,
+                            CodigoPedido = _carrinho.CdPedido.ToString(),
+                            NumeroPedido = _carrinho.CdPedido.ToString(),
+                            cdOrigem = (byte)2,
+                            PIX = pix
+                        };
+
+                        transacao.CartaoCredito = new EcomPgto
+                        {
+                            CdTefCartao = _carrinho.Pagamento.CdTefCartao,
+                            Token = _carrinho.Pagamento.Token,
+                            CodigoSeguranca = _carrinho.Pagamento.CodigoSeguranca
+                        };
+
+                        EcomTransacao transacao2 = await Ecommerce.EnviaTransacaoPixPostAsync(Global.EcomEndereco?.CdFilialEcom ?? 0, transacao);
+                        result = transacao2;
+                        outstanding = string.IsNullOrEmpty(result?.NSU);
+                    }
+                }
+
+                EcomPedidoInfo pedidoInfo = new EcomPedidoInfo
+                {
+                    VlFrete = _carrinho.VlFrete,
+                    AceitaTroca = Convert.ToInt32(_carrinho.AceitaTroca),
+                    RetiraNaLoja = _carrinho.RetiraNaLoja,
+                    CdFormaPagamento = _carrinho.Pagamento.CdFormaPagamento,
+                    NmFormaPagamento = _carrinho.Pagamento.NmFormaPagamento,
+                    CdTefCartao = _carrinho.Pagamento.CdTefCartao,
+                    NmTefCartao = _carrinho.Pagamento.NmTefCartao,
+                    VlTroco = _carrinho.ValorParaTroco,
+                    Obs = _carrinho.Obs,
+                    CdEntrega = _carrinho.Entrega?.CdEntrega,
+                    CdJanela = _carrinho.Entrega?.CdJanela,
+                    HrCombinada = _carrinho.Entrega?.DtInicio,
+                    HrCombinadaFim = _carrinho.Entrega?.DtFim,
+                    cdOrigem = (byte)1,
+                    Beneficios = _beneficio?.Beneficios,
+                    EntregaExpressa = _carrinho.inEntregaExpressa
+                };
+                await Ecommerce.EfetuarPedidoComInfoPostAsync(pedidoInfo);
+
+                if (_carrinho.Pagamento.CdFormaPagamento == 70)
+                {
+                    Global.EcomEndereco = null;
+                    FecharModal_Clicked(null, null);
+                    await Global.NavigationService.NavigateToPedidoPix(_carrinho.CdPedido, result, _carrinho.CdFilialEcom);
+                }
+                else
+                {
+                    Global.EcomEndereco = null;
+                    FecharModal_Clicked(null, null);
+                    await Application.Current.MainPage.Navigation.PushAsync(new PedidoFinalizado(_carrinho.CdPedido, outstanding));
+                }
+                result = null;
+            }
+            catch (Exception ex)
+            {
+                await Global.MessageService.ShowMessageAsync($@"{ex.Message}", "Erro");
+            }
+            finally
+            {
+                ActivityIndicator.IsRunning = false;
+            }
+        }
+
+        private async void TermosCondicoes_Tapped(object sender, EventArgs e)
+        {
+            FecharModal_Clicked(null, null);
+            await Global.NavigationService.NavigateToTermosDeUso();
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using Model;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Api
+{
+    public class Extrato
+    {
+        public static async Task<List<Model.Extrato>> ListaExtratoGetAsync()
+        {
+            try
+            {
+                string urlBase = $"crm/pontos/GetExtrato";
+
+                Servico servico = new Servico();
+                return await servico.GetAsync<Model.Extrato>(urlBase);
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+
+        public static async Task<List<Model.Extrato>> ListaExtratoGetAsync(int pagina, int qtdePorPagina)
+        {
+            try
+            {
+                string urlBase = $"v2/crm/pontos/GetExtrato?Pagina={pagina}&quantidadePorpagina={qtdePorPagina}";
+
+                Servico servico = new Servico();
+                return await servico.GetAsync<Model.Extrato>(urlBase);
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+    }
+}

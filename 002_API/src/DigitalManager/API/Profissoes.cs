@@ -1,0 +1,6 @@
+namespace Api
+{
+    public class Profissoes
+    {
+    }
+}

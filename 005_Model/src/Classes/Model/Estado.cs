@@ -1,0 +1,8 @@
+namespace Model
+{
+    public class Estado
+    {
+        public int CdUfIbge { get; set; }
+        public string CdEstado { get; set; }
+    }
+}

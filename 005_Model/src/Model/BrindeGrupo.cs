@@ -1,0 +1,13 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Model
+{
+   public  class BrindeGrupo
+    {
+        public int CdBrindeGrupo { get; set; }
+        public int CdEmpresa { get; set; }
+        public string NmGrupo { get; set; }
+        public string TxPontos { get;set; }
+        public string UrlFoto { get; set; }
+    }
+}
