@@ -19,8 +19,8 @@ namespace Api
 
         public Servico()
         {
-            _urlBase1 = "https://ecom.servidor.example/api/";
-            _urlBase2 = "https://ecom.servidor.example/api/";
+            _urlBase1 = Environment.GetEnvironmentVariable("ECOM_API_URL") ?? "https://ecom.servidor.example/api/";
+            _urlBase2 = _urlBase1;
 
             if (string.IsNullOrEmpty(UrlBase))
             {
