@@ -4,7 +4,6 @@ namespace ValvaLia.Droid
 {
 	
 	
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.0.99")]
     public partial class Resource
     {
         
