@@ -1,7 +1,4 @@
 using System;
-using eCommerce.Localization;
-using eCommerce.Model;
-using eCommerce.Services;
 using eCommerce.ViewModel;
 using Util;
 using Xamarin.Essentials;

@@ -1,6 +1,4 @@
 using System;
-using eCommerce.Scripts;
-using eCommerce.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

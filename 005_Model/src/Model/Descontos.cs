@@ -4,6 +4,7 @@ namespace Model
 {
     public class Descontos
     {
+        // Soma dos descontos do cliente: fixo 1, aberto em percentual 2, aberto em valor 4.
         public enum SituacaoDesconto
         {
             nenhum = 0,
@@ -13,7 +14,15 @@ namespace Model
             fixoComAbertoPercentual = 3,
             fixoComAbertoValor = 5,
             abertoPercentualValor = 6,
-            fixoComAbertoPercentualValor = 7
+            fixoComAbertoPercentualValor = 7,
+
+            ValorFixo = fixo,
+            Percentual = percentual,
+            Ativo = valor,
+            ValorFixoPercentual = fixoComAbertoPercentual,
+            ValorFixoValor = fixoComAbertoValor,
+            PercentualValor = abertoPercentualValor,
+            Total = fixoComAbertoPercentualValor
         }
     }
 }

@@ -3,7 +3,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using eCommerce.Enumeradores;
+using static eCommerce.Enumeradores;
 
 namespace eCommerce.ViewModel
 {

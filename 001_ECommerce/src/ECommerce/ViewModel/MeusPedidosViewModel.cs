@@ -1,6 +1,4 @@
 using Api;
-using eCommerce.Enumeradores;
-using eCommerce.Interfaces;
 
 using Model;
 using System;

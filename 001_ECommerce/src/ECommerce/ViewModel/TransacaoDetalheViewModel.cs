@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using eCommerce.Tools;
 using Model;
 using Xamarin.Forms;
 

@@ -1,4 +1,3 @@
-using eCommerce.Tools;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -1,5 +1,4 @@
 using System;
-using eCommerce.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Model;

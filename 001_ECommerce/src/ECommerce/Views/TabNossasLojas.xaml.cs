@@ -2,8 +2,6 @@ using System;
 using Xamarin.Forms;
 
 using eCommerce.ViewModel;
-using eCommerce.Model;
-using eCommerce.Util;
 
 namespace eCommerce.Views
 {

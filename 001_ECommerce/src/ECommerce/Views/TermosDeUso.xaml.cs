@@ -1,4 +1,3 @@
-using eCommerce.Banco;
 using eCommerce.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

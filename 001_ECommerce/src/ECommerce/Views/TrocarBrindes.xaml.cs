@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using eCommerce.ViewModel;
-using eCommerce.Model;
 
 namespace eCommerce.Views
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Util;
-using Util.StringJoin;
 using Xamarin.Forms;
 
 namespace eCommerce.ViewModel

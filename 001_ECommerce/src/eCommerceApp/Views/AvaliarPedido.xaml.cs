@@ -1,4 +1,3 @@
-using eCommerce.Services;
 using eCommerce.ViewModel;
 using Model;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using eCommerce.Model;
 using Xamarin.Forms;
 using System.IO;
 

@@ -1,4 +1,4 @@
-using eCommerce.Model;
+using Model;
 using System;
 using System.Globalization;
 using System.Threading.Tasks;

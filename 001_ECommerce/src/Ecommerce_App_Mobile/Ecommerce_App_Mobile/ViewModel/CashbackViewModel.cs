@@ -1,4 +1,4 @@
-using eCommerce.Model;
+using Model;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Util;
 using Command = Xamarin.Forms.Command;
-using MeusDados = eCommerce.Pages.Logado.MeuPerfil.MeusDados;
 using Api;
-using Notification = Model.Notification;
 using Model;
 using Util.Enum;
 

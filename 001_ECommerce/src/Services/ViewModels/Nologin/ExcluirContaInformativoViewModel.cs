@@ -3,7 +3,6 @@ using Util;
 using Command = Xamarin.Forms.Command;
 using Api;
 using Newtonsoft.Json;
-using Manage = eCommerce.Manager.Manager;
 using Model;
 
 

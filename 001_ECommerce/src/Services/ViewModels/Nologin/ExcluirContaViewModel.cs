@@ -5,7 +5,6 @@ using Command = Xamarin.Forms.Command;
 using Api;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
-using Manage = eCommerce.Manager.Manager;
 using Model;
 
 

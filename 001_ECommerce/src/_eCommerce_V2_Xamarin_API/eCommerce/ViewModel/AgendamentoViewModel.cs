@@ -7,7 +7,6 @@ namespace eCommerce.ViewModel
     using System.Windows.Input;
     using Api;
     using Model;
-    using eCommerce.Util;
     using Xamarin.Forms;
     using System.Threading.Tasks;
 

@@ -1,5 +1,4 @@
 using eCommerce.ViewModel;
-using eCommerce.Views.Conta;
 using Model;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -10,8 +9,8 @@ namespace eCommerce.Views
     public partial class TransacaoDetalhe : ContentPage
     {
         TransacaoDetalheViewModel transacaoDetalheViewModel;
-        Transacao _transacao;
-        public TransacaoDetalhe(Transacao transacao)
+        Model.Transacao _transacao;
+        public TransacaoDetalhe(Model.Transacao transacao)
         {
             InitializeComponent();
             _transacao = transacao;

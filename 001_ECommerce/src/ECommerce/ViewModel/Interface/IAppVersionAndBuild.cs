@@ -1,0 +1,6 @@
+namespace eCommerce.ViewModel.Interface
+{
+    public interface IAppVersionAndBuild
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace eCommerce.ViewModel.Interface
+{
+    public interface ICloseApplication
+    {
+        void Close();
+    }
+}

@@ -1,0 +1,7 @@
+namespace eCommerce.ViewModel.Interface
+{
+    public interface IResizeImage
+    {
+        byte[] Resize(byte[] imageData, int width, int height, bool inCamera);
+    }
+}
