@@ -1,17 +1,23 @@
-using eCommerce.Controller;
-using eCommerce.Convert;
-using eCommerce.Objetos;
+using eCommerce.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace eCommerce.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Carrinho : ContentPage
     {
+        private readonly CarrinhoViewModel carrinhoViewModel;
+
         public Carrinho()
         {
             InitializeComponent();
+            BindingContext = carrinhoViewModel = new CarrinhoViewModel();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            carrinhoViewModel.LoadCommand.Execute(null);
         }
     }
 }

@@ -1,13 +1,9 @@
-using eCommerce.API.Usuarios;
-using eCommerce.Model;
-using eCommerce.Util;
 using eCommerce.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace eCommerce.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Clube : ContentPage
     {
         private readonly ClubeViewModel clubeViewModel;

@@ -1,10 +1,7 @@
-using eCommerce.Api;
 using eCommerce.CustomRenderes;
 using Util;
 using eCommerce.ViewModel;
-using Model.Extensions;
 using System;
-using ViacepModel;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;

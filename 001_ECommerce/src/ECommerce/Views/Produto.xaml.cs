@@ -2,12 +2,8 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FFImageLoading.Forms;
-using API;
-using Utilidades;
-using Cliente.Pedido;
 
 namespace eCommerce.Views {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Produto : ContentView {
 
         private DataTemplate CriarTemplateSubCategoria() {
@@ -67,7 +63,7 @@ namespace eCommerce.Views {
             });
         }
 
-        private void TapGestureRecognizer_Tapped(object sender, EventArgs e) {
+        private void TapGestureRecognizer_Tapped_Rasterizar(object sender, EventArgs e) {
             App.RasterizarTela(((Grid)pageProduto.Content).Children[1] as Frame);
         }
     }

@@ -7,11 +7,6 @@ namespace eCommerce.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TabClube : ContentView
     {
-        public TabClube()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateBannerTemplate()
         {
             return new DataTemplate(() =>

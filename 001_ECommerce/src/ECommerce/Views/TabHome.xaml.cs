@@ -7,7 +7,6 @@ using Model;
 
 namespace eCommerce.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class TabHome : ContentView
 	{
 		private readonly TabHomePageViewModel homePageViewModel;

@@ -7,14 +7,12 @@ using eCommerce.Views.Componentes;
 using eCommerce.Views;
 using System.Net.Http.Headers;
 using Xamarin.Essentials;
-using Model.Auxiliar;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit.Behaviors;
 
 namespace eCommerce.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class Agendamento : ContentPage
 	{
 		private DataTemplate CriarTemplateFormaPagamento()

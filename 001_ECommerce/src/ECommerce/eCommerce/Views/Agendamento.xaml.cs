@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace eCommerce.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Agendamento : ContentPage
     {
         public Agendamento()

@@ -1,5 +1,4 @@
 using eCommerce.Converters;
-using eCommerce.Model;
 using FFImageLoading.Forms;
 using System;
 using Xamarin.Forms;
@@ -164,7 +163,7 @@ namespace eCommerce.Views
             var imagemPontos = new ImageButton
             {
                 Aspect = Aspect.AspectFit,
-                Source = (ImageSource)Application.Current.Resources["ImagePontos"],
+                Source = (string)Application.Current.Resources["ImagePontos"],
                 BackgroundColor = Color.Transparent,
                 HeightRequest = 15,
                 WidthRequest = 20

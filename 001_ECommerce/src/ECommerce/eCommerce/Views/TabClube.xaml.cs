@@ -32,7 +32,7 @@ namespace eCommerce.Views {
                 Spacing = 15
             };
 
-            var pontosImage = new Image { Source = Resource<ImageSource>("ImagePontos") };
+            var pontosImage = new Image { Source = Resource<string>("ImagePontos") };
             Grid.SetColumn(pontosImage, 0);
             var pontosArrow = CreateIconImage("\uE91E", 2);
             pontosArrow.HorizontalOptions = LayoutOptions.Center;

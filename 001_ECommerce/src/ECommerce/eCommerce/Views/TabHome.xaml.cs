@@ -1,4 +1,3 @@
-using eCommerce.ViewModels.Pedido;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -66,7 +65,7 @@ namespace eCommerce.Views
 
             var logo = new Image
             {
-                Source = (ImageSource)Application.Current.Resources["LogoComNome"],
+                Source = (string)Application.Current.Resources["LogoComNome"],
                 HorizontalOptions = LayoutOptions.Start
             };
             Grid.SetColumn(logo, 0);
@@ -287,7 +286,7 @@ namespace eCommerce.Views
 
         #region "EVENTS"
 
-        private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        private void TapGestureRecognizer_Tapped_MainPage(object sender, EventArgs e)
         {
             Application.Current.MainPage = new Notificacoes();
         }

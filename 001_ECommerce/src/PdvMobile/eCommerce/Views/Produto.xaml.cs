@@ -7,32 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace eCommerce.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Produto : ContentView
     {
-        App app = (App)Xamarin.Forms.Application.Current;
-
-        public Produto()
-        {
-            try
-            {
-                InitializeComponent();
-
-                BindingContext = app.menu;
-
-                app.PrincipalPage = pageProduto;
-            }
-            catch (Exception ex)
-            {
-                Logger.GerarLog(ex);
-            }
-        }
-
-        void Expander_Tapped(object sender, EventArgs e)
-        {
-
-        }
-
         DataTemplate CriarTemplateCategoria()
         {
             return new DataTemplate(() =>

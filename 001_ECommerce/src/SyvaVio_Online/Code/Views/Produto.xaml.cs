@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace eCommerce.Views;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class Produto : ContentView
 {
 	public Produto()

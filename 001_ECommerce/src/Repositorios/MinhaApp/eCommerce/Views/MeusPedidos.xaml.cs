@@ -25,6 +25,7 @@ namespace eCommerce.Views
         public MeusPedidos()
         {
             InitializeComponent();
+            listaPedidos.ItemTemplate = new DataTemplate(new bm { parentValues = new object[] { listaPedidos, this }, root = this }.LoadDataTemplate);
             meusPedidosViewModel = new MeusPedidosViewModel();
             BindingContext = meusPedidosViewModel;
         }

@@ -46,7 +46,7 @@ namespace eCommerce.Views
                 BackgroundColor = Color.Transparent,
                 HeightRequest = 100,
                 WidthRequest = 100,
-                Source = Recurso<ImageSource>("ImagePontos")
+                Source = Recurso<string>("ImagePontos")
             });
 
             var saldoSpan = new Span();

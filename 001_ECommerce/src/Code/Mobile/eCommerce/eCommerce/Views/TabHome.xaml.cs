@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using eCommerce.Fonts;
-using eCommerce.Services;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
 

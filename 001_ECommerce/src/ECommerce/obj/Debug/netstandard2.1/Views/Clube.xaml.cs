@@ -1,7 +1,7 @@
+using Xamarin.Forms;
 namespace eCommerce.Views {
     
     
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views\\Clube.xaml")]
     public partial class Clube : global::Xamarin.Forms.ContentPage {
         

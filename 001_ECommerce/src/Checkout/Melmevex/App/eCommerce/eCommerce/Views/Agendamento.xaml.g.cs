@@ -7,7 +7,6 @@ using eCommerce.Views.Componentes;
 
 namespace eCommerce.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Agendamento : ContentPage
     {
         private void InitializeComponent()
