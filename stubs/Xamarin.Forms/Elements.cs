@@ -1,0 +1,472 @@
+// Stand-in for Xamarin.Forms: Element, NavigableElement, VisualElement, View, resources, name scopes and behaviors.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms.Internals;
+
+namespace Xamarin.Forms
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ContentPropertyAttribute : Attribute
+    {
+        public ContentPropertyAttribute(string name) { Name = name; }
+        public string Name { get; }
+    }
+
+    // A list that tells its owner when items come and go.
+    internal class HookList<T> : Collection<T>
+    {
+        readonly Action<T> _added, _removed;
+        public HookList(Action<T> added, Action<T> removed) { _added = added; _removed = removed; }
+        protected override void InsertItem(int index, T item) { base.InsertItem(index, item); _added?.Invoke(item); }
+        protected override void SetItem(int index, T item) { var old = this[index]; base.SetItem(index, item); _removed?.Invoke(old); _added?.Invoke(item); }
+        protected override void RemoveItem(int index) { var old = this[index]; base.RemoveItem(index); _removed?.Invoke(old); }
+        protected override void ClearItems() { var old = this.ToList(); base.ClearItems(); foreach (var o in old) _removed?.Invoke(o); }
+    }
+
+    public abstract class Element : BindableObject
+    {
+        readonly List<Element> _logical = new List<Element>();
+        readonly List<Element> _owned = new List<Element>();
+        Element _parent;
+
+        public Element Parent
+        {
+            get => _parent;
+            set
+            {
+                if (_parent == value) return;
+                _parent = value;
+                if (value != null) SetInheritedBindingContext(this, value.BindingContext);
+                TreeChanged();
+                OnParentSet();
+            }
+        }
+
+        public string StyleId { get; set; }
+        public string AutomationId { get; set; }
+
+        // The elements this one holds (layout children, content, item views, pages of a stack…).
+        public IReadOnlyList<Element> LogicalChildren => _logical;
+
+        public event EventHandler<ElementEventArgs> ChildAdded;
+        public event EventHandler<ElementEventArgs> ChildRemoved;
+
+        protected virtual void OnParentSet() { }
+        protected virtual void OnChildAdded(Element child) => ChildAdded?.Invoke(this, new ElementEventArgs(child));
+        protected virtual void OnChildRemoved(Element child) => ChildRemoved?.Invoke(this, new ElementEventArgs(child));
+
+        // Stand-in hook: controls of the other stand-ins (toolkit) add and remove their logical children here.
+        protected void AddLogicalChild(Element child) => InsertLogicalChild(_logical.Count, child);
+
+        protected void InsertLogicalChild(int index, Element child)
+        {
+            if (child == null || _logical.Contains(child)) return;
+            _logical.Insert(Math.Min(index, _logical.Count), child);
+            child.Parent = this;
+            OnChildAdded(child);
+        }
+
+        protected void RemoveLogicalChild(Element child)
+        {
+            if (child == null || !_logical.Remove(child)) return;
+            if (child.Parent == this) child.Parent = null;
+            OnChildRemoved(child);
+        }
+
+        internal void AddLogical(Element child) => AddLogicalChild(child);
+        internal void InsertLogical(int index, Element child) => InsertLogicalChild(index, child);
+        internal void RemoveLogical(Element child) => RemoveLogicalChild(child);
+
+        // Non-visual elements that follow this one's binding context and resources (gestures, image sources, spans…).
+        internal void Own(Element child)
+        {
+            if (child == null || _owned.Contains(child)) return;
+            _owned.Add(child);
+            child.Parent = this;
+        }
+
+        internal void Disown(Element child)
+        {
+            if (child == null || !_owned.Remove(child)) return;
+            if (child.Parent == this) child.Parent = null;
+        }
+
+        internal void OwnedValueChanged(BindableProperty p, object oldValue, object newValue)
+        {
+            if (p == BindingContextProperty || typeof(VisualElement).IsAssignableFrom(p.ReturnType) || !typeof(Element).IsAssignableFrom(p.ReturnType)) return;
+            if (oldValue is Element o) Disown(o);
+            if (newValue is Element n && n.Parent == null) Own(n);
+        }
+
+        protected override void OnBindingContextChanged()
+        {
+            var bc = BindingContext;
+            foreach (var c in _logical.ToArray()) SetInheritedBindingContext(c, bc);
+            foreach (var c in _owned.ToArray()) SetInheritedBindingContext(c, bc);
+            base.OnBindingContextChanged();
+        }
+
+        // The ancestors changed: styles, dynamic resources and relative bindings are looked up again.
+        internal void TreeChanged()
+        {
+            OnTreeChanged();
+            foreach (var e in Expressions.ToArray()) if (e.UsesTree) e.Apply();
+            ResolveDynamicResources();
+            foreach (var c in _logical.ToArray()) c.TreeChanged();
+            foreach (var c in _owned.ToArray()) c.TreeChanged();
+        }
+
+        internal virtual void OnTreeChanged() { }
+
+        internal virtual ResourceDictionary OwnResources => null;
+
+        internal bool TryFindResource(string key, out object value)
+        {
+            Element top = null;
+            for (var e = this; e != null; e = e.Parent)
+            {
+                top = e;
+                var rd = e.OwnResources;
+                if (rd != null && rd.TryGetValue(key, out value)) return true;
+            }
+            value = null;
+            var app = Application.Current;
+            return !(top is Application) && app != null && app.Resources.TryGetValue(key, out value);
+        }
+
+        public void SetDynamicResource(BindableProperty property, string key) => SetDynamicKey(property, key);
+
+        public object FindByName(string name)
+        {
+            for (var e = this; e != null; e = e.Parent)
+            {
+                var ns = NameScope.GetNameScope(e);
+                if (ns != null) return ns.FindByName(name);
+            }
+            throw new InvalidOperationException("this element is not in a namescope");
+        }
+    }
+
+    public class ElementEventArgs : EventArgs
+    {
+        public ElementEventArgs(Element element) { Element = element; }
+        public Element Element { get; }
+    }
+
+    public static class NameScopeExtensions
+    {
+        public static T FindByName<T>(this Element element, string name)
+        {
+            try { return (T)element.FindByName(name); }
+            catch (InvalidCastException) { return default(T); }
+        }
+    }
+
+    public class NavigableElement : Element
+    {
+        public INavigation Navigation
+        {
+            get
+            {
+                for (Element e = this; e != null; e = e.Parent)
+                    if (e is NavigationPage np) return np.Nav;
+                return PageNavigation.Window;
+            }
+        }
+    }
+
+    public interface IAnimatable
+    {
+        void BatchBegin();
+        void BatchCommit();
+    }
+
+    public class VisualElement : NavigableElement, IAnimatable
+    {
+        public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
+        public static readonly BindableProperty BackgroundProperty = BindableProperty.Create(nameof(Background), typeof(Brush), typeof(VisualElement), null);
+        public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create(nameof(HeightRequest), typeof(double), typeof(VisualElement), -1d);
+        public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create(nameof(WidthRequest), typeof(double), typeof(VisualElement), -1d);
+        public static readonly BindableProperty MinimumHeightRequestProperty = BindableProperty.Create(nameof(MinimumHeightRequest), typeof(double), typeof(VisualElement), -1d);
+        public static readonly BindableProperty MinimumWidthRequestProperty = BindableProperty.Create(nameof(MinimumWidthRequest), typeof(double), typeof(VisualElement), -1d);
+        public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(VisualElement), true);
+        public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(VisualElement), true);
+        public static readonly BindableProperty OpacityProperty = BindableProperty.Create(nameof(Opacity), typeof(double), typeof(VisualElement), 1d);
+        public static readonly BindableProperty InputTransparentProperty = BindableProperty.Create(nameof(InputTransparent), typeof(bool), typeof(VisualElement), false);
+        public static readonly BindableProperty TranslationXProperty = BindableProperty.Create(nameof(TranslationX), typeof(double), typeof(VisualElement), 0d);
+        public static readonly BindableProperty TranslationYProperty = BindableProperty.Create(nameof(TranslationY), typeof(double), typeof(VisualElement), 0d);
+        public static readonly BindableProperty ScaleProperty = BindableProperty.Create(nameof(Scale), typeof(double), typeof(VisualElement), 1d);
+        public static readonly BindableProperty RotationProperty = BindableProperty.Create(nameof(Rotation), typeof(double), typeof(VisualElement), 0d);
+        public static readonly BindableProperty VisualProperty = BindableProperty.Create(nameof(Visual), typeof(IVisual), typeof(VisualElement), VisualMarker.MatchParent);
+        public static readonly BindableProperty IsFocusedProperty = BindableProperty.Create(nameof(IsFocused), typeof(bool), typeof(VisualElement), false);
+        public static readonly BindableProperty StyleProperty = BindableProperty.Create(nameof(Style), typeof(Style), typeof(VisualElement), null,
+            propertyChanged: (b, o, n) => ((VisualElement)b).UpdateStyle());
+
+        ResourceDictionary _resources;
+        Style _implicitStyle, _appliedStyle;
+        Rectangle _bounds = new Rectangle(0, 0, -1, -1);
+
+        public VisualElement()
+        {
+            Behaviors = new HookList<Behavior>(b => ((IAttachedObject)b).AttachTo(this), b => ((IAttachedObject)b).DetachFrom(this));
+            Triggers = new HookList<TriggerBase>(t => ((IAttachedObject)t).AttachTo(this), t => ((IAttachedObject)t).DetachFrom(this));
+        }
+
+        public Color BackgroundColor { get => (Color)GetValue(BackgroundColorProperty); set => SetValue(BackgroundColorProperty, value); }
+        public Brush Background { get => (Brush)GetValue(BackgroundProperty); set => SetValue(BackgroundProperty, value); }
+        public double HeightRequest { get => (double)GetValue(HeightRequestProperty); set => SetValue(HeightRequestProperty, value); }
+        public double WidthRequest { get => (double)GetValue(WidthRequestProperty); set => SetValue(WidthRequestProperty, value); }
+        public double MinimumHeightRequest { get => (double)GetValue(MinimumHeightRequestProperty); set => SetValue(MinimumHeightRequestProperty, value); }
+        public double MinimumWidthRequest { get => (double)GetValue(MinimumWidthRequestProperty); set => SetValue(MinimumWidthRequestProperty, value); }
+        public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty) && IsEnabledCore; set => SetValue(IsEnabledProperty, value); }
+        public bool IsVisible { get => (bool)GetValue(IsVisibleProperty); set => SetValue(IsVisibleProperty, value); }
+        public double Opacity { get => (double)GetValue(OpacityProperty); set => SetValue(OpacityProperty, value); }
+        public bool InputTransparent { get => (bool)GetValue(InputTransparentProperty); set => SetValue(InputTransparentProperty, value); }
+        public double TranslationX { get => (double)GetValue(TranslationXProperty); set => SetValue(TranslationXProperty, value); }
+        public double TranslationY { get => (double)GetValue(TranslationYProperty); set => SetValue(TranslationYProperty, value); }
+        public double Scale { get => (double)GetValue(ScaleProperty); set => SetValue(ScaleProperty, value); }
+        public double Rotation { get => (double)GetValue(RotationProperty); set => SetValue(RotationProperty, value); }
+        public IVisual Visual { get => (IVisual)GetValue(VisualProperty); set => SetValue(VisualProperty, value); }
+        public bool IsFocused => (bool)GetValue(IsFocusedProperty);
+        public Style Style { get => (Style)GetValue(StyleProperty); set => SetValue(StyleProperty, value); }
+
+        public IList<Behavior> Behaviors { get; }
+        public IList<TriggerBase> Triggers { get; }
+
+        public ResourceDictionary Resources
+        {
+            get
+            {
+                if (_resources == null) Resources = new ResourceDictionary();
+                return _resources;
+            }
+            set
+            {
+                if (_resources != null) _resources.ValuesChanged -= TreeChanged;
+                _resources = value;
+                if (value != null) value.ValuesChanged += TreeChanged;
+                TreeChanged();
+            }
+        }
+
+        internal override ResourceDictionary OwnResources => _resources;
+
+        protected virtual bool IsEnabledCore => true;
+
+        protected void ChangeIsEnabledCore()
+        {
+            OnPropertyChanged(nameof(IsEnabled));
+        }
+
+        public Rectangle Bounds => _bounds;
+        public double X => _bounds.X;
+        public double Y => _bounds.Y;
+        public double Width => _bounds.Width;
+        public double Height => _bounds.Height;
+
+        public void Layout(Rectangle bounds)
+        {
+            _bounds = bounds;
+            OnPropertyChanged(nameof(Bounds));
+            SizeChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public event EventHandler SizeChanged;
+        public event EventHandler<FocusEventArgs> Focused;
+        public event EventHandler<FocusEventArgs> Unfocused;
+
+        public bool Focus()
+        {
+            if (IsFocused) return true;
+            if (!IsEnabled || !IsVisible) return false;
+            DeviceHost.Focusing(this);
+            SetValue(IsFocusedProperty, true);
+            Focused?.Invoke(this, new FocusEventArgs(this, true));
+            return true;
+        }
+
+        public void Unfocus()
+        {
+            if (!IsFocused) return;
+            SetValue(IsFocusedProperty, false);
+            DeviceHost.Unfocusing(this);
+            Unfocused?.Invoke(this, new FocusEventArgs(this, false));
+        }
+
+        void IAnimatable.BatchBegin() { }
+        void IAnimatable.BatchCommit() { }
+
+        internal override void OnTreeChanged()
+        {
+            Style found = null;
+            for (var t = GetType(); found == null && t != null && t != typeof(Element); t = t.BaseType)
+                if (TryFindResource(t.FullName, out var s) && s is Style st && (t == GetType() || st.ApplyToDerivedTypes)) found = st;
+            if (found == _implicitStyle) return;
+            _implicitStyle = found;
+            UpdateStyle();
+        }
+
+        void UpdateStyle()
+        {
+            var style = Style ?? _implicitStyle;
+            if (style == _appliedStyle) return;
+            _appliedStyle?.Unapply(this);
+            _appliedStyle = style;
+            style?.Apply(this);
+        }
+    }
+
+    public class View : VisualElement
+    {
+        public static readonly BindableProperty HorizontalOptionsProperty = BindableProperty.Create(nameof(HorizontalOptions), typeof(LayoutOptions), typeof(View), LayoutOptions.Fill);
+        public static readonly BindableProperty VerticalOptionsProperty = BindableProperty.Create(nameof(VerticalOptions), typeof(LayoutOptions), typeof(View), LayoutOptions.Fill);
+        public static readonly BindableProperty MarginProperty = BindableProperty.Create(nameof(Margin), typeof(Thickness), typeof(View), default(Thickness));
+
+        public View()
+        {
+            GestureRecognizers = new HookList<IGestureRecognizer>(g => Own(g as Element), g => Disown(g as Element));
+        }
+
+        public LayoutOptions HorizontalOptions { get => (LayoutOptions)GetValue(HorizontalOptionsProperty); set => SetValue(HorizontalOptionsProperty, value); }
+        public LayoutOptions VerticalOptions { get => (LayoutOptions)GetValue(VerticalOptionsProperty); set => SetValue(VerticalOptionsProperty, value); }
+        public Thickness Margin { get => (Thickness)GetValue(MarginProperty); set => SetValue(MarginProperty, value); }
+        public IList<IGestureRecognizer> GestureRecognizers { get; }
+    }
+
+    public class FocusEventArgs : EventArgs
+    {
+        public FocusEventArgs(VisualElement visualElement, bool isFocused) { VisualElement = visualElement; IsFocused = isFocused; }
+        public VisualElement VisualElement { get; }
+        public bool IsFocused { get; }
+    }
+
+    public class ResourceDictionary : IEnumerable<KeyValuePair<string, object>>
+    {
+        readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        readonly ObservableCollection<ResourceDictionary> _merged = new ObservableCollection<ResourceDictionary>();
+
+        public ResourceDictionary()
+        {
+            _merged.CollectionChanged += (s, e) =>
+            {
+                foreach (ResourceDictionary d in e.NewItems ?? new ResourceDictionary[0]) d.ValuesChanged += Changed;
+                foreach (ResourceDictionary d in e.OldItems ?? new ResourceDictionary[0]) d.ValuesChanged -= Changed;
+                Changed();
+            };
+        }
+
+        internal event Action ValuesChanged;
+        void Changed() => ValuesChanged?.Invoke();
+
+        public ICollection<ResourceDictionary> MergedDictionaries => _merged;
+        public int Count => _values.Count;
+        public ICollection<string> Keys => _values.Keys;
+        public ICollection<object> Values => _values.Values;
+
+        public object this[string index]
+        {
+            get
+            {
+                if (TryGetValue(index, out var v)) return v;
+                throw new KeyNotFoundException($"The resource '{index}' is not present in the dictionary.");
+            }
+            set { _values[index] = value; Changed(); }
+        }
+
+        public void Add(string key, object value)
+        {
+            if (_values.ContainsKey(key)) throw new ArgumentException($"A resource with the key '{key}' is already present in the ResourceDictionary.");
+            _values.Add(key, value);
+            Changed();
+        }
+
+        public void Add(Style style) => Add(style.TargetType.FullName, style);
+        public void Add(ResourceDictionary mergedResourceDictionary) => _merged.Add(mergedResourceDictionary);
+        public bool ContainsKey(string key) => TryGetValue(key, out _);
+        public bool Remove(string key) { var r = _values.Remove(key); if (r) Changed(); return r; }
+        public void Clear() { _values.Clear(); Changed(); }
+
+        public bool TryGetValue(string key, out object value)
+        {
+            if (key != null && _values.TryGetValue(key, out value)) return true;
+            for (int i = _merged.Count - 1; i >= 0; i--)
+                if (_merged[i].TryGetValue(key, out value)) return true;
+            value = null;
+            return false;
+        }
+
+        public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => _values.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public abstract class TypeConverter
+    {
+        public virtual bool CanConvertFrom(Type sourceType) => sourceType == typeof(string);
+        public virtual object ConvertFromInvariantString(string value) => throw new NotImplementedException();
+    }
+
+    public interface IAttachedObject
+    {
+        void AttachTo(BindableObject bindable);
+        void DetachFrom(BindableObject bindable);
+    }
+
+    public abstract class Behavior : BindableObject, IAttachedObject
+    {
+        protected Behavior() : this(typeof(BindableObject)) { }
+        internal Behavior(Type associatedType) { AssociatedType = associatedType; }
+        protected Type AssociatedType { get; }
+
+        void IAttachedObject.AttachTo(BindableObject bindable) => OnAttachedTo(bindable);
+        void IAttachedObject.DetachFrom(BindableObject bindable) => OnDetachingFrom(bindable);
+        protected virtual void OnAttachedTo(BindableObject bindable) { }
+        protected virtual void OnDetachingFrom(BindableObject bindable) { }
+    }
+
+    public abstract class Behavior<T> : Behavior where T : BindableObject
+    {
+        protected Behavior() : base(typeof(T)) { }
+        protected override void OnAttachedTo(BindableObject bindable) { base.OnAttachedTo(bindable); OnAttachedTo((T)bindable); }
+        protected override void OnDetachingFrom(BindableObject bindable) { OnDetachingFrom((T)bindable); base.OnDetachingFrom(bindable); }
+        protected virtual void OnAttachedTo(T bindable) { }
+        protected virtual void OnDetachingFrom(T bindable) { }
+    }
+
+    // Animations and layout requests finish at once: the stand-in draws nothing.
+    public static class ViewExtensions
+    {
+        public static Task<bool> TranslateTo(this VisualElement view, double x, double y, uint length = 250, Easing easing = null)
+        {
+            view.TranslationX = x;
+            view.TranslationY = y;
+            return Task.FromResult(false);
+        }
+
+        public static Task<bool> LayoutTo(this VisualElement view, Rectangle bounds, uint length = 250, Easing easing = null)
+        {
+            view.Layout(bounds);
+            return Task.FromResult(false);
+        }
+
+        public static Task<bool> FadeTo(this VisualElement view, double opacity, uint length = 250, Easing easing = null)
+        {
+            view.Opacity = opacity;
+            return Task.FromResult(false);
+        }
+    }
+
+    public static class AnimationExtensions
+    {
+        public static void Animate<T>(this IAnimatable self, string name, Func<double, T> transform, Action<T> callback,
+            uint rate = 16, uint length = 250, Easing easing = null, Action<T, bool> finished = null, Func<bool> repeat = null)
+        {
+            var last = transform(1.0);
+            callback(last);
+            finished?.Invoke(last, false);
+        }
+    }
+}

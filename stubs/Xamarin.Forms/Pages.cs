@@ -1,0 +1,328 @@
+// Stand-in for Xamarin.Forms: Application, Page, ContentPage, NavigationPage and INavigation with real stacks.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms.Internals;
+
+namespace Xamarin.Forms
+{
+    public class Application : Element
+    {
+        static Application _current;
+        Page _mainPage;
+        ResourceDictionary _resources;
+        internal readonly List<Page> Modals = new List<Page>();
+
+        public Application() { Current = this; }
+
+        public static Application Current
+        {
+            get => _current;
+            set => _current = value;
+        }
+
+        public Page MainPage
+        {
+            get => _mainPage;
+            set
+            {
+                if (value == _mainPage) return;
+                foreach (var m in Modals.ToArray()) { m.SendDisappearing(); Modals.Remove(m); RemoveLogical(m); }
+                var old = _mainPage;
+                old?.SendDisappearing();
+                RemoveLogical(old);
+                _mainPage = value;
+                if (value == null) return;
+                AddLogical(value);
+                value.SendAppearing();
+            }
+        }
+
+        public ResourceDictionary Resources
+        {
+            get
+            {
+                if (_resources == null) Resources = new ResourceDictionary();
+                return _resources;
+            }
+            set
+            {
+                if (_resources != null) _resources.ValuesChanged -= TreeChanged;
+                _resources = value;
+                if (value != null) value.ValuesChanged += TreeChanged;
+                TreeChanged();
+            }
+        }
+
+        internal override ResourceDictionary OwnResources => _resources;
+
+        protected virtual void OnStart() { }
+        protected virtual void OnSleep() { }
+        protected virtual void OnResume() { }
+
+        internal void SendStart() => OnStart();
+        internal void SendSleep() => OnSleep();
+        internal void SendResume() => OnResume();
+
+        // The page on screen at the top: the last modal page, else the main page.
+        internal Page TopPage => Modals.Count > 0 ? Modals[Modals.Count - 1] : _mainPage;
+
+        internal void PushModal(Page page)
+        {
+            TopPage?.SendDisappearing();
+            Modals.Add(page);
+            AddLogical(page);
+            page.SendAppearing();
+        }
+
+        internal Page PopModal()
+        {
+            if (Modals.Count == 0) throw new InvalidOperationException("PopModalAsync failed because modal stack is currently empty.");
+            var page = Modals[Modals.Count - 1];
+            page.SendDisappearing();
+            Modals.RemoveAt(Modals.Count - 1);
+            RemoveLogical(page);
+            TopPage?.SendAppearing();
+            return page;
+        }
+    }
+
+    public interface INavigation
+    {
+        IReadOnlyList<Page> ModalStack { get; }
+        IReadOnlyList<Page> NavigationStack { get; }
+        void InsertPageBefore(Page page, Page before);
+        Task<Page> PopAsync();
+        Task<Page> PopAsync(bool animated);
+        Task<Page> PopModalAsync();
+        Task<Page> PopModalAsync(bool animated);
+        Task PopToRootAsync();
+        Task PopToRootAsync(bool animated);
+        Task PushAsync(Page page);
+        Task PushAsync(Page page, bool animated);
+        Task PushModalAsync(Page page);
+        Task PushModalAsync(Page page, bool animated);
+        void RemovePage(Page page);
+    }
+
+    // The navigation of a NavigationPage (its stack) or of the window (modal pages only).
+    internal sealed class PageNavigation : INavigation
+    {
+        readonly NavigationPage _nav;
+        public PageNavigation(NavigationPage nav) { _nav = nav; }
+        public static readonly PageNavigation Window = new PageNavigation(null);
+
+        static Application App => Application.Current ?? throw new InvalidOperationException("There is no Application.");
+        NavigationPage Nav => _nav ?? throw new InvalidOperationException("PushAsync is not supported globally on Android, please use a NavigationPage.");
+
+        public IReadOnlyList<Page> ModalStack => Application.Current?.Modals.ToList() ?? new List<Page>();
+        public IReadOnlyList<Page> NavigationStack => _nav?.Stack.ToList() ?? new List<Page>();
+        public void InsertPageBefore(Page page, Page before) => Nav.InsertPageBefore(page, before);
+        public Task<Page> PopAsync() => PopAsync(true);
+        public Task<Page> PopAsync(bool animated) => Nav.PopAsync(animated);
+        public Task<Page> PopModalAsync() => PopModalAsync(true);
+        public Task<Page> PopModalAsync(bool animated) => Task.FromResult(App.PopModal());
+        public Task PopToRootAsync() => PopToRootAsync(true);
+        public Task PopToRootAsync(bool animated) => Nav.PopToRootAsync(animated);
+        public Task PushAsync(Page page) => PushAsync(page, true);
+        public Task PushAsync(Page page, bool animated) => Nav.PushAsync(page, animated);
+        public Task PushModalAsync(Page page) => PushModalAsync(page, true);
+        public Task PushModalAsync(Page page, bool animated) { App.PushModal(page); return Task.CompletedTask; }
+        public void RemovePage(Page page) => Nav.RemovePage(page);
+    }
+
+    public class Page : VisualElement, IDeviceView
+    {
+        public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Page), null);
+        public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(Page), null);
+        public static readonly BindableProperty BackgroundImageSourceProperty = BindableProperty.Create(nameof(BackgroundImageSource), typeof(ImageSource), typeof(Page), null);
+        public static readonly BindableProperty IsBusyProperty = BindableProperty.Create(nameof(IsBusy), typeof(bool), typeof(Page), false);
+        public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Page), default(Thickness));
+
+        internal bool HasAppeared;
+
+        public Page()
+        {
+            ToolbarItems = new HookList<ToolbarItem>(t => Own(t), t => Disown(t));
+        }
+
+        public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
+        public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
+        public ImageSource BackgroundImageSource { get => (ImageSource)GetValue(BackgroundImageSourceProperty); set => SetValue(BackgroundImageSourceProperty, value); }
+        public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
+        public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
+        public IList<ToolbarItem> ToolbarItems { get; }
+
+        public event EventHandler Appearing;
+        public event EventHandler Disappearing;
+
+        protected virtual void OnAppearing() { }
+        protected virtual void OnDisappearing() { }
+
+        internal virtual Page ShownPage => null;
+
+        internal void SendAppearing()
+        {
+            if (HasAppeared) return;
+            HasAppeared = true;
+            OnAppearing();
+            Appearing?.Invoke(this, EventArgs.Empty);
+            ShownPage?.SendAppearing();
+        }
+
+        internal void SendDisappearing()
+        {
+            if (!HasAppeared) return;
+            HasAppeared = false;
+            ShownPage?.SendDisappearing();
+            OnDisappearing();
+            Disappearing?.Invoke(this, EventArgs.Empty);
+        }
+
+        public bool SendBackButtonPressed() => OnBackButtonPressed();
+
+        // By default Back closes a modal page; the main page leaves it to the system.
+        protected virtual bool OnBackButtonPressed()
+        {
+            var app = Parent as Application;
+            if (app == null || this == app.MainPage || !app.Modals.Contains(this)) return false;
+            app.PopModal();
+            return true;
+        }
+
+        public Task DisplayAlert(string title, string message, string cancel)
+            => DeviceHost.Request("alert", title, message, cancel);
+
+        public async Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
+            => await DeviceHost.Request("alert", title, message, accept, cancel) == accept;
+
+        public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons)
+        {
+            var all = new List<string>();
+            if (destruction != null) all.Add(destruction);
+            all.AddRange(buttons ?? new string[0]);
+            if (cancel != null) all.Add(cancel);
+            return DeviceHost.Request("sheet", title, null, all.ToArray());
+        }
+
+        IEnumerable<Element> IDeviceView.VisibleChildren => ToolbarItems.Cast<Element>().Concat(LogicalChildren);
+        bool IDeviceView.Tap(Element via) => false;
+    }
+
+    public class TemplatedPage : Page { }
+
+    [ContentProperty(nameof(Content))]
+    public class ContentPage : TemplatedPage
+    {
+        public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentPage), null,
+            propertyChanged: (b, o, n) => { var p = (ContentPage)b; p.RemoveLogical(o as Element); p.AddLogical(n as Element); });
+
+        public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
+    }
+
+    public class NavigationPage : Page
+    {
+        public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
+        public static readonly BindableProperty HasBackButtonProperty = BindableProperty.CreateAttached("HasBackButton", typeof(bool), typeof(NavigationPage), true);
+        public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create(nameof(BarBackgroundColor), typeof(Color), typeof(NavigationPage), Color.Default);
+        public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create(nameof(BarTextColor), typeof(Color), typeof(NavigationPage), Color.Default);
+
+        internal readonly List<Page> Stack = new List<Page>();
+        internal readonly PageNavigation Nav;
+
+        public NavigationPage() { Nav = new PageNavigation(this); }
+
+        public NavigationPage(Page root) : this()
+        {
+            Stack.Add(root);
+            AddLogical(root);
+        }
+
+        public Color BarBackgroundColor { get => (Color)GetValue(BarBackgroundColorProperty); set => SetValue(BarBackgroundColorProperty, value); }
+        public Color BarTextColor { get => (Color)GetValue(BarTextColorProperty); set => SetValue(BarTextColorProperty, value); }
+        public Page CurrentPage => Stack.Count == 0 ? null : Stack[Stack.Count - 1];
+        public Page RootPage => Stack.Count == 0 ? null : Stack[0];
+
+        public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
+        public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
+        public static bool GetHasBackButton(Page page) => (bool)page.GetValue(HasBackButtonProperty);
+        public static void SetHasBackButton(Page page, bool value) => page.SetValue(HasBackButtonProperty, value);
+
+        internal override Page ShownPage => CurrentPage;
+
+        public Task PushAsync(Page page) => PushAsync(page, true);
+
+        public Task PushAsync(Page page, bool animated)
+        {
+            if (page == null) throw new ArgumentNullException(nameof(page));
+            if (Stack.Contains(page)) throw new InvalidOperationException("Page must not already be in the navigation stack.");
+            var old = CurrentPage;
+            Stack.Add(page);
+            AddLogical(page);
+            if (HasAppeared)
+            {
+                old?.SendDisappearing();
+                page.SendAppearing();
+            }
+            return Task.CompletedTask;
+        }
+
+        public Task<Page> PopAsync() => PopAsync(true);
+
+        public Task<Page> PopAsync(bool animated)
+        {
+            if (Stack.Count <= 1) return Task.FromResult<Page>(null);
+            var page = CurrentPage;
+            page.SendDisappearing();
+            Stack.Remove(page);
+            RemoveLogical(page);
+            if (HasAppeared) CurrentPage.SendAppearing();
+            return Task.FromResult(page);
+        }
+
+        public Task PopToRootAsync() => PopToRootAsync(true);
+
+        public Task PopToRootAsync(bool animated)
+        {
+            if (Stack.Count <= 1) return Task.CompletedTask;
+            CurrentPage.SendDisappearing();
+            foreach (var p in Stack.Skip(1).ToList()) { Stack.Remove(p); RemoveLogical(p); }
+            if (HasAppeared) CurrentPage.SendAppearing();
+            return Task.CompletedTask;
+        }
+
+        internal void InsertPageBefore(Page page, Page before)
+        {
+            var i = Stack.IndexOf(before);
+            if (i < 0) throw new ArgumentException("before must be a child of the NavigationPage", nameof(before));
+            if (Stack.Contains(page)) throw new ArgumentException("Cannot insert page which is already in the navigation stack");
+            Stack.Insert(i, page);
+            AddLogical(page);
+        }
+
+        internal void RemovePage(Page page)
+        {
+            if (page == CurrentPage) { PopAsync(); return; }
+            if (!Stack.Remove(page)) throw new ArgumentException("Page to remove must be contained on this Navigation Page");
+            RemoveLogical(page);
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            if (CurrentPage != null && CurrentPage.SendBackButtonPressed()) return true;
+            if (Stack.Count > 1) { PopAsync(); return true; }
+            return base.OnBackButtonPressed();
+        }
+    }
+}
+
+namespace Xamarin.Forms.PlatformConfiguration.iOSSpecific
+{
+    public static class Page
+    {
+        public static readonly BindableProperty UseSafeAreaProperty = BindableProperty.CreateAttached("UseSafeArea", typeof(bool), typeof(Page), false);
+        public static bool GetUseSafeArea(BindableObject element) => (bool)element.GetValue(UseSafeAreaProperty);
+        public static void SetUseSafeArea(BindableObject element, bool value) => element.SetValue(UseSafeAreaProperty, value);
+    }
+}
