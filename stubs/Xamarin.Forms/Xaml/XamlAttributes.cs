@@ -1,0 +1,27 @@
+// Stand-in for Xamarin.Forms.Xaml's attributes on XAML code-behind classes. They change nothing here: every
+// XAML class is read at run time by LoadFromXaml.
+using System;
+
+namespace Xamarin.Forms.Xaml
+{
+    [Flags]
+    public enum XamlCompilationOptions
+    {
+        Skip = 1 << 0,
+        Compile = 1 << 1,
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class, Inherited = false)]
+    public sealed class XamlCompilationAttribute : Attribute
+    {
+        public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) => XamlCompilationOptions = xamlCompilationOptions;
+        public XamlCompilationOptions XamlCompilationOptions { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public sealed class XamlFilePathAttribute : Attribute
+    {
+        public XamlFilePathAttribute(string filePath) => FilePath = filePath;
+        public string FilePath { get; }
+    }
+}
