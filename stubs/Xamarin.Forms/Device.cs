@@ -42,6 +42,29 @@ namespace Xamarin.Forms
         }
     }
 
+    [ContentProperty(nameof(Value))]
+    public class On
+    {
+        public IList<string> Platform { get; set; }
+        public object Value { get; set; }
+    }
+
+    // The value for the running platform (Android), else Default.
+    [ContentProperty(nameof(Platforms))]
+    public class OnPlatform<T>
+    {
+        public IList<On> Platforms { get; } = new List<On>();
+        public T Default { get; set; }
+
+        public static implicit operator T(OnPlatform<T> onPlatform)
+        {
+            foreach (var on in onPlatform.Platforms)
+                if (on.Platform != null && on.Platform.Contains(Device.RuntimePlatform) && Conversion.TryTo(on.Value, typeof(T), out var v))
+                    return (T)v;
+            return onPlatform.Default;
+        }
+    }
+
     public class Command : ICommand
     {
         readonly Action<object> _execute;

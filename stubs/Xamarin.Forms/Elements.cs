@@ -304,7 +304,7 @@ namespace Xamarin.Forms
         {
             Style found = null;
             for (var t = GetType(); found == null && t != null && t != typeof(Element); t = t.BaseType)
-                if (TryFindResource(t.FullName, out var s) && s is Style st && (t == GetType() || st.ApplyToDerivedTypes)) found = st;
+                if (ResourceDictionary.StyleKeys.Contains(t.FullName) && TryFindResource(t.FullName, out var s) && s is Style st && (t == GetType() || st.ApplyToDerivedTypes)) found = st;
             if (found == _implicitStyle) return;
             _implicitStyle = found;
             UpdateStyle();
@@ -360,6 +360,9 @@ namespace Xamarin.Forms
         }
 
         internal event Action ValuesChanged;
+
+        // Keys under which some dictionary holds a style: implicit styles are looked for only under these.
+        internal static readonly HashSet<string> StyleKeys = new HashSet<string>();
         void Changed() => ValuesChanged?.Invoke();
 
         public ICollection<ResourceDictionary> MergedDictionaries => _merged;
@@ -374,13 +377,14 @@ namespace Xamarin.Forms
                 if (TryGetValue(index, out var v)) return v;
                 throw new KeyNotFoundException($"The resource '{index}' is not present in the dictionary.");
             }
-            set { _values[index] = value; Changed(); }
+            set { _values[index] = value; if (value is Style) StyleKeys.Add(index); Changed(); }
         }
 
         public void Add(string key, object value)
         {
             if (_values.ContainsKey(key)) throw new ArgumentException($"A resource with the key '{key}' is already present in the ResourceDictionary.");
             _values.Add(key, value);
+            if (value is Style) StyleKeys.Add(key);
             Changed();
         }
 
