@@ -1,5 +1,6 @@
 using System;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace eCommerce.Views
@@ -18,6 +19,9 @@ namespace eCommerce.Views
         private void InitializeComponent()
         {
             pageInicio = this;
+            INameScope nameScope = NameScope.GetNameScope(this) ?? new NameScope();
+            NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName("pageInicio", this);
             Visual = VisualMarker.Material;
 
             Frame CriarCirculo(Label texto) => new Frame
