@@ -230,6 +230,11 @@ namespace Xamarin.Forms
         public static Keyboard Default { get; } = new Keyboard(nameof(Default));
         public static Keyboard Text { get; } = new Keyboard(nameof(Text));
         public static Keyboard Numeric { get; } = new Keyboard(nameof(Numeric));
+        public static Keyboard Email { get; } = new Keyboard(nameof(Email));
+        public static Keyboard Telephone { get; } = new Keyboard(nameof(Telephone));
+        public static Keyboard Chat { get; } = new Keyboard(nameof(Chat));
+        public static Keyboard Url { get; } = new Keyboard(nameof(Url));
+        public static Keyboard Plain { get; } = new Keyboard(nameof(Plain));
         public override string ToString() => _name;
     }
 
