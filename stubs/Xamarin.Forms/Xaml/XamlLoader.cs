@@ -112,7 +112,7 @@ namespace Xamarin.Forms.Xaml
                 if (type == typeof(DataTemplate))
                     return CreateTemplate(e);
                 if (!e.HasElements && !string.IsNullOrWhiteSpace(e.Value) && (type.IsValueType || ContentPropertyName(type) == null))
-                    return ConvertFrom(e.Value.Trim(), type, null, e);
+                    return ConvertFrom(e.Value.Trim(), type, e);
                 var consumed = new HashSet<XName>();
                 var obj = Instantiate(type, e, consumed);
                 Fill(e, obj, consumed);
@@ -135,7 +135,7 @@ namespace Xamarin.Forms.Xaml
                 case "Reference": return Reference((string)e.Attribute("Name"));
             }
             var type = ResolveType(X2009, e.Name.LocalName, e);
-            return type == typeof(string) ? text : ConvertFrom(text.Trim(), type, null, e);
+            return type == typeof(string) ? text : ConvertFrom(text.Trim(), type, e);
         }
 
         object Instantiate(Type type, XElement e, HashSet<XName> consumed)
@@ -149,7 +149,7 @@ namespace Xamarin.Forms.Xaml
                     && string.Equals(a.Name.LocalName, p.Name, StringComparison.OrdinalIgnoreCase))).ToArray();
                 if (ps.Length == 0 || attrs.Any(a => a == null))
                     continue;
-                var args = ps.Select((p, i) => Coerce(Value(attrs[i].Value, e), p.ParameterType, null, e)).ToArray();
+                var args = ps.Select((p, i) => Coerce(Value(attrs[i].Value, e), p.ParameterType, e)).ToArray();
                 foreach (var a in attrs)
                     consumed.Add(a.Name);
                 return ctor.Invoke(args);
@@ -181,10 +181,10 @@ namespace Xamarin.Forms.Xaml
             {
                 var platforms = ((string)on.Attribute("Platform") ?? "").Split(',').Select(p => p.Trim());
                 if (platforms.Contains(Device.RuntimePlatform))
-                    return Coerce(Value((string)on.Attribute("Value"), on), type, null, on);
+                    return Coerce(Value((string)on.Attribute("Value"), on), type, on);
             }
             var fallback = e.Attribute("Default");
-            return fallback != null ? Coerce(Value(fallback.Value, e), type, null, e) : NoValue.Instance;
+            return fallback != null ? Coerce(Value(fallback.Value, e), type, e) : NoValue.Instance;
         }
 
         // Applies x:Name, attributes and children of e onto obj.
@@ -242,7 +242,7 @@ namespace Xamarin.Forms.Xaml
             var value = type.GetProperty("Value");
             if (prop?.PropertyType == typeof(BindableProperty) && value?.PropertyType == typeof(object) && value.CanWrite
                 && prop.GetValue(obj) is BindableProperty bp && value.GetValue(obj) is string s && bp.ReturnType != typeof(string) && bp.ReturnType != typeof(object))
-                value.SetValue(obj, ConvertFrom(s, bp.ReturnType, null, e));
+                value.SetValue(obj, ConvertFrom(s, bp.ReturnType, e));
         }
 
         void SetAttribute(object obj, XAttribute a, XElement e)

@@ -79,7 +79,7 @@ namespace Xamarin.Forms.Xaml
                 bbo.SetBinding(member.Bp, binding);
                 return;
             }
-            value = Coerce(value, member.Type, member, e);
+            value = Coerce(value, member.Type, e);
             if (member.Clr?.SetMethod?.IsPublic == true)
                 member.Clr.SetValue(obj, value);
             else if (member.Bp != null && obj is BindableObject bo)
@@ -90,12 +90,12 @@ namespace Xamarin.Forms.Xaml
                 throw new XamlParseException($"Property \"{member.Name}\" is read-only", e);
         }
 
-        object Coerce(object value, Type type, Member member, XElement e)
+        object Coerce(object value, Type type, XElement e)
         {
             if (value == null || type == null)
                 return value;
             if (value is string s)
-                return ConvertFrom(s, type, member, e);
+                return ConvertFrom(s, type, e);
             if (type.IsInstanceOfType(value))
                 return value;
             var target = Nullable.GetUnderlyingType(type) ?? type;
@@ -121,11 +121,11 @@ namespace Xamarin.Forms.Xaml
             ["Body"] = 16, ["Header"] = 96, ["Title"] = 24, ["Subtitle"] = 16, ["Caption"] = 12,
         };
 
-        object ConvertFrom(string s, Type type, Member member, XElement e)
+        object ConvertFrom(string s, Type type, XElement e)
         {
             var nullable = Nullable.GetUnderlyingType(type);
             if (nullable != null)
-                return s.Length == 0 ? null : ConvertFrom(s, nullable, member, e);
+                return s.Length == 0 ? null : ConvertFrom(s, nullable, e);
             if (type == typeof(string) || type == typeof(object))
                 return s;
             s = s.Trim();
@@ -394,7 +394,7 @@ namespace Xamarin.Forms.Xaml
                             continue;
                         }
                         var prop = typeof(Binding).GetProperty(a.Key) ?? throw new XamlParseException($"Binding has no property {a.Key}", e);
-                        prop.SetValue(binding, Coerce(Arg(a.Value), prop.PropertyType, null, e));
+                        prop.SetValue(binding, Coerce(Arg(a.Value), prop.PropertyType, e));
                     }
                     return binding;
                 case "StaticResource":
