@@ -3,7 +3,8 @@
 // Main thread   Post(action), Run(action), Run(func), RunUntilIdle(timeout): a single-threaded SynchronizationContext
 //               loop that runs on the thread calling them. Device.BeginInvokeOnMainThread and every await of app code
 //               come back to it. Idle = nothing queued, no async void operation running (unless a device request is
-//               open), no HTTP request in flight, and nothing posted for a short settle time. Errors: what app code threw.
+//               open), no HTTP request in flight, and nothing posted for SettleTime with the thread pool idle (or for a
+//               second while it stays busy). Errors: what app code threw.
 // Clock         Now, AdvanceTime(span): Device.StartTimer timers fire on this virtual clock only.
 // Requests      Request(kind, title, message, buttons) opens a request to the device ("alert", "sheet", "scan"…);
 //               OpenRequest is the first open one, Answer(text) completes it (null = cancel).
@@ -109,6 +110,7 @@ namespace Xamarin.Forms.Internals
         public static List<Exception> Errors { get; } = new List<Exception>();
         public static TimeSpan Now { get; private set; }
         public static TimeSpan SettleTime { get; set; } = TimeSpan.FromMilliseconds(30);
+        static readonly TimeSpan PoolGrace = TimeSpan.FromSeconds(1);
         public static SynchronizationContext MainContext => Main;
         public static bool IsMainThread => _running > 0 && SynchronizationContext.Current == Main;
 
@@ -128,12 +130,21 @@ namespace Xamarin.Forms.Internals
             return result;
         }
 
-        static bool Quiet() => (Main.Operations <= 0 || Requests.Count > 0) && HttpWatch.InFlight <= 0 && ThreadPool.PendingWorkItemCount == 0;
+        static bool Quiet() => (Main.Operations <= 0 || Requests.Count > 0) && HttpWatch.InFlight <= 0;
+
+        // Work running on the thread pool may still turn into a request or a post (an HTTP call starts there).
+        static bool PoolBusy()
+        {
+            ThreadPool.GetAvailableThreads(out var available, out _);
+            ThreadPool.GetMaxThreads(out var max, out _);
+            return ThreadPool.PendingWorkItemCount > 0 || max - available > (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
+        }
 
         // Runs posted work until the app is idle; false when the timeout (default 30 s) came first.
         public static bool RunUntilIdle(TimeSpan? timeout = null)
         {
             var clock = Stopwatch.StartNew();
+            var quiet = Stopwatch.StartNew();
             var limit = timeout ?? TimeSpan.FromSeconds(30);
             var previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(Main);
@@ -142,14 +153,17 @@ namespace Xamarin.Forms.Internals
             {
                 while (true)
                 {
+                    bool worked = false;
                     while (Main.TryTake(out var work))
                     {
+                        worked = true;
                         try { work.Item1(work.Item2); }
                         catch (Exception e) { Errors.Add(e); }
                     }
-                    if (Quiet() && !Main.Wait((int)SettleTime.TotalMilliseconds) && Quiet()) return true;
+                    if (worked || !Quiet()) quiet.Restart();
+                    else if (quiet.Elapsed >= SettleTime && (quiet.Elapsed >= PoolGrace || !PoolBusy())) return true;
                     if (clock.Elapsed > limit) return false;
-                    Main.Wait(10);
+                    Main.Wait(5);
                 }
             }
             finally
@@ -251,7 +265,13 @@ namespace Xamarin.Forms.Internals
         public static void Start(Application app) => Run(() => app.SendStart());
 
         // A tap goes to the element, then up its parents until one uses it (gesture recognizers first).
-        public static void Tap(Element element) => Run(() =>
+        public static void Tap(Element element)
+        {
+            if (element == null) throw new ArgumentNullException(nameof(element));
+            Run(() => TapCore(element));
+        }
+
+        static void TapCore(Element element)
         {
             Element via = null;
             for (var e = element; e != null && !(e is Page); via = e, e = e.Parent)
@@ -266,27 +286,39 @@ namespace Xamarin.Forms.Internals
                 }
                 if (e is IDeviceView d && d.Tap(via)) return;
             }
-        });
+        }
 
         // Types into an entry, search bar or editor one character at a time, replacing its text.
-        public static void Type(Element element, string text) => Run(() =>
+        public static void Type(Element element, string text)
         {
             if (!(element is InputView input)) throw new ArgumentException("Not a text input: " + element);
+            Run(() => TypeCore(input, text));
+        }
+
+        static void TypeCore(InputView input, string text)
+        {
             input.Focus();
             if (!string.IsNullOrEmpty(input.Text)) input.Text = "";
             foreach (var c in text ?? "")
                 if ((input.Text ?? "").Length < input.MaxLength) input.Text = (input.Text ?? "") + c;
-        });
+        }
 
         // The keyboard's enter key: Completed/ReturnCommand, or the search of a search bar.
         public static void Enter(Element element) => Run(() => (element as InputView)?.SendEnter());
 
-        public static void Pick(Picker picker, int index) => Run(() =>
+        public static void Pick(Picker picker, int index)
+        {
+            if (index < 0 || index >= (picker ?? throw new ArgumentNullException(nameof(picker))).Items.Count)
+                throw new ArgumentOutOfRangeException(nameof(index), $"The picker has {picker.Items.Count} items.");
+            Run(() => PickCore(picker, index));
+        }
+
+        static void PickCore(Picker picker, int index)
         {
             picker.Focus();
             picker.SelectedIndex = index;
             picker.Unfocus();
-        });
+        }
 
         // The Back button; false when nothing used it (the app would close).
         public static bool Back() => Run(() => Application.Current?.TopPage?.SendBackButtonPressed() ?? false);
