@@ -76,8 +76,6 @@ namespace Xamarin.Forms.Internals
             {
                 lock (_queue) return _queue.Count > 0 || Monitor.Wait(_queue, ms) && _queue.Count > 0;
             }
-
-            public void Clear() { lock (_queue) _queue.Clear(); Operations = 0; }
         }
 
         sealed class Timer { public TimeSpan Due, Interval; public Func<bool> Callback; }
@@ -96,7 +94,7 @@ namespace Xamarin.Forms.Internals
             public void OnError(Exception error) { }
         }
 
-        static readonly Loop Main = new Loop();
+        static Loop Main = new Loop();
         static readonly List<Timer> Timers = new List<Timer>();
         static readonly List<DeviceRequest> Requests = new List<DeviceRequest>();
         static int _running;
@@ -323,10 +321,10 @@ namespace Xamarin.Forms.Internals
         // The Back button; false when nothing used it (the app would close).
         public static bool Back() => Run(() => Application.Current?.TopPage?.SendBackButtonPressed() ?? false);
 
-        // A fresh phone: no app, timers, requests, messages, services or errors.
+        // A fresh phone: no app, timers, requests, messages, services or errors; work left by the old app is dropped.
         public static void Reset()
         {
-            Main.Clear();
+            Main = new Loop();
             lock (Timers) Timers.Clear();
             lock (Requests) Requests.Clear();
             Errors.Clear();
