@@ -36,7 +36,11 @@ namespace Xamarin.Forms.Platform.Android
         // Host hook: the application the activity hands to the device.
         public static Application LoadedApplication { get; private set; }
 
-        protected void LoadApplication(Application application) => LoadedApplication = application;
+        protected void LoadApplication(Application application)
+        {
+            LoadedApplication = application;
+            Internals.DeviceHost.Start(application);
+        }
     }
 
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element

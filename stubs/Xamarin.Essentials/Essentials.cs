@@ -53,7 +53,7 @@ namespace Xamarin.Essentials
 
         public static Task OpenAsync(Uri uri)
         {
-            Open(uri.ToString());
+            Open(uri.AbsoluteUri);
             return Task.CompletedTask;
         }
 
@@ -70,7 +70,7 @@ namespace Xamarin.Essentials
 
         public static Task<bool> OpenAsync(Uri uri, BrowserLaunchMode launchMode)
         {
-            Launcher.Open(uri.ToString());
+            Launcher.Open(uri.AbsoluteUri);
             return Task.FromResult(true);
         }
     }
