@@ -462,7 +462,7 @@ namespace Xamarin.Forms
 
         void OnSourceChanged(object sender, NotifyCollectionChangedEventArgs e) => Reset();
 
-        // The shown texts follow the source; the selection stays on the same item when it is still there.
+        // The shown texts follow the source; the selection stays on the same item when it is still there, else it is the item at the index.
         void Reset()
         {
             if (ItemsSource != null)
@@ -474,8 +474,11 @@ namespace Xamarin.Forms
             }
             var keep = SelectedItem;
             var index = keep == null ? -1 : ItemsSource != null ? ItemsSource.IndexOf(keep) : Items.IndexOf(keep as string);
-            if (index >= 0) SelectedIndex = index;
-            else if (SelectedIndex != Clamp(SelectedIndex)) SelectedIndex = Clamp(SelectedIndex);
+            if (index >= 0) { SelectedIndex = index; return; }
+            SelectedIndex = Clamp(SelectedIndex);
+            _syncing = true;
+            SelectedItem = At(SelectedIndex);
+            _syncing = false;
         }
 
         internal string DisplayOf(object item) => (ItemDisplayBinding == null ? item : BindingExpression.Evaluate(ItemDisplayBinding, item))?.ToString() ?? "";
