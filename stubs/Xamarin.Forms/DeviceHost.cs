@@ -3,8 +3,7 @@
 // Main thread   Post(action), Run(action), Run(func), RunUntilIdle(timeout): a single-threaded SynchronizationContext
 //               loop that runs on the thread calling them. Device.BeginInvokeOnMainThread and every await of app code
 //               come back to it. Idle = nothing queued, no async void operation running (unless a device request is
-//               open), no HTTP request in flight, and nothing posted for SettleTime with the thread pool idle (or for a
-//               second while it stays busy). Errors: what app code threw.
+//               open), no HTTP request in flight, and nothing posted for SettleTime. Errors: what app code threw.
 // Clock         Now, AdvanceTime(span): Device.StartTimer timers fire on this virtual clock only.
 // Requests      Request(kind, title, message, buttons) opens a request to the device ("alert", "sheet", "scan"…);
 //               OpenRequest is the first open one, Answer(text) completes it (null = cancel).
@@ -16,6 +15,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -80,18 +80,22 @@ namespace Xamarin.Forms.Internals
 
         sealed class Timer { public TimeSpan Due, Interval; public Func<bool> Callback; }
 
-        // Counts HTTP requests in flight through the runtime's own diagnostics events.
-        sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        // Counts HttpClient requests in flight through the runtime's own "System.Net.Http" events, raised on the calling
+        // thread when a request starts and after its response is read.
+        sealed class HttpWatch : EventListener
         {
             public static int InFlight;
-            public void OnNext(DiagnosticListener listener) { if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this); }
-            public void OnNext(KeyValuePair<string, object> e)
+
+            protected override void OnEventSourceCreated(EventSource source)
             {
-                if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref InFlight);
-                else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref InFlight);
+                if (source.Name == "System.Net.Http") EnableEvents(source, EventLevel.Informational);
             }
-            public void OnCompleted() { }
-            public void OnError(Exception error) { }
+
+            protected override void OnEventWritten(EventWrittenEventArgs e)
+            {
+                if (e.EventName == "RequestStart") Interlocked.Increment(ref InFlight);
+                else if (e.EventName == "RequestStop") Interlocked.Decrement(ref InFlight);
+            }
         }
 
         static Loop Main = new Loop();
@@ -100,15 +104,11 @@ namespace Xamarin.Forms.Internals
         static int _running;
         static VisualElement _focused;
 
-        static DeviceHost()
-        {
-            DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
-        }
+        static readonly HttpWatch Http = new HttpWatch();
 
         public static List<Exception> Errors { get; } = new List<Exception>();
         public static TimeSpan Now { get; private set; }
         public static TimeSpan SettleTime { get; set; } = TimeSpan.FromMilliseconds(30);
-        static readonly TimeSpan PoolGrace = TimeSpan.FromSeconds(1);
         public static SynchronizationContext MainContext => Main;
         public static bool IsMainThread => _running > 0 && SynchronizationContext.Current == Main;
 
@@ -129,14 +129,6 @@ namespace Xamarin.Forms.Internals
         }
 
         static bool Quiet() => (Main.Operations <= 0 || Requests.Count > 0) && HttpWatch.InFlight <= 0;
-
-        // Work running on the thread pool may still turn into a request or a post (an HTTP call starts there).
-        static bool PoolBusy()
-        {
-            ThreadPool.GetAvailableThreads(out var available, out _);
-            ThreadPool.GetMaxThreads(out var max, out _);
-            return ThreadPool.PendingWorkItemCount > 0 || max - available > (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
-        }
 
         // Runs posted work until the app is idle; false when the timeout (default 30 s) came first.
         public static bool RunUntilIdle(TimeSpan? timeout = null)
@@ -159,7 +151,7 @@ namespace Xamarin.Forms.Internals
                         catch (Exception e) { Errors.Add(e); }
                     }
                     if (worked || !Quiet()) quiet.Restart();
-                    else if (quiet.Elapsed >= SettleTime && (quiet.Elapsed >= PoolGrace || !PoolBusy())) return true;
+                    else if (quiet.Elapsed >= SettleTime) return true;
                     if (clock.Elapsed > limit) return false;
                     Main.Wait(5);
                 }
