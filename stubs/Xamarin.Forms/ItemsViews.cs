@@ -309,11 +309,21 @@ namespace Xamarin.Forms
     public class ItemsView<TVisual> : View, IDeviceView where TVisual : BindableObject
     {
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(ItemsView<TVisual>), null,
-            propertyChanged: (b, o, n) => ((ItemsView<TVisual>)b).Views.SetSource((IEnumerable)n));
+            propertyChanged: (b, o, n) => ((ItemsView<TVisual>)b).Realize());
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(ItemsView<TVisual>), null,
             propertyChanged: (b, o, n) => ((ItemsView<TVisual>)b).Views.Rebuild());
 
         internal readonly ItemViews Views;
+        bool _realizing;
+
+        // The platform asks a ListView for its rows when it lays the list out, after the app's current work on the main
+        // thread: the cells of a new source are made then, from the items as they are by that time.
+        void Realize()
+        {
+            if (_realizing) return;
+            _realizing = true;
+            Device.BeginInvokeOnMainThread(() => { _realizing = false; Views.SetSource(ItemsSource); });
+        }
 
         internal ItemsView()
         {

@@ -12,6 +12,8 @@ namespace eCommerce.Views
         {
             InitializeComponent();
             BindingContext = carrinhoViewModel = new CarrinhoViewModel();
+            layoutFrete.IsVisible = true;
+            layoutPontos.IsVisible = Global.UsuarioGlobal?.UsaCRM ?? false;
         }
 
         protected override void OnAppearing()
