@@ -76,6 +76,7 @@ namespace Xamarin.Forms
         readonly Dictionary<BindableProperty, Slot> _slots = new Dictionary<BindableProperty, Slot>();
         internal readonly List<BindingExpression> Expressions = new List<BindingExpression>();
         object _inheritedContext;
+        BindableProperty _pushing;
 
         public event PropertyChangedEventHandler PropertyChanged;
         public event PropertyChangingEventHandler PropertyChanging;
@@ -114,7 +115,9 @@ namespace Xamarin.Forms
                 local.Binding = null;
             }
             if (local != null) local.DynamicKey = null;
-            SetLayer(property, null, 1, value);
+            _pushing = property;
+            try { SetLayer(property, null, 1, value); }
+            finally { _pushing = null; }
             local = slot.Layers.FirstOrDefault(l => l.Rank == 1);
             if (local?.Binding != null && !local.Binding.Applying) local.Binding.PushBack(local.Value);
         }
@@ -283,6 +286,8 @@ namespace Xamarin.Forms
             p.Changing?.Invoke(this, old, newValue);
             OnPropertyChanging(p.PropertyName);
             slot.Value = newValue;
+            // As Xamarin.Forms does, a value set on the target reaches a two-way binding's source before anyone hears of the change.
+            if (p == _pushing && top?.Rank == 1 && top.Binding != null && !top.Binding.Applying) top.Binding.PushBack(newValue);
             if (this is Element el) el.OwnedValueChanged(p, old, newValue);
             OnPropertyChanged(p.PropertyName);
             p.Changed?.Invoke(this, old, newValue);
