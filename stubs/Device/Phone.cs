@@ -7,7 +7,7 @@
 //                 TARGET: an x:Name, a text on screen, or LIST#N (item N of a list; `#N` = the first list),
 //                 optionally followed by a TARGET inside that item. Quote a target holding spaces: "E-mail ou CPF".
 //   Screen        title, labels, entries, buttons, switches, pickers, tabs, numbered list items, the open
-//                 alert or camera, the addresses opened and the errors the app threw.
+//                 alert or camera, the addresses opened, the snack bars shown and the errors the app threw.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -45,6 +45,7 @@ namespace Device
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("pt-BR");
             CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentCulture;
             Launcher.Opened += address => notes.Add("(opens " + address + ")");
+            Xamarin.CommunityToolkit.Extensions.SnackBarExtensions.Shown += message => notes.Add("(snack bar: " + message + ")");
             Activity.Finished += () => Ended = true;
         }
 
@@ -231,7 +232,8 @@ namespace Device
                     break;
                 case MenuItem m:
                     s.Text = m.Text;
-                    s.Line = "[" + m.Text + "]";
+                    s.Name = name ?? (m.Text == null ? CommandName(m, m.Command) : null);
+                    s.Line = "[" + (m.Text ?? s.Name) + "]";
                     break;
                 case TabViewItem t:
                     s.Text = t.Text;
@@ -304,6 +306,15 @@ namespace Device
         {
             var taps = ((View)e).GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
             var command = e is ImageButton b ? b.Command : taps.Select(t => t.Command).FirstOrDefault(c => c != null);
+            var named = CommandName(e, command);
+            if (named != null)
+                return named;
+            var tapped = typeof(TapGestureRecognizer).GetField("Tapped", BindingFlags.Instance | BindingFlags.NonPublic);
+            return taps.Select(t => tapped?.GetValue(t) as Delegate).FirstOrDefault(d => d != null)?.Method.Name;
+        }
+
+        static string CommandName(Element e, System.Windows.Input.ICommand command)
+        {
             for (var p = e; command != null && p != null; p = p.Parent)
             {
                 var vm = p.BindingContext;
@@ -312,8 +323,7 @@ namespace Device
                 if (found != null)
                     return found.Name;
             }
-            var tapped = typeof(TapGestureRecognizer).GetField("Tapped", BindingFlags.Instance | BindingFlags.NonPublic);
-            return taps.Select(t => tapped?.GetValue(t) as Delegate).FirstOrDefault(d => d != null)?.Method.Name;
+            return null;
         }
 
         static bool IsStandIn(Assembly a)

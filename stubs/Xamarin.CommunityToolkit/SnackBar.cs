@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.CommunityToolkit: SnackBarOptions, MessageOptions and DisplaySnackBarAsync.
-// The snack bar is not drawn; it ends by itself (its action was not tapped).
+// The snack bar is not drawn; it ends by itself (its action was not tapped). Host hook: Shown tells the device its message.
 using System;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.UI.Views.Options;
@@ -27,6 +27,12 @@ namespace Xamarin.CommunityToolkit.Extensions
 {
     public static class SnackBarExtensions
     {
-        public static Task<bool> DisplaySnackBarAsync(this VisualElement visualElement, SnackBarOptions snackBarOptions) => Task.FromResult(false);
+        public static event Action<string> Shown;
+
+        public static Task<bool> DisplaySnackBarAsync(this VisualElement visualElement, SnackBarOptions snackBarOptions)
+        {
+            Shown?.Invoke(snackBarOptions?.MessageOptions?.Message);
+            return Task.FromResult(false);
+        }
     }
 }
