@@ -1,0 +1,295 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using eCommerce;
+using Model;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace ValvaLia.Tests
+{
+    // Issue 12: my orders, buy again, rating, my addresses, my cards, stores, information pages and notifications,
+    // run with the device's commands on a new phone each test (past the tutorial, at the Login page).
+    public class MinhaContaTests : IDisposable
+    {
+        readonly Util.IUsuarioLocal usuarioLocal = Util.Global.IUsuario;
+        readonly Device.Phone phone = new Device.Phone();
+
+        public MinhaContaTests()
+        {
+            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Directory.CreateTempSubdirectory("valvalia-conta-").FullName);
+            Global.EcomEndereco = null;
+            phone.Start();
+            Assert.StartsWith("== Login ==", phone.Start());
+        }
+
+        public void Dispose()
+        {
+            DeviceHost.Reset();
+            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Ambiente.PastaDados);
+            Util.Global.IUsuario = usuarioLocal;
+            Global.EcomEndereco = null;
+        }
+
+        // A new customer logged in on the phone with his CPF and password 2468; returns the main tabs' screen.
+        async Task<string> EntrarComoNovoCliente(Func<Task> preparar = null)
+        {
+            var usuario = await Ambiente.NovoCliente();
+            if (preparar != null)
+                await preparar();
+            phone.Do("type entryEmail " + usuario.Cpf);
+            phone.Do("type entrySenha 2468");
+            var tela = phone.Do("tap Entrar");
+            Assert.StartsWith("== TabMainPage ==", tela);
+            return tela;
+        }
+
+        static Task<Endereco> NovoEndereco(string nome, string cep, string bairro, string logradouro) =>
+            Api.Endereco.EnderecoPostAsync(new Endereco
+            {
+                NomeEndereco = nome, Cep = cep, Estado = "SP", Cidade = "São Paulo", CdMunicipio = 3550308,
+                Bairro = bairro, Logradouro = logradouro, Numero = "10"
+            });
+
+        // An order of 3 bags of rice, delivered at "Casa" by branch 1 and paid in cash (change for R$ 100); its number.
+        static async Task<string> NovoPedido()
+        {
+            var casa = await NovoEndereco("Casa", "01310-100", "Bela Vista", "Avenida Paulista");
+            await Api.Ecommerce.IniciarCarrinhoPostAsync(new EcomPedidoInfo { CdClienteEndereco = casa.CdEndereco, CdFilialEcom = 1 });
+            var arroz = (await Api.Ecommerce.ListaProdutosGetAsync(Ambiente.CdEmpresa, 1, new EcomFiltro { Produto = "arroz" })).First();
+            arroz.QtdInteira = 3;
+            await Api.Ecommerce.EnviarProdutoPostAsync(arroz, 1);
+            var janela = (await Api.Ecommerce.ListaJanelasEntrega_v2_GetAsync(1, casa.CdEndereco)).First().Janelas.First();
+            return await Api.Ecommerce.EfetuarPedidoComInfoPostAsync(new EcomPedidoInfo { CdEntrega = janela.CdEntrega, CdFormaPagamento = 1, VlTroco = 100 });
+        }
+
+        static string Abertos(string tela) => string.Join("\n", tela.Split('\n').Where(l => l.StartsWith("(opens ")).Select(Uri.UnescapeDataString));
+
+        [Fact]
+        public async Task MeusPedidosMostraOPedidoSeusItensEOsContatosDaLoja()
+        {
+            string cdPedido = null;
+            await EntrarComoNovoCliente(async () => cdPedido = await NovoPedido());
+            var pedido = (await Api.Ecommerce.ListaPedidosComItensGetAsync(1, 5)).Single();
+
+            phone.Do("tap Mais");
+            var tela = phone.Do("tap \"Meus pedidos\"");
+            Assert.StartsWith("== Meus pedidos ==", tela);
+            Assert.Contains($"listaPedidos#1 Recebido | {pedido.Loja} - {DateTime.Today:dd/MM/yyyy} |", tela);
+            Assert.Contains($"Número: {cdPedido} |", tela);
+            Assert.Contains("Troco para: R$ 100,00 | Pagamento: Dinheiro", tela);
+            Assert.DoesNotContain("Arroz", tela);
+
+            tela = phone.Do("tap \"listaPedidos#1 Exibir detalhe\"");
+            Assert.Matches(@"Arroz branco tipo 1 5 kg \| Preço: R\$ [\d,]+ \| Qtde: 3 \| Total:", tela);
+            Assert.Contains("Recolher", tela);
+
+            var whatsapp = Abertos(phone.Do("tap \"listaPedidos#1 AbreWhatsappCommand\""));
+            Assert.StartsWith($"(opens whatsapp://send/?phone={pedido.LojaWhatsApp}&text=Nome: Teste\nPedido: {cdPedido}\nReceber em: Avenida Paulista, 10", whatsapp);
+            Assert.Equal($"(opens tel:{pedido.LojaTelefone})", Abertos(phone.Do("tap \"listaPedidos#1 AbreTelefoneCommand\"")));
+            Assert.StartsWith($"(opens mailto:{pedido.LojaEmail}?subject=Pedido: {cdPedido}&body=Nome: Teste\n", Abertos(phone.Do("tap \"listaPedidos#1 AbreEmailCommand\"")));
+        }
+
+        [Fact]
+        public async Task ComprarDeNovoPedeOEnderecoEDepoisMantemOuTrocaOsItensDoCarrinho()
+        {
+            await EntrarComoNovoCliente(() => NovoPedido());
+            phone.Do("tap Mais");
+            phone.Do("tap \"Meus pedidos\"");
+
+            var tela = phone.Do("tap \"listaPedidos#1 Comprar de novo\"");
+            Assert.StartsWith("== Entrega ==", tela);
+            Assert.StartsWith("== Meus pedidos ==", phone.Do("tap collectionView#1"));
+
+            tela = phone.Do("tap \"listaPedidos#1 Comprar de novo\"");
+            Assert.StartsWith("== Carrinho ==", tela);
+            Assert.Equal(3, (await Api.Ecommerce.CarrinhoGetAsync()).Itens.Single().QtPedido);
+
+            foreach (var (resposta, quantidade) in new[] { ("Sim", 6), ("Não", 3) })
+            {
+                phone.Do("back");
+                phone.Do("tap \"Meus pedidos\"");
+                tela = phone.Do("tap \"listaPedidos#1 Comprar de novo\"");
+                Assert.Contains("-- alert: Itens\nJá existem itens no seu carrinho, deseja mantê-los?\n-- [Sim] [Não]", tela);
+                Assert.StartsWith("== Carrinho ==", phone.Do("answer " + resposta));
+                Assert.Equal(quantidade, (await Api.Ecommerce.CarrinhoGetAsync()).Itens.Single().QtPedido);
+            }
+        }
+
+        // After log-in the app opens the rating with the server's delivered orders to rate (E46); the seed's only one is
+        // Maria's, spent once rated, so the page gets this customer's own order the same way.
+        [Fact]
+        public async Task AvaliarPedidoPedeAsTresNotasEDepoisVaiAoInicio()
+        {
+            string cdPedido = null;
+            await EntrarComoNovoCliente(async () => cdPedido = await NovoPedido());
+            var lista = new List<EcomPedidoPesquisa> { new EcomPedidoPesquisa { cdEmpresa = Ambiente.CdEmpresa, cdPedido = int.Parse(cdPedido) } };
+            DeviceHost.Run(() => { Global.NavigationService.NavigateToAvaliacaoPedido(lista); });
+            Assert.Contains("Avaliação do Pedido " + cdPedido, phone.Do("show"));
+
+            var tela = phone.Do("back");
+            Assert.Contains("-- alert: Sair\nDeseja sair do aplicativo?\n-- [Sim] [Não]", tela);
+            phone.Do("answer Não");
+
+            phone.Do("tap list1#3");
+            phone.Do("tap list2#4");
+            tela = phone.Do("tap OK");
+            Assert.Contains("-- alert: Aviso\nÉ necessário realizar a avaliação do Pedido para prosseguir.", tela);
+            phone.Do("answer OK");
+
+            phone.Do("tap list3#5");
+            phone.Do("type Observação Fácil");
+            Assert.StartsWith("== TabMainPage ==", phone.Do("tap OK"));
+            var avaliacao = lista.Single();
+            Assert.Equal((3, 4, 5, "Fácil"), (avaliacao.NotaAppSite, avaliacao.NotaEntrega, avaliacao.NotaProdutos, avaliacao.ObsAppSite));
+            Assert.NotNull(avaliacao.dtResposta);
+        }
+
+        [Fact]
+        public async Task MeusEnderecosEditaEExcluiUmEndereco()
+        {
+            await EntrarComoNovoCliente(async () =>
+            {
+                await NovoEndereco("Casa", "01310-100", "Bela Vista", "Avenida Paulista");
+                await NovoEndereco("Trabalho", "05422-030", "Pinheiros", "Rua dos Pinheiros");
+            });
+            phone.Do("tap Mais");
+            var tela = phone.Do("tap \"Meus endereços\"");
+            Assert.Contains("collectionView#1 Casa | Avenida Paulista, Bela Vista | CEP:01310100", tela);
+            Assert.Contains("collectionView#2 Trabalho | Rua dos Pinheiros, Pinheiros | CEP:05422030", tela);
+
+            phone.Do("tap collectionView#2");
+            Assert.Contains("NomeEndereco: \"Trabalho\"", phone.Do("tap \"collectionView#2 EditarEnderecoCommand\""));
+            phone.Do("type NomeEndereco Escritório");
+            Assert.Contains("collectionView#2 Escritório |", phone.Do("tap ALTERAR"));
+
+            phone.Do("tap collectionView#1");
+            tela = phone.Do("tap \"collectionView#1 ExcluirEnderecoCommand\"");
+            Assert.Contains("-- alert: Deseja Excluir o Endereço?\nCasa\n-- [Sim] [Não]", tela);
+            Assert.Contains("collectionView#1 Casa", phone.Do("answer Não"));
+            phone.Do("tap \"collectionView#1 ExcluirEnderecoCommand\"");
+            tela = phone.Do("answer Sim");
+            Assert.DoesNotContain("Casa", tela);
+            Assert.Equal(new[] { "Escritório" }, (await Api.Endereco.EnderecosCliente_v2_GetAsync()).Select(e => e.NomeEndereco));
+        }
+
+        [Fact]
+        public async Task MeusCartoesExcluiOCartao()
+        {
+            await EntrarComoNovoCliente(() => Api.Ecommerce.CartaoPostAsync(1, new EcomPgto
+            {
+                Numero = "4111 1111 1111 1111", NomeCliente = "Teste da Silva", Validade = new DateTime(2031, 5, 1)
+            }));
+            phone.Do("tap Mais");
+            var tela = phone.Do("tap \"Meus cartões\"");
+            Assert.Contains("collectionView#1 TESTE DA SILVA | **** **** **** 1111 Válido até: 05/2031", tela);
+
+            phone.Do("tap collectionView#1");
+            tela = phone.Do("tap \"collectionView#1 ExcluirCartaoCommand\"");
+            Assert.Contains("-- alert: Deseja Excluir o cartão?\n**** **** **** 1111\n-- [Sim] [Não]", tela);
+            Assert.Contains("list collectionView: (empty)", phone.Do("answer Sim"));
+            Assert.Empty(await Api.Ecommerce.ListaCartoesGetAsync());
+        }
+
+        [Fact]
+        public async Task SemDadosAsListasDoClienteDizemQueNaoHaNada()
+        {
+            await EntrarComoNovoCliente();
+            phone.Do("tap Mais");
+            foreach (var (opcao, mensagem) in new[] { ("Meus pedidos", "Nenhum pedido encontrado!"), ("Meus endereços", "Nenhum endereço encontrado!"),
+                                                      ("Meus cartões", "Nenhum cartão encontrado!"), ("Notificações", "Nenhuma notificação encontrada!") })
+            {
+                Assert.Contains(": (empty)\n" + mensagem + "\n", phone.Do($"tap \"{opcao}\""));
+                phone.Do("back");
+            }
+        }
+
+        [Fact]
+        public async Task NossasLojasMostraAsLojasEAbreOsContatos()
+        {
+            await EntrarComoNovoCliente();
+            var lojas = await Api.Lojas.ListaFiliaisGetAsync(Ambiente.CdEmpresa);
+            phone.Do("tap Mais");
+            var tela = phone.Do("tap \"Nossas lojas\"");
+            Assert.All(lojas, l => Assert.Contains($" {l.AppNome} | {l.AppObs.Replace('\n', ' ')} | [AbreWhatsappCommand] | [AbreTelefoneCommand] | [AbreEmailCommand]\n", tela));
+
+            var loja = lojas.First();
+            Assert.Equal($"(opens whatsapp://send/?phone={loja.WhatsAppNumero}&text=Olá, sou cliente da Loja: *{loja.AppNome}* e estou com uma dúvida.)",
+                Abertos(phone.Do("tap \"collectionView#1 AbreWhatsappCommand\"")));
+            Assert.Equal($"(opens tel:{loja.TelefoneNumero})", Abertos(phone.Do("tap \"collectionView#1 AbreTelefoneCommand\"")));
+            Assert.Equal($"(opens mailto:{loja.EmailPedido}?subject=Loja: {loja.AppNome}&body=)", Abertos(phone.Do("tap \"collectionView#1 AbreEmailCommand\"")));
+        }
+
+        // A company without club and shop: the customer's flags say so when the main tabs are built.
+        [Fact]
+        public async Task SemClubeNemLojaAsAbasMostramAsLojas()
+        {
+            await Ambiente.NovoCliente();
+            var lojas = await Api.Lojas.ListaFiliaisGetAsync(Ambiente.CdEmpresa);
+            Global.UsuarioGlobal.UsaCRM = Global.UsuarioGlobal.UsaECOM = false;
+            DeviceHost.Run(() => { Global.NavigationService.NavigateToTabMainPage(false); });
+
+            Assert.Contains("tabs: *Início* | Lojas | Lojas | Mais", phone.Do("show"));
+            foreach (var aba in new[] { "tabPageClube", "tabPageComprar" })
+            {
+                var tela = phone.Do("tap " + aba);
+                Assert.Contains("\nLojas\nlist collectionView:\n", tela);
+                Assert.All(lojas, l => Assert.Contains($" {l.AppNome} | {l.AppObs.Replace('\n', ' ')}\n", tela));
+            }
+        }
+
+        static string Paragrafo(string html) => Regex.Match(html, "<p>(.*?)</p>").Groups[1].Value;
+
+        [Fact]
+        public async Task PaginasInformativasMostramOHtmlDoServidor()
+        {
+            var empresa = await Api.Empresa.EmpresaGetAsync(Ambiente.CdEmpresa);
+            phone.Do("tap Cadastre-se");
+            var tela = phone.Do("tap \"Li e concordo com os termos de uso\"");
+            Assert.StartsWith("== Termos de Uso ==", tela);
+            Assert.Contains(Paragrafo(await Api.Ecommerce.MenusRodapeOpcaoHtmlGetAsync(Ambiente.CdEmpresa, empresa.CdMenuOpcaoTermosDeUso)), tela);
+            phone.Do("back");
+            phone.Do("back");
+
+            await EntrarComoNovoCliente();
+            phone.Do("tap Mais");
+            foreach (var (opcao, titulo, cdOpcao) in new[] { ("Sobre nós", "Sobre Nós", empresa.CdMenuOpcaoSobreNos),
+                ("Política de privacidade", "Política de Privacidade", empresa.CdMenuOpcaoPoliticaPrivacidade),
+                ("Troca e devolução", "Troca e Devolução", empresa.CdMenuOpcaoTrocaDevolucao) })
+            {
+                tela = phone.Do($"tap \"{opcao}\"");
+                Assert.StartsWith($"== {titulo} ==", tela);
+                Assert.Contains(Paragrafo(await Api.Ecommerce.MenusRodapeOpcaoHtmlGetAsync(Ambiente.CdEmpresa, cdOpcao)), tela);
+                phone.Do("back");
+            }
+
+            Global.UsuarioGlobal.CdMenuOpcaoSobreNos = 99;
+            Assert.Contains("-- alert: Erro\nPágina não encontrada.\n", phone.Do("tap \"Sobre nós\""));
+        }
+
+        // Maria's notifications (the seed's only ones); the main tabs open for her without the log-in's rating page.
+        [Fact]
+        public async Task NotificacoesMostraOContadorDasNaoLidasEExcluiUma()
+        {
+            await Ambiente.Logar("maria@valvalia.com.br", "1234");
+            var notificacoes = await Api.Notificacao.ListaNotificacaoGetAsync(1, 20);
+            var lida = notificacoes.First(n => n.InLida);
+            DeviceHost.Run(() => { Global.NavigationService.NavigateToTabMainPage(false); });
+
+            var tela = phone.Do("show");
+            Assert.Contains("== TabMainPage ==\n" + notificacoes.Count(n => !n.InLida) + "\n", tela);
+            tela = phone.Do("tap " + notificacoes.Count(n => !n.InLida));
+            Assert.StartsWith("== Notificações ==", tela);
+            var n = notificacoes.IndexOf(lida) + 1;
+            Assert.Contains($"list1#{n} {lida.Titulo} | {lida.Mensagem} | {lida.Data:dd/MM/yyyy HH:mm} | [Excluir]", tela);
+
+            tela = phone.Do($"tap \"list1#{n} Excluir\"");
+            Assert.Contains("-- alert: Exclusão\nDeseja Excluir esta notificação?\n-- [Sim] [Não]", tela);
+            Assert.DoesNotContain(lida.Titulo, phone.Do("answer Sim"));
+            Assert.DoesNotContain(await Api.Notificacao.ListaNotificacaoGetAsync(1, 20), x => x.IdNotificacao == lida.IdNotificacao);
+        }
+    }
+}
