@@ -201,7 +201,8 @@ namespace Device
                 case Image i when i.GestureRecognizers.Count > 0:
                     s.Text = Describe(i.Source);
                     s.Name = name ?? TapName(e);
-                    s.Line = "[" + (s.Name ?? "image " + s.Text) + "]";
+                    // A picture from an address (a banner) shows it too, so one can tell which is on screen.
+                    s.Line = "[" + (s.Name ?? "image " + s.Text) + (s.Name != null && i.Source is UriImageSource ? " " + s.Text : "") + "]";
                     break;
                 case InputView i:
                     s.Text = i.Placeholder;
@@ -231,7 +232,9 @@ namespace Device
                     break;
                 case MenuItem m:
                     s.Text = m.Text;
-                    s.Line = "[" + m.Text + "]";
+                    // A toolbar icon without text goes by its name or its Clicked handler.
+                    s.Name = name ?? (typeof(MenuItem).GetField("Clicked", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(m) as Delegate)?.Method.Name;
+                    s.Line = "[" + (m.Text ?? s.Name) + "]";
                     break;
                 case TabViewItem t:
                     s.Text = t.Text;
@@ -313,7 +316,8 @@ namespace Device
                     return found.Name;
             }
             var tapped = typeof(TapGestureRecognizer).GetField("Tapped", BindingFlags.Instance | BindingFlags.NonPublic);
-            return taps.Select(t => tapped?.GetValue(t) as Delegate).FirstOrDefault(d => d != null)?.Method.Name;
+            // A lambda's compiler-made name says nothing: such a tap goes by what it shows.
+            return taps.Select(t => tapped?.GetValue(t) as Delegate).FirstOrDefault(d => d != null && !d.Method.Name.Contains('<'))?.Method.Name;
         }
 
         static bool IsStandIn(Assembly a)

@@ -30,13 +30,14 @@ namespace Xamarin.CommunityToolkit.UI.Views
         public static readonly BindableProperty HeaderProperty = BindableProperty.Create(nameof(Header), typeof(View), typeof(Expander), null,
             propertyChanged: (b, o, n) => ((Expander)b).SetPart((View)o, (View)n, 0));
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(Expander), null,
-            propertyChanged: (b, o, n) => ((Expander)b).SetPart((View)o, (View)n, 1));
+            propertyChanged: (b, o, n) => ((Expander)b).SetContent((View)n));
         public static readonly BindableProperty IsExpandedProperty = BindableProperty.Create(nameof(IsExpanded), typeof(bool), typeof(Expander), false, BindingMode.TwoWay);
         public static readonly BindableProperty DirectionProperty = BindableProperty.Create(nameof(Direction), typeof(ExpandDirection), typeof(Expander), ExpandDirection.Down);
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(Expander), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(Expander), null);
 
         readonly TapGestureRecognizer _headerTap = new TapGestureRecognizer();
+        readonly ContentView _contentHolder = new ContentView();
 
         public Expander()
         {
@@ -64,6 +65,13 @@ namespace Xamarin.CommunityToolkit.UI.Views
             if (newView == null) return;
             Control.Children.Insert(Math.Min(index, Control.Children.Count), newView);
             if (index == 0) newView.GestureRecognizers.Add(_headerTap);
+        }
+
+        // The content sits in a ContentView after the header: Produto's Expander_Tapped walks StackLayout > ContentView > content.
+        void SetContent(View view)
+        {
+            _contentHolder.Content = view;
+            if (_contentHolder.Parent == null) Control.Children.Add(_contentHolder);
         }
 
         void OnHeaderTapped()

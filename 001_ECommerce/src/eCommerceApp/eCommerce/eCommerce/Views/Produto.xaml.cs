@@ -20,6 +20,8 @@ namespace eCommerce.Views
         {
             _IsConvidado = isConvidado;
             InitializeComponent();
+            BindableLayout.SetItemTemplate((StackLayout)scrollViewSecao.Content, CriarTemplateCategoria());
+            listViewProdutos.ItemTemplate = LoadDataTemplate();
             produtoViewModel = new ProdutoViewModel(_IsConvidado);
             BindingContext = produtoViewModel;
         }

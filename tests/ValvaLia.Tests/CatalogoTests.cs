@@ -1,0 +1,264 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Model;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace ValvaLia.Tests
+{
+    // Home, banners, coupons, catalogue, offers, bought before, favourites and product detail (issue 10),
+    // driven on the phone as a user does, by a new customer whose cart is open at branch 1.
+    public class CatalogoTests : IDisposable
+    {
+        readonly Util.IUsuarioLocal usuarioLocal = Util.Global.IUsuario;
+        Device.Phone phone;
+        int cdEndereco;
+
+        public CatalogoTests()
+        {
+            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Directory.CreateTempSubdirectory("valvalia-catalogo-").FullName);
+            eCommerce.Global.EcomEndereco = null;
+            eCommerce.Global.EcomFiltro = null;
+        }
+
+        public void Dispose()
+        {
+            DeviceHost.Reset();
+            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Ambiente.PastaDados);
+            Util.Global.IUsuario = usuarioLocal;
+        }
+
+        // Logs the customer in on a new phone (past the tutorial); returns the home tab.
+        async Task<string> Entrar()
+        {
+            var usuario = await Ambiente.NovoCliente();
+            var endereco = await Api.Endereco.EnderecoPostAsync(new Endereco
+            {
+                NomeEndereco = "Casa", Cep = "01310-100", Estado = "SP", Cidade = "São Paulo", CdMunicipio = 3550308,
+                Bairro = "Bela Vista", Logradouro = "Avenida Paulista", Numero = "10"
+            });
+            cdEndereco = endereco.CdEndereco.Value;
+            await Api.Ecommerce.IniciarCarrinhoPostAsync(new EcomPedidoInfo { CdClienteEndereco = cdEndereco, CdFilialEcom = 1 });
+            phone = new Device.Phone();
+            phone.Start();
+            phone.Start();
+            phone.Do("type entryEmail " + usuario.Cpf);
+            phone.Do("type entrySenha 2468");
+            return phone.Do("tap Entrar");
+        }
+
+        string Do(string comando) => phone.Do(comando);
+
+        // An order (by cash, in the first delivery window) of what the cart holds.
+        async Task Pedir(params (string nome, int qt)[] itens)
+        {
+            foreach (var (nome, qt) in itens)
+                await Colocar(nome, qt);
+            var janela = (await Api.Ecommerce.ListaJanelasEntrega_v2_GetAsync(1, cdEndereco)).First().Janelas.First();
+            await Api.Ecommerce.EfetuarPedidoComInfoPostAsync(new EcomPedidoInfo
+            {
+                CdFormaPagamento = 1, NmFormaPagamento = "Dinheiro", VlTroco = 100, AceitaTroca = 1, cdOrigem = 1,
+                CdEntrega = janela.CdEntrega, CdJanela = janela.CdJanela, HrCombinada = janela.DtInicio, HrCombinadaFim = janela.DtFim
+            });
+        }
+
+        static async Task Colocar(string nome, int qt)
+        {
+            var produto = (await Api.Ecommerce.ListaProdutosGetAsync(Ambiente.CdEmpresa, 1, new EcomFiltro { Produto = nome })).First();
+            produto.QtdInteira = qt;
+            await Api.Ecommerce.EnviarProdutoPostAsync(produto, 1);
+        }
+
+        [Fact]
+        public async Task InicioMostraBannersOfertasECuponsEAdicionaPelaOferta()
+        {
+            var tela = await Entrar();
+            Assert.Contains("list1#1 [ClicouBannerCommand https://ecommidia.example/118/banners/1.png]", tela);
+            Assert.Contains("Ofertas da TV\nlist list2:\n  list2#1 Banana prata (kg) | (500 g) | Por: R$ 2,99 | [ADICIONAR]", tela);
+            Assert.Contains("Cupons para usar em nossas lojas", tela);
+            Assert.Contains("0\nR$ 0,00\n", tela);
+
+            tela = Do("tap \"list2#2 ADICIONAR\"");
+            Assert.Contains("list2#2 1 | Arroz branco tipo 1 5 kg", tela);
+            Assert.Contains("1\nR$ 34,80\n", tela);
+            Assert.Contains("banners/2.png", Do("wait 5"));
+            Assert.StartsWith("== Carrinho ==", Do("tap \"R$ 34,80\""));
+        }
+
+        [Fact]
+        public async Task BannerAbreSeusProdutosOuOSite()
+        {
+            await Entrar();
+            var tela = Do("tap \"list1#1 ClicouBannerCommand\"");
+            Assert.StartsWith("== Produtos ==", tela);
+            Assert.All(await Api.Banners.ListaProdutosGetAsync(Ambiente.CdEmpresa, 1, 1), p => Assert.Contains(p.NmProduto, tela));
+            Assert.Contains("#2 1 | Maçã gala (kg)", Do("tap \"#2 AdicionarProdutosCommand\""));
+            Assert.Contains("1\nR$ 14,85\n", Do("back"));
+
+            Do("wait 5");
+            tela = Do("tap \"list1#1 ClicouBannerCommand\"");
+            Assert.Contains("-- alert: Site\nVocê será redirecionado para um site fora do aplicativo. \n\nDeseja Continuar", tela);
+            Assert.Contains("(opens https://valvalia.example/ofertas)", Do("answer Sim"));
+        }
+
+        [Fact]
+        public async Task CupomAtivadoNoInicioApareceNoClube()
+        {
+            await Entrar();
+            Assert.Contains("Chocolate 70% cacau 100 g | Desconto: 20% | Limite: 3 unidades | switch: on | Oferta ativada", Do("check \"list4#2 Ativar oferta\""));
+            Do("tap Clube");
+            var tela = Do("tap Cupom");
+            Assert.Contains("list1#1 Válido até:", tela);
+            Assert.Contains("Chocolate 70% cacau 100 g | Desconto: 20% | Limite: 3 unidades\n", tela);
+            Assert.DoesNotContain("list1#2", tela);
+        }
+
+        [Fact]
+        public async Task ComprarPorCategoriaPorTextoEPeloCodigoDeBarras()
+        {
+            await Entrar();
+            Assert.Contains("Ofertas\n  listViewProdutos#1 Banana prata", Do("tap Comprar"));
+            var tela = Do("tap Hortifrúti");
+            Assert.Contains("list2#1 [ClicouSubSecaoCommand] | Frutas\n  list2#2 [ClicouSubSecaoCommand] | Legumes e verduras", tela);
+            Assert.Contains("listViewProdutos#2 Maçã gala", tela);
+            Assert.Contains("listViewProdutos#1 Tomate italiano", Do("tap \"list2#2 ClicouSubSecaoCommand\""));
+
+            Do("type \"Pesquise seu Produto\" ca");
+            Assert.Contains("listViewProdutos#1 Tomate italiano", Do("enter \"Pesquise seu Produto\""));
+            Do("type \"Pesquise seu Produto\" caf");
+            tela = Do("enter \"Pesquise seu Produto\"");
+            Assert.Contains("listViewProdutos#1 Café torrado e moído 500 g", tela);
+            Assert.DoesNotContain("listViewProdutos#2", tela);
+
+            Assert.Contains("-- camera: Aponte a câmera para o código de barras do produto", Do("tap ScanearCommand"));
+            Assert.Contains("listViewProdutos#1 Água mineral sem gás 1,5 L", Do("scan 7896000000134"));
+            Do("type \"Pesquise seu Produto\" xyz");
+            Assert.Contains("Nenhum produto encontrado!", Do("enter \"Pesquise seu Produto\""));
+        }
+
+        [Fact]
+        public async Task FiltroEOrdenacaoVoltamAplicadosALista()
+        {
+            await Entrar();
+            Do("tap Comprar");
+            Do("tap Hortifrúti");
+            Do("tap MostrarFiltrosCommand");
+            Assert.Contains("Ordenar por: Maior Preço", Do("tap frameMaiorPreco"));
+            var tela = Do("tap Filtrar");
+            Assert.Contains("listViewProdutos#1 Maçã gala (kg)(500 g) | [FavoritarCommand] | R$ 4,95", tela);
+            Assert.Contains("listViewProdutos#2 Banana prata", tela);
+
+            Do("tap MostrarFiltrosCommand");
+            Assert.Contains("[x] check box | Promoção", Do("check Promoção"));
+            tela = Do("tap Filtrar");
+            Assert.Contains("listViewProdutos#1 Banana prata", tela);
+            Assert.DoesNotContain("listViewProdutos#2", tela);
+
+            Do("tap MostrarFiltrosCommand");
+            tela = Do("tap LimparFiltro_Clicked");
+            Assert.Contains("listViewProdutos#1 Banana prata", tela);
+            Assert.Contains("listViewProdutos#2 Maçã gala", tela);
+        }
+
+        static int Itens(string tela, string lista) => tela.Split('\n').Count(l => l.StartsWith($"  {lista}#"));
+
+        [Fact]
+        public async Task OfertasListaAsPromocoesDaFilial()
+        {
+            await Entrar();
+            Do("tap Comprar");
+            var tela = Do("tap Ofertas");
+            var ofertas = await Api.Ecommerce.ListaProdutosGetAsync(Ambiente.CdEmpresa, 1, new EcomFiltro { Promocao = true });
+            Assert.All(ofertas, p => Assert.True(p.InPromocao));
+            Assert.All(ofertas, p => Assert.Contains(p.NmProduto, tela));
+            Assert.Equal(ofertas.Count, Itens(tela, "list1"));
+            Assert.Contains("list1#1 1 | Banana prata", Do("tap \"list1#1 AdicionarProdutosCommand\""));
+            Assert.Equal(1, await Api.Ecommerce.QtdItensCarrinhoGetAsync());
+        }
+
+        [Fact]
+        public async Task JaCompreiListaOQueOClienteJaPediu()
+        {
+            await Entrar();
+            await Pedir(("arroz", 3), ("leite integral", 2));
+            Do("tap Comprar");
+            var tela = Do("tap \"Já Comprei\"");
+            Assert.Contains("Arroz branco tipo 1 5 kg", tela);
+            Assert.Contains("Leite integral 1 L", tela);
+            Assert.Equal(2, Itens(tela, "list1"));
+        }
+
+        [Fact]
+        public async Task FavoritoMarcadoNaListaApareceEmFavoritosESaiDeLa()
+        {
+            await Entrar();
+            Do("tap Comprar");
+            Do("tap \"listViewProdutos#4 FavoritarCommand\"");
+            var tela = Do("tap Favoritos");
+            Assert.Contains("list1#1 Chocolate 70% cacau 100 g", tela);
+            Assert.Equal(1, Itens(tela, "list1"));
+
+            Assert.Contains("list list1: (empty)", Do("tap \"list1#1 FavoritarCommand\""));
+            Assert.Empty(await Api.Ecommerce.ListaProdutosGetAsync(Ambiente.CdEmpresa, 1, new EcomFiltro { Favorito = true }));
+        }
+
+        [Fact]
+        public async Task DetalheIncluiAlteraERemoveDoCarrinho()
+        {
+            await Entrar();
+            Do("tap Comprar");
+            var tela = Do("tap \"listViewProdutos#2 Arroz\"");
+            Assert.StartsWith("== Produto ==", tela);
+            Assert.Contains("Código: 7896000000059\nPreço:\nR$ 24,90\n", tela);
+            Assert.Contains("CustomPickerQtd: 1 ", tela);
+            Assert.Contains("Total:\nR$ 49,80\n", Do("tap AdicionarProdutosCommand"));
+            Assert.Contains("listViewProdutos#2 2 | Arroz", Do("tap ALTERAR"));
+            Assert.Equal(2, (await Api.Ecommerce.CarrinhoGetAsync()).Itens.Single().QtPedido);
+
+            Do("tap \"listViewProdutos#2 Arroz\"");
+            Do("pick CustomPickerQtd 5");
+            Do("tap ALTERAR");
+            Assert.Equal(5, (await Api.Ecommerce.CarrinhoGetAsync()).Itens.Single().QtPedido);
+
+            Do("tap \"listViewProdutos#2 Arroz\"");
+            Do("pick CustomPickerQtd 0");
+            Assert.StartsWith("== TabMainPage ==", Do("tap ALTERAR"));
+            Assert.Empty((await Api.Ecommerce.CarrinhoGetAsync()).Itens);
+        }
+
+        [Fact]
+        public async Task QuantidadeNaoPassaDe99NemDoDisponivel()
+        {
+            await Entrar();
+            await Colocar("mineral", 99);
+            await Colocar("ração", 15);
+            await Colocar("alface", 20);
+            Do("tap Comprar");
+            Do("type \"Pesquise seu Produto\" mineral");
+            Do("enter \"Pesquise seu Produto\"");
+            Assert.Contains("-- alert: Erro\nQuantidade do item pedido não pode ultrapassar 99.\n", Do("tap \"listViewProdutos#1 AdicionarProdutosCommand\""));
+            Do("answer OK");
+
+            Do("type \"Pesquise seu Produto\" ração");
+            Do("enter \"Pesquise seu Produto\"");
+            Assert.Contains("-- alert: Ops!\nQuantidade disponível: 15\n", Do("tap \"listViewProdutos#1 AdicionarProdutosCommand\""));
+            Do("answer OK");
+            Do("tap \"listViewProdutos#1 Ração\"");
+            Assert.Contains("-- alert: Ops!\nQuantidade disponível: 15\n", Do("tap AdicionarProdutosCommand"));
+            Do("answer OK");
+            Do("back");
+
+            Do("type \"Pesquise seu Produto\" iogurte");
+            Assert.Contains("INDISPONÍVEL", Do("enter \"Pesquise seu Produto\""));
+            Assert.Contains("[INDISPONÍVEL]", Do("tap \"listViewProdutos#1 Iogurte\""));
+            Do("back");
+
+            Do("tap Início");
+            Do("tap \"list1#1 ClicouBannerCommand\"");
+            Assert.Contains("-- alert: Erro\nQuantidade do item pedido não pode ultrapassar 20.\n", Do("tap \"#4 AdicionarProdutosCommand\""));
+            Assert.Equal(new[] { 99m, 15m, 20m }, (await Api.Ecommerce.CarrinhoGetAsync()).Itens.Select(i => i.QtPedido));
+        }
+    }
+}
