@@ -1,0 +1,306 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.Tracing;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.OS;
+using Xamarin.CommunityToolkit.UI.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace ValvaLia.Tests
+{
+    // Start-up, tutorial, log-in, guest, register, profile, password, log-out and account deletion (issue 9),
+    // driven on the phone as a user drives them; the phone has seen the tutorial once, so Login() (no saved user) starts at the Login page.
+    public class AcessoTests : IDisposable
+    {
+        readonly Util.IUsuarioLocal usuarioLocal = Util.Global.IUsuario;
+        readonly string pasta = Directory.CreateTempSubdirectory("valvalia-acesso-").FullName;
+        readonly Device.Phone phone = new Device.Phone();
+
+        public AcessoTests()
+        {
+            Environment.SetEnvironmentVariable("ECOM_APP_DATA", pasta);
+            phone.Start();
+        }
+
+        public void Dispose()
+        {
+            DeviceHost.Reset();
+            eCommerce.Global.FirebaseToken = null;
+            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Ambiente.PastaDados);
+            Util.Global.IUsuario = usuarioLocal;
+        }
+
+        string Login()
+        {
+            Util.Global.IUsuario.ExcluirUsuarioLocal();
+            var tela = phone.Start();
+            Assert.StartsWith("== Login ==", tela);
+            return tela;
+        }
+
+        string Entrar(string login, string senha)
+        {
+            Login();
+            phone.Do($"type entryEmail {login}");
+            phone.Do($"type entrySenha {senha}");
+            return phone.Do("tap Entrar");
+        }
+
+        // A new customer, registered on the server only; returns his e-mail (password 2468).
+        static async Task<string> NovoCadastro()
+        {
+            var cpf = Ambiente.CpfAleatorio();
+            var cliente = await Api.Cliente.CadastrarPostAsync(new Model.Cliente
+            {
+                Nome = "Teste", Cpf = cpf, Email = $"teste{cpf}@valvalia.com.br", Senha = "2468", Celular = "0", CdEmpresa = Ambiente.CdEmpresa
+            });
+            return cliente.Email;
+        }
+
+        static Model.Usuario Salvo => Util.Global.IUsuario.BuscarUsuarioLocal();
+
+        [Fact]
+        public void ComoUsarVoltaAoMaisEOTutorialDaNovaVersaoEntraComOUsuarioSalvo()
+        {
+            Entrar("joao@valvalia.com.br", "4321");
+            phone.Do("tap Mais");
+            Assert.StartsWith("== Tutorial ==", phone.Do("tap \"Como usar\""));
+            Assert.Contains("*Mais*", phone.Do("tap FecharTutorial_Tapped"));
+
+            File.Delete(Path.Combine(pasta, "versions.txt"));
+            Assert.StartsWith("== Tutorial ==", phone.Start());
+            phone.Do("tap FecharTutorial_Tapped");
+            Assert.IsType<eCommerce.Views.TabMainPage>(DeviceHost.CurrentPage);
+            Assert.Equal("joao@valvalia.com.br", eCommerce.Global.UsuarioGlobal.Email);
+        }
+
+        [Fact]
+        public async Task UsuarioSalvoAbreAsAbasOuAAvaliacaoPendente()
+        {
+            Entrar("joao@valvalia.com.br", "4321");
+            Assert.Contains("tabs: *Início*", phone.Start());
+            Assert.IsType<eCommerce.Views.TabMainPage>(DeviceHost.CurrentPage);
+
+            // Maria's delivered order waits for its rating unless another test has rated it on this server.
+            Entrar("maria@valvalia.com.br", "1234");
+            var pendentes = (await Api.Ecommerce.PedidoParaAvaliacaoGetAsync()).Count > 0;
+            var tela = phone.Start();
+            Assert.Equal(pendentes, tela.StartsWith("== AvaliarPedido =="));
+            Assert.Equal(!pendentes, tela.Contains("tabs: *Início*"));
+        }
+
+        [Fact]
+        public void PushDeTransacaoAbreATransacao()
+        {
+            Entrar("maria@valvalia.com.br", "1234");
+            var extras = new Bundle();
+            extras.PutString("codigoNotificacao", "c0a80101-0000-4000-8000-000000000001");
+            extras.PutString("tipoNotificacao", "TRANSACAO");
+
+            var tela = phone.Start(extras);
+
+            Assert.IsType<eCommerce.Views.TransacaoDetalhe>(DeviceHost.CurrentPage);
+            Assert.Contains("Uso de 150 pontos na loja ValvaLia Centro", tela);
+        }
+
+        [Fact]
+        public void SessaoRecusadaPedeNovoLogin()
+        {
+            Util.Global.IUsuario.SalvarUsuarioLocal(new Model.Usuario { Email = "joao@valvalia.com.br", Senha = Util.Rotinas.SHA1("0000"), CdEmpresa = Ambiente.CdEmpresa });
+
+            var alerta = phone.Start();
+
+            Assert.Contains("-- alert: Login\nSessão expirada, por favor refaça o login!\nE-mail/CPF ou senha inválidos", alerta);
+            Assert.Null(Salvo);
+            Assert.StartsWith("== Login ==", phone.Do("answer OK"));
+        }
+
+        [Fact]
+        public void EntraPorEmailOuPorCpfESalvaOUsuario()
+        {
+            Assert.Contains("tabs: *Início*", Entrar("joao@valvalia.com.br", "4321"));
+            Assert.Equal("joao@valvalia.com.br", Salvo.Email);
+
+            var tela = Entrar("529.982.247-25", "1234");
+            Assert.True(tela.StartsWith("== AvaliarPedido ==") || tela.Contains("tabs: *Início*"), tela);
+            Assert.Equal("52998224725", Salvo.Cpf);
+            Assert.Equal(Util.Rotinas.SHA1("1234"), Salvo.Senha);
+        }
+
+        [Fact]
+        public async Task EsqueciMinhaSenhaTrocaASenhaDoCadastro()
+        {
+            var email = await NovoCadastro();
+            Login();
+            Assert.Contains("-- alert: Redefinir senha\nFavor informar um e-mail ou CPF válido!", phone.Do("tap \"Esqueci minha senha\""));
+            phone.Do("answer OK");
+
+            phone.Do("type entryEmail naoexiste@valvalia.com.br");
+            phone.Do("tap \"Esqueci minha senha\"");
+            Assert.Contains("E-mail ou CPF não cadastrado.", phone.Do("answer Sim"));
+            phone.Do("answer OK");
+
+            phone.Do($"type entryEmail {email}");
+            Assert.Contains("Uma nova senha será enviada ao email cadastrado, a senha atual será descartada. \n\n Deseja continuar?", phone.Do("tap \"Esqueci minha senha\""));
+            Assert.Contains("A sua nova senha foi enviada com sucesso para o e-mail cadastrado!", phone.Do("answer Sim"));
+            await Assert.ThrowsAsync<Exception>(() => Ambiente.Logar(email, "2468"));
+        }
+
+        [Fact]
+        public void ConvidadoEntraEOMaisOMandaAoLogin()
+        {
+            Login();
+            phone.Do("tap \"Entrar como convidado\"");
+            Assert.True(eCommerce.Global.UsuarioGlobal.IsConvidado);
+            Assert.Null(Salvo);
+            Assert.Contains("Convidado\nFaça seu login ou cadastre-se.", phone.Do("tap Mais"));
+
+            Assert.Contains("-- alert: Convidado", phone.Do("tap \"Meu perfil\""));
+            Assert.StartsWith("== Login ==", phone.Do("answer Sim"));
+            phone.Do("back");
+            Assert.StartsWith("== Login ==", phone.Do("tap Sair"));
+        }
+
+        [Fact]
+        public void CadastroConfereCpfESenhasEEntra()
+        {
+            var cpf = Ambiente.CpfAleatorio();
+            Login();
+            phone.Do("tap Cadastre-se");
+            foreach (var (campo, valor) in new[] { ("entryNome", "Carla"), ("entryEmail", $"carla{cpf}@valvalia.com.br"), ("entryEmailConfirmacao", $"carla{cpf}@valvalia.com.br"),
+                ("entryNascimento", "15/03/1990"), ("entryCelular", "(11) 98765-4321"), ("entryCpf", "123.456.789-00"), ("entrySenha", "1357"), ("entryConfirmacao", "1358") })
+                phone.Do($"type {campo} {valor}");
+            phone.Do("check chkTermos");
+
+            Assert.Contains("-- alert: Erro\nInforme um CPF válido!", phone.Do("tap Cadastrar"));
+            phone.Do("answer OK");
+            phone.Do($"type entryCpf {cpf}");
+            Assert.Contains("-- alert: Erro\nSenhas não conferem!", phone.Do("tap Cadastrar"));
+            phone.Do("answer OK");
+            phone.Do("type entryConfirmacao 1357");
+
+            Assert.Contains("tabs: *Início*", phone.Do("tap Cadastrar"));
+            Assert.Contains($"Carla\ncarla{cpf}@valvalia.com.br", phone.Do("tap Mais"));
+            Assert.Equal(cpf, Salvo.Cpf);
+        }
+
+        [Fact]
+        public async Task PerfilMostraAFotoESalvaOsDados()
+        {
+            await Ambiente.NovoCliente();
+            var foto = "data:image/png;base64," + Convert.ToBase64String(new byte[] { 137, 80, 78, 71 });
+            await Api.Cliente.FotoPutAsync(new Model.Cliente { Foto = new Model.ClienteFoto { Foto = foto } });
+            phone.Start();
+
+            phone.Do("tap Mais");
+            var avatar = Tela(DeviceHost.CurrentPage).OfType<AvatarView>().Single();
+            Assert.IsType<StreamImageSource>(avatar.Source);
+            Assert.StartsWith("== Meu perfil ==", phone.Do("tap \"Meu perfil\""));
+            phone.Do("type entryNome Carla");
+            phone.Do("type entryNascimento 16/03/1990");
+            Assert.Contains("*Mais*", phone.Do("tap Salvar"));
+
+            var cliente = await Api.Cliente.ClienteGetAsync();
+            Assert.Equal("Carla", cliente.Nome);
+            Assert.Equal(new DateTime(1990, 3, 16), cliente.Nascimento);
+            Assert.Equal(foto, cliente.Foto.Foto);
+        }
+
+        static IEnumerable<Element> Tela(Element e) => DeviceHost.VisibleChildren(e).SelectMany(c => Tela(c).Prepend(c));
+
+        [Fact]
+        public async Task TrocarSenhaConfereASenhaNovaEGuardaNoAparelho()
+        {
+            var email = (await Ambiente.NovoCliente()).Email;
+            phone.Start();
+            phone.Do("tap Mais");
+            phone.Do("tap \"Trocar senha\"");
+            phone.Do("type entrySenhaAntiga 2468");
+            phone.Do("type entryNovaSenha 1357");
+            phone.Do("type entryConfirmaSenha 1358");
+            Assert.Contains("-- alert: Erro\nSenhas não conferem!", phone.Do("tap Alterar"));
+            phone.Do("answer OK");
+            phone.Do("type entryConfirmaSenha 1357");
+
+            Assert.Contains("-- alert: Senha\nSenha alterada com sucesso!", phone.Do("tap Alterar"));
+            Assert.Contains("*Mais*", phone.Do("answer OK"));
+            Assert.Equal(Util.Rotinas.SHA1("1357"), Salvo.Senha);
+            Assert.Contains("tabs: *Início*", phone.Start());
+            await Assert.ThrowsAsync<Exception>(() => Ambiente.Logar(email, "2468"));
+        }
+
+        [Fact]
+        public async Task ExcluirContaPedeASenhaEVoltaAoLogin()
+        {
+            var email = (await Ambiente.NovoCliente()).Email;
+            phone.Start();
+            phone.Do("tap Mais");
+            phone.Do("tap \"Excluir conta\"");
+            phone.Do("tap CONTINUAR");
+            phone.Do("type entrySenha 1111");
+            Assert.Contains("-- alert: Ops!\nSenha inválida!", phone.Do("tap EXCLUIR"));
+            phone.Do("answer OK");
+            phone.Do("type entrySenha 2468");
+
+            Assert.Contains("Tem certeza que deseja excluir sua conta?", phone.Do("tap EXCLUIR"));
+            Assert.Contains("-- alert: Conta\nConta excluída com sucesso! ", phone.Do("answer Sim"));
+            Assert.StartsWith("== Login ==", phone.Do("answer OK"));
+            Assert.Null(Salvo);
+            await Assert.ThrowsAsync<Exception>(() => Ambiente.Logar(email, "2468"));
+        }
+
+        [Fact]
+        public void SairVoltaAoLoginEVoltarPerguntaSeSaiDoApp()
+        {
+            Entrar("joao@valvalia.com.br", "4321");
+            phone.Do("tap Mais");
+            Assert.StartsWith("== Login ==", phone.Do("tap Sair"));
+            Assert.Null(Salvo);
+
+            Entrar("joao@valvalia.com.br", "4321");
+            Assert.Contains("-- alert: Sair\nDeseja sair do aplicativo?", phone.Do("back"));
+            phone.Do("answer Não");
+            Assert.False(phone.Ended);
+            phone.Do("back");
+            phone.Do("answer Sim");
+            Assert.True(phone.Ended);
+        }
+
+        // The runtime's HttpClient events name each request's path.
+        sealed class Requisicoes : EventListener
+        {
+            public readonly List<string> Caminhos = new List<string>();
+
+            protected override void OnEventSourceCreated(EventSource source)
+            {
+                if (source.Name == "System.Net.Http") EnableEvents(source, EventLevel.Informational);
+            }
+
+            protected override void OnEventWritten(EventWrittenEventArgs e)
+            {
+                if (e.EventName == "RequestStart")
+                    lock (Caminhos) Caminhos.Add((string)e.Payload[e.PayloadNames.IndexOf("pathAndQuery")]);
+            }
+        }
+
+        [Fact]
+        public void OTokenDoPushSoVaiAoServidorQuandoHa()
+        {
+            using var requisicoes = new Requisicoes();
+            Entrar("joao@valvalia.com.br", "4321");
+            phone.Do("tap Mais");
+            phone.Do("tap Sair");
+            Assert.DoesNotContain(requisicoes.Caminhos, c => c.EndsWith("PostToken"));
+
+            Entrar("joao@valvalia.com.br", "4321");
+            eCommerce.Global.FirebaseToken = "token-do-aparelho";
+            phone.Do("tap Mais");
+            phone.Do("tap Sair");
+            Assert.Contains("/api/crm/dispositivos/PostToken", requisicoes.Caminhos);
+        }
+    }
+}
