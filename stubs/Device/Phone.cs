@@ -202,7 +202,8 @@ namespace Device
                 case Image i when i.GestureRecognizers.Count > 0:
                     s.Text = Describe(i.Source);
                     s.Name = name ?? TapName(e);
-                    s.Line = "[" + (s.Name ?? "image " + s.Text) + "]";
+                    // A picture from an address (a banner) shows it too, so one can tell which is on screen.
+                    s.Line = "[" + (s.Name ?? "image " + s.Text) + (s.Name != null && i.Source is UriImageSource ? " " + s.Text : "") + "]";
                     break;
                 case InputView i:
                     s.Text = i.Placeholder;
@@ -232,7 +233,9 @@ namespace Device
                     break;
                 case MenuItem m:
                     s.Text = m.Text;
-                    s.Name = name ?? (m.Text == null ? CommandName(m, m.Command) : null);
+                    // A toolbar icon without text goes by its name, the view-model command it runs or its Clicked handler.
+                    s.Name = name ?? (m.Text == null ? CommandName(m, m.Command) : null)
+                        ?? (typeof(MenuItem).GetField("Clicked", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(m) as Delegate)?.Method.Name;
                     s.Line = "[" + (m.Text ?? s.Name) + "]";
                     break;
                 case TabViewItem t:
@@ -310,7 +313,8 @@ namespace Device
             if (named != null)
                 return named;
             var tapped = typeof(TapGestureRecognizer).GetField("Tapped", BindingFlags.Instance | BindingFlags.NonPublic);
-            return taps.Select(t => tapped?.GetValue(t) as Delegate).FirstOrDefault(d => d != null)?.Method.Name;
+            // A lambda's compiler-made name says nothing: such a tap goes by what it shows.
+            return taps.Select(t => tapped?.GetValue(t) as Delegate).FirstOrDefault(d => d != null && !d.Method.Name.Contains('<'))?.Method.Name;
         }
 
         static string CommandName(Element e, System.Windows.Input.ICommand command)
