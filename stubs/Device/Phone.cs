@@ -3,7 +3,8 @@
 //   Start()       a fresh phone launches the app; returns the screen.
 //   Do(command)   runs one command, lets the app work until idle, returns the screen:
 //                 show | tap TARGET | type TARGET TEXT | enter TARGET | pick TARGET N|TEXT | check TARGET | back
-//                 | answer BUTTON | scan CODE | wait SECONDS | quit
+//                 | answer BUTTON | scan CODE | wait SECONDS | push KEY=VALUE… | quit
+//                 push: the user taps a push notification carrying these data; the phone launches the app with them.
 //                 TARGET: an x:Name, a text on screen, or LIST#N (item N of a list; `#N` = the first list),
 //                 optionally followed by a TARGET inside that item. Quote a target holding spaces: "E-mail ou CPF".
 //   Screen        title, labels, entries, buttons, switches, pickers, tabs, numbered list items, the open
@@ -112,11 +113,16 @@ namespace Device
                     case "wait":
                         DeviceHost.AdvanceTime(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture)));
                         break;
+                    case "push":
+                        var data = new Bundle();
+                        foreach (var pair in rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2)))
+                            data.PutString(pair[0], pair.Length > 1 ? pair[1] : "");
+                        return Start(data);
                     case "quit":
                         Ended = true;
                         return "";
                     default:
-                        said = "? commands: show, tap, type, enter, pick, check, back, answer, scan, wait, quit";
+                        said = "? commands: show, tap, type, enter, pick, check, back, answer, scan, wait, push, quit";
                         break;
                 }
             }
@@ -197,6 +203,9 @@ namespace Device
                     s.Text = Describe(b.Source);
                     s.Name = name ?? TapName(e);
                     s.Line = "[" + (s.Name ?? "image " + s.Text) + "]";
+                    break;
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView q:
+                    s.Line = q.Matrix == null ? null : "qr code: " + Read(q.Matrix);
                     break;
                 case Image i when i.GestureRecognizers.Count > 0:
                     s.Text = Describe(i.Source);
@@ -314,6 +323,17 @@ namespace Device
             }
             var tapped = typeof(TapGestureRecognizer).GetField("Tapped", BindingFlags.Instance | BindingFlags.NonPublic);
             return taps.Select(t => tapped?.GetValue(t) as Delegate).FirstOrDefault(d => d != null)?.Method.Name;
+        }
+
+        // What a camera reads off a code on the screen: ZXing.Net decodes the matrix the view drew.
+        static string Read(ZXing.Common.BitMatrix m)
+        {
+            var light = new byte[m.Width * m.Height];
+            for (int y = 0; y < m.Height; y++)
+                for (int x = 0; x < m.Width; x++)
+                    light[y * m.Width + x] = m[x, y] ? (byte)0 : (byte)255;
+            var read = new ZXing.BarcodeReaderGeneric().Decode(new ZXing.RGBLuminanceSource(light, m.Width, m.Height, ZXing.RGBLuminanceSource.BitmapFormat.Gray8));
+            return read?.Text ?? "(unreadable)";
         }
 
         static bool IsStandIn(Assembly a)
