@@ -47,7 +47,9 @@ namespace EcomServer
 
             app.MapGet("/v2/shop/ofertacupom/GetMeusCupons", (HttpContext h) =>
             {
-                var c = d.Cliente(h);
+                // The Clube tab asks for them as it opens, a guest's too: a guest has activated none.
+                if (!d.Sessao(h, out Conta c))
+                    return Json(new EcomProduto[0]);
                 return Json(d.CuponsLoja.Where(o => o.ValidadeOferta >= DateTime.Today && c.CuponsAtivados.Contains(o.CdOferta)).Select(o => CupomLoja(d, o, c)));
             });
 
