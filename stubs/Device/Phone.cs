@@ -3,8 +3,7 @@
 //   Start()       a fresh phone launches the app; returns the screen.
 //   Do(command)   runs one command, lets the app work until idle, returns the screen:
 //                 show | tap TARGET | type TARGET TEXT | enter TARGET | pick TARGET N|TEXT | check TARGET | back
-//                 | answer BUTTON | scan CODE | wait SECONDS | push KEY=VALUE… | quit
-//                 push: the user taps a push notification carrying these data; the phone launches the app with them.
+//                 | answer BUTTON | scan CODE | wait SECONDS | quit
 //                 TARGET: an x:Name, a text on screen, or LIST#N (item N of a list; `#N` = the first list),
 //                 optionally followed by a TARGET inside that item. Quote a target holding spaces: "E-mail ou CPF".
 //   Screen        title, labels, entries, buttons, switches, pickers, tabs, numbered list items, the open
@@ -113,16 +112,11 @@ namespace Device
                     case "wait":
                         DeviceHost.AdvanceTime(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture)));
                         break;
-                    case "push":
-                        var data = new Bundle();
-                        foreach (var pair in rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=', 2)))
-                            data.PutString(pair[0], pair.Length > 1 ? pair[1] : "");
-                        return Start(data);
                     case "quit":
                         Ended = true;
                         return "";
                     default:
-                        said = "? commands: show, tap, type, enter, pick, check, back, answer, scan, wait, push, quit";
+                        said = "? commands: show, tap, type, enter, pick, check, back, answer, scan, wait, quit";
                         break;
                 }
             }

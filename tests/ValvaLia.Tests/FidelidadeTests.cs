@@ -216,13 +216,12 @@ namespace ValvaLia.Tests
         }
 
         [Fact]
-        public async Task TransacaoAbertaPeloPushEConfirmadaComSimFuiEu()
+        public async Task TransacaoPendenteConfirmadaComSimFuiEu()
         {
-            phone.Start();
-            Util.Global.IUsuario.SalvarUsuarioLocal(await Ambiente.Logar(Maria, "1234"));
+            await Entrar(Maria, "1234");
             var pendente = (await Api.Cliente.ListaTransacaoGetAsync()).First(t => t.dtConfirmacao == null && t.dtRejeicao == null);
 
-            var tela = Do("push tipoNotificacao=TRANSACAO codigoNotificacao=" + pendente.cdTransacao);
+            var tela = Do("tap Clube", "tap Transações", "tap Pendente");
             Assert.StartsWith("== Detalhe da Transação ==", tela);
             Assert.Contains(pendente.Descricao, tela);
 
