@@ -199,6 +199,9 @@ namespace Device
                     s.Name = name ?? TapName(e);
                     s.Line = "[" + (s.Name ?? "image " + s.Text) + "]";
                     break;
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView q:
+                    s.Line = q.Matrix == null ? null : "qr code: " + Read(q.Matrix);
+                    break;
                 case Image i when i.GestureRecognizers.Count > 0:
                     s.Text = Describe(i.Source);
                     s.Name = name ?? TapName(e);
@@ -328,6 +331,17 @@ namespace Device
                     return found.Name;
             }
             return null;
+        }
+
+        // What a camera reads off a code on the screen: ZXing.Net decodes the matrix the view drew.
+        static string Read(ZXing.Common.BitMatrix m)
+        {
+            var light = new byte[m.Width * m.Height];
+            for (int y = 0; y < m.Height; y++)
+                for (int x = 0; x < m.Width; x++)
+                    light[y * m.Width + x] = m[x, y] ? (byte)0 : (byte)255;
+            var read = new ZXing.BarcodeReaderGeneric().Decode(new ZXing.RGBLuminanceSource(light, m.Width, m.Height, ZXing.RGBLuminanceSource.BitmapFormat.Gray8));
+            return read?.Text ?? "(unreadable)";
         }
 
         static bool IsStandIn(Assembly a)
