@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android and AndroidX: activities, intents and bundles as 004_ValvaLia uses them.
-// Host hooks (not in the real library): Activity.Launch, Activity.Current, Activity.Finished.
+// Host hooks (not in the real library): Activity.Launch, Activity.Finished.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -27,12 +27,8 @@ namespace Android.App
         // Ends the app: every activity of it is finished.
         public void FinishAffinity()
         {
-            Current = null;
             Finished?.Invoke();
         }
-
-        // Host hook: the activity on top, null once the app has ended.
-        public static Activity Current { get; private set; }
 
         // Host hook: raised when the app ends.
         public static event Action Finished;
@@ -42,7 +38,6 @@ namespace Android.App
         {
             var activity = (Activity)Activator.CreateInstance(intent.Target);
             activity.Intent = intent;
-            Current = activity;
             activity.OnCreate(intent.Extras);
             return activity;
         }
@@ -72,7 +67,6 @@ namespace Android.Content
 
         internal Type Target { get; }
         public Bundle Extras { get; private set; }
-        public Android.App.ActivityFlags Flags { get; private set; }
 
         public Intent PutExtras(Bundle extras)
         {
@@ -83,11 +77,7 @@ namespace Android.Content
 
         public string GetStringExtra(string name) => Extras?.GetString(name);
 
-        public Intent AddFlags(Android.App.ActivityFlags flags)
-        {
-            Flags |= flags;
-            return this;
-        }
+        public Intent AddFlags(Android.App.ActivityFlags flags) => this;
     }
 }
 

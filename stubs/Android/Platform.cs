@@ -1,6 +1,5 @@
 // Stand-in for Xamarin.Forms.Platform.Android as 004_ValvaLia uses it (Forms and ExportRendererAttribute
 // sit in namespace Xamarin.Forms, as there). Nothing is drawn on this device, so renderers are never created.
-// Host hook (not in the real library): FormsAppCompatActivity.LoadedApplication.
 using System;
 using Android.Content;
 using Android.OS;
@@ -10,14 +9,7 @@ namespace Xamarin.Forms
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public sealed class ExportRendererAttribute : Attribute
     {
-        public ExportRendererAttribute(Type handler, Type target)
-        {
-            Handler = handler;
-            Target = target;
-        }
-
-        public Type Handler { get; }
-        public Type Target { get; }
+        public ExportRendererAttribute(Type handler, Type target) { }
     }
 
     public static class Forms
@@ -33,24 +25,14 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class FormsAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity
     {
-        // Host hook: the application the activity hands to the device.
-        public static Application LoadedApplication { get; private set; }
-
         protected void LoadApplication(Application application)
         {
-            LoadedApplication = application;
             Internals.DeviceHost.Start(application);
         }
     }
 
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
-        {
-            OldElement = oldElement;
-            NewElement = newElement;
-        }
-
         public TElement OldElement { get; }
         public TElement NewElement { get; }
     }

@@ -35,11 +35,7 @@ namespace Android.Content.Res
 {
     public class ColorStateList
     {
-        ColorStateList(Android.Graphics.Color color) => Color = color;
-
-        internal Android.Graphics.Color Color { get; }
-
-        public static ColorStateList ValueOf(Android.Graphics.Color color) => new ColorStateList(color);
+        public static ColorStateList ValueOf(Android.Graphics.Color color) => new ColorStateList();
     }
 }
 

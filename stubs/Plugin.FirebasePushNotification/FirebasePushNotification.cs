@@ -8,7 +8,6 @@ namespace Plugin.FirebasePushNotification
 
     public class FirebasePushNotificationTokenEventArgs : EventArgs
     {
-        public FirebasePushNotificationTokenEventArgs(string token) => Token = token;
         public string Token { get; }
     }
 

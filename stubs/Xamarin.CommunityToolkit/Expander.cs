@@ -8,7 +8,7 @@ using Xamarin.Forms.Internals;
 
 namespace Xamarin.CommunityToolkit.UI.Views
 {
-    public enum ExpandDirection { Down, Up, Left, Right }
+    public enum ExpandDirection { Down, Right }
 
     public abstract class BaseTemplatedView<TControl> : TemplatedView where TControl : View, new()
     {
@@ -91,8 +91,6 @@ namespace Xamarin.CommunityToolkit.UI.Views
                 if (IsExpanded && Content != null) yield return Content;
             }
         }
-
-        bool IDeviceView.Tap(Element via) => false;
     }
 
     public class AvatarView : BaseTemplatedView<Frame>, IDeviceView
@@ -108,6 +106,5 @@ namespace Xamarin.CommunityToolkit.UI.Views
         protected override void OnControlInitialized(Frame control) { }
 
         IEnumerable<Element> IDeviceView.VisibleChildren => new Element[0];
-        bool IDeviceView.Tap(Element via) => false;
     }
 }

@@ -12,11 +12,7 @@ namespace Xamarin.CommunityToolkit.UI.Views
 {
     public enum TabStripPlacement { Top, Bottom }
 
-    public class TabTappedEventArgs : EventArgs
-    {
-        public TabTappedEventArgs(int position) { Position = position; }
-        public int Position { get; }
-    }
+    public class TabTappedEventArgs : EventArgs { }
 
     [ContentProperty(nameof(TabItems))]
     public class TabView : ContentView, IDeviceView
@@ -66,7 +62,7 @@ namespace Xamarin.CommunityToolkit.UI.Views
             var i = TabItems.IndexOf(item);
             if (i < 0 || !item.IsEnabled) return;
             SelectedIndex = i;
-            item.OnTabTapped(new TabTappedEventArgs(i));
+            item.OnTabTapped(new TabTappedEventArgs());
         }
 
         IEnumerable<Element> IDeviceView.VisibleChildren
@@ -78,8 +74,6 @@ namespace Xamarin.CommunityToolkit.UI.Views
                 return TabStripPlacement == TabStripPlacement.Bottom ? content.Concat(TabItems) : TabItems.Concat<Element>(content);
             }
         }
-
-        bool IDeviceView.Tap(Element via) => false;
     }
 
     [ContentProperty(nameof(Content))]

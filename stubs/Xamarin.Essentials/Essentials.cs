@@ -44,7 +44,7 @@ namespace Xamarin.Essentials
         public static string CurrentVersion => Version;
     }
 
-    public enum BrowserLaunchMode { SystemPreferred, External }
+    public enum BrowserLaunchMode { SystemPreferred }
 
     public static class Launcher
     {

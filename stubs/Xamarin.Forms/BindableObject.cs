@@ -14,15 +14,12 @@ namespace Xamarin.Forms
 
     public sealed class BindableProperty
     {
-        public delegate bool ValidateValueDelegate(BindableObject bindable, object value);
         public delegate void BindingPropertyChangedDelegate(BindableObject bindable, object oldValue, object newValue);
-        public delegate void BindingPropertyChangingDelegate(BindableObject bindable, object oldValue, object newValue);
         public delegate object CoerceValueDelegate(BindableObject bindable, object value);
         public delegate object CreateDefaultValueDelegate(BindableObject bindable);
 
         BindableProperty(string name, Type returnType, Type declaringType, object defaultValue, BindingMode mode,
-            ValidateValueDelegate validate, BindingPropertyChangedDelegate changed, BindingPropertyChangingDelegate changing,
-            CoerceValueDelegate coerce, CreateDefaultValueDelegate creator, bool attached)
+            BindingPropertyChangedDelegate changed, CoerceValueDelegate coerce, CreateDefaultValueDelegate creator)
         {
             PropertyName = name;
             ReturnType = returnType;
@@ -31,8 +28,7 @@ namespace Xamarin.Forms
                 defaultValue = Activator.CreateInstance(returnType);
             DefaultValue = defaultValue;
             DefaultBindingMode = mode == BindingMode.Default ? BindingMode.OneWay : mode;
-            Validate = validate; Changed = changed; Changing = changing; Coerce = coerce; DefaultCreator = creator;
-            IsAttached = attached;
+            Changed = changed; Coerce = coerce; DefaultCreator = creator;
         }
 
         public string PropertyName { get; }
@@ -40,26 +36,19 @@ namespace Xamarin.Forms
         public Type DeclaringType { get; }
         public object DefaultValue { get; }
         public BindingMode DefaultBindingMode { get; }
-        internal readonly ValidateValueDelegate Validate;
         internal readonly BindingPropertyChangedDelegate Changed;
-        internal readonly BindingPropertyChangingDelegate Changing;
         internal readonly CoerceValueDelegate Coerce;
         internal readonly CreateDefaultValueDelegate DefaultCreator;
-        internal readonly bool IsAttached;
 
         public static BindableProperty Create(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
-            BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null,
-            BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
+            BindingMode defaultBindingMode = BindingMode.OneWay, BindingPropertyChangedDelegate propertyChanged = null,
             CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue,
-                propertyChanged, propertyChanging, coerceValue, defaultValueCreator, false);
+            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, propertyChanged, coerceValue, defaultValueCreator);
 
         public static BindableProperty CreateAttached(string propertyName, Type returnType, Type declaringType, object defaultValue,
-            BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null,
-            BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
-            CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue,
-                propertyChanged, propertyChanging, coerceValue, defaultValueCreator, true);
+            BindingMode defaultBindingMode = BindingMode.OneWay, BindingPropertyChangedDelegate propertyChanged = null,
+            CreateDefaultValueDelegate defaultValueCreator = null)
+            => Create(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, propertyChanged, null, defaultValueCreator);
 
         public override string ToString() => DeclaringType.Name + "." + PropertyName;
     }
@@ -79,8 +68,6 @@ namespace Xamarin.Forms
         BindableProperty _pushing;
 
         public event PropertyChangedEventHandler PropertyChanged;
-        public event PropertyChangingEventHandler PropertyChanging;
-        public event EventHandler BindingContextChanged;
 
         public object BindingContext
         {
@@ -128,9 +115,6 @@ namespace Xamarin.Forms
             ClearLayer(property, null);
         }
 
-        public bool IsSet(BindableProperty property)
-            => _slots.TryGetValue(property, out var slot) && slot.Layers.Count > 0;
-
         public void SetBinding(BindableProperty targetProperty, BindingBase binding)
         {
             if (targetProperty == null) throw new ArgumentNullException(nameof(targetProperty));
@@ -162,7 +146,6 @@ namespace Xamarin.Forms
                 return;
             }
             if (ReferenceEquals(bindable._inheritedContext, value)) return;
-            bindable.OnPropertyChanging(nameof(BindingContext));
             bindable._inheritedContext = value;
             bindable.OnPropertyChanged(nameof(BindingContext));
             bindable.BindingContextChangedCore();
@@ -181,18 +164,10 @@ namespace Xamarin.Forms
             OnBindingContextChanged();
         }
 
-        protected virtual void OnBindingContextChanged() => BindingContextChanged?.Invoke(this, EventArgs.Empty);
-
-        protected void ApplyBindings()
-        {
-            foreach (var e in Expressions.ToArray()) e.Apply();
-        }
+        protected virtual void OnBindingContextChanged() { }
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
             => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-
-        protected virtual void OnPropertyChanging([CallerMemberName] string propertyName = null)
-            => PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
 
         // ---- the layered store (used by bindings, styles, triggers and dynamic resources) ----
 
@@ -226,8 +201,6 @@ namespace Xamarin.Forms
             if (!Conversion.TryTo(value, p.ReturnType, out var converted))
                 throw new ArgumentException($"Value of type {value?.GetType().Name} cannot be converted to {p.ReturnType.Name} for {p}");
             if (p.Coerce != null) converted = p.Coerce(this, converted);
-            if (p.Validate != null && !p.Validate(this, converted))
-                throw new ArgumentException("Value was an invalid value for " + p.PropertyName, nameof(value));
             LayerOf(p, owner, rank).Value = converted;
             Recompute(p);
         }
@@ -283,8 +256,6 @@ namespace Xamarin.Forms
             else newValue = p.DefaultValue;
             var old = slot.Value;
             if (Equals(old, newValue)) return;
-            p.Changing?.Invoke(this, old, newValue);
-            OnPropertyChanging(p.PropertyName);
             slot.Value = newValue;
             // As Xamarin.Forms does, a value set on the target reaches a two-way binding's source before anyone hears of the change.
             if (p == _pushing && top?.Rank == 1 && top.Binding != null && !top.Binding.Applying) top.Binding.PushBack(newValue);

@@ -54,7 +54,6 @@ namespace Xamarin.Forms
         public RelativeBindingSourceMode Mode { get; }
         public Type AncestorType { get; }
         public int AncestorLevel { get; }
-        public static RelativeBindingSource Self { get; } = new RelativeBindingSource(RelativeBindingSourceMode.Self);
     }
 
     // One applied binding: follows the path from its source, listening to INotifyPropertyChanged on every step.

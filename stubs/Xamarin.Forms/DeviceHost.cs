@@ -25,10 +25,10 @@ namespace Xamarin.Forms.Internals
     // Stand-in hook: a view that shows other children than its logical ones, or that does something when tapped.
     public interface IDeviceView
     {
-        IEnumerable<Element> VisibleChildren { get; }
+        IEnumerable<Element> VisibleChildren => ((Element)this).LogicalChildren;
 
         // The phone tapped this view (via: the child the tap came through, or null); true when the tap was used.
-        bool Tap(Element via);
+        bool Tap(Element via) => false;
     }
 
     public sealed class DeviceRequest
@@ -109,7 +109,6 @@ namespace Xamarin.Forms.Internals
         public static List<Exception> Errors { get; } = new List<Exception>();
         public static TimeSpan Now { get; private set; }
         public static TimeSpan SettleTime { get; set; } = TimeSpan.FromMilliseconds(30);
-        public static SynchronizationContext MainContext => Main;
         public static bool IsMainThread => _running > 0 && SynchronizationContext.Current == Main;
 
         public static void Post(Action action) => Main.Post(s => action(), null);
@@ -236,8 +235,6 @@ namespace Xamarin.Forms.Internals
             var kids = element is IDeviceView d ? d.VisibleChildren : element.LogicalChildren;
             return kids.Where(c => c != null && !(c is VisualElement v && !v.IsVisible)).ToList();
         }
-
-        public static VisualElement Focused => _focused;
 
         internal static void Focusing(VisualElement e)
         {

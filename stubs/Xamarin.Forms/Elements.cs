@@ -47,17 +47,11 @@ namespace Xamarin.Forms
         }
 
         public string StyleId { get; set; }
-        public string AutomationId { get; set; }
 
         // The elements this one holds (layout children, content, item views, pages of a stack…).
         public IReadOnlyList<Element> LogicalChildren => _logical;
 
-        public event EventHandler<ElementEventArgs> ChildAdded;
-        public event EventHandler<ElementEventArgs> ChildRemoved;
-
         protected virtual void OnParentSet() { }
-        protected virtual void OnChildAdded(Element child) => ChildAdded?.Invoke(this, new ElementEventArgs(child));
-        protected virtual void OnChildRemoved(Element child) => ChildRemoved?.Invoke(this, new ElementEventArgs(child));
 
         // Stand-in hook: controls of the other stand-ins (toolkit) add and remove their logical children here.
         protected void AddLogicalChild(Element child) => InsertLogicalChild(_logical.Count, child);
@@ -67,14 +61,12 @@ namespace Xamarin.Forms
             if (child == null || _logical.Contains(child)) return;
             _logical.Insert(Math.Min(index, _logical.Count), child);
             child.Parent = this;
-            OnChildAdded(child);
         }
 
         protected void RemoveLogicalChild(Element child)
         {
             if (child == null || !_logical.Remove(child)) return;
             if (child.Parent == this) child.Parent = null;
-            OnChildRemoved(child);
         }
 
         internal void AddLogical(Element child) => AddLogicalChild(child);
@@ -122,7 +114,22 @@ namespace Xamarin.Forms
 
         internal virtual void OnTreeChanged() { }
 
-        internal virtual ResourceDictionary OwnResources => null;
+        // The resources of an Application or a VisualElement: made on first use; a change looks the tree up again.
+        ResourceDictionary _resources;
+
+        internal ResourceDictionary GetResources()
+        {
+            if (_resources == null) SetResources(new ResourceDictionary());
+            return _resources;
+        }
+
+        internal void SetResources(ResourceDictionary value)
+        {
+            if (_resources != null) _resources.ValuesChanged -= TreeChanged;
+            _resources = value;
+            if (value != null) value.ValuesChanged += TreeChanged;
+            TreeChanged();
+        }
 
         internal bool TryFindResource(string key, out object value)
         {
@@ -130,7 +137,7 @@ namespace Xamarin.Forms
             for (var e = this; e != null; e = e.Parent)
             {
                 top = e;
-                var rd = e.OwnResources;
+                var rd = e._resources;
                 if (rd != null && rd.TryGetValue(key, out value)) return true;
             }
             value = null;
@@ -149,12 +156,6 @@ namespace Xamarin.Forms
             }
             throw new InvalidOperationException("this element is not in a namescope");
         }
-    }
-
-    public class ElementEventArgs : EventArgs
-    {
-        public ElementEventArgs(Element element) { Element = element; }
-        public Element Element { get; }
     }
 
     public static class NameScopeExtensions
@@ -179,34 +180,22 @@ namespace Xamarin.Forms
         }
     }
 
-    public interface IAnimatable
-    {
-        void BatchBegin();
-        void BatchCommit();
-    }
-
-    public class VisualElement : NavigableElement, IAnimatable
+    public class VisualElement : NavigableElement
     {
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
         public static readonly BindableProperty BackgroundProperty = BindableProperty.Create(nameof(Background), typeof(Brush), typeof(VisualElement), null);
         public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create(nameof(HeightRequest), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create(nameof(WidthRequest), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty MinimumHeightRequestProperty = BindableProperty.Create(nameof(MinimumHeightRequest), typeof(double), typeof(VisualElement), -1d);
-        public static readonly BindableProperty MinimumWidthRequestProperty = BindableProperty.Create(nameof(MinimumWidthRequest), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(VisualElement), true);
         public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(VisualElement), true);
-        public static readonly BindableProperty OpacityProperty = BindableProperty.Create(nameof(Opacity), typeof(double), typeof(VisualElement), 1d);
-        public static readonly BindableProperty InputTransparentProperty = BindableProperty.Create(nameof(InputTransparent), typeof(bool), typeof(VisualElement), false);
         public static readonly BindableProperty TranslationXProperty = BindableProperty.Create(nameof(TranslationX), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty TranslationYProperty = BindableProperty.Create(nameof(TranslationY), typeof(double), typeof(VisualElement), 0d);
-        public static readonly BindableProperty ScaleProperty = BindableProperty.Create(nameof(Scale), typeof(double), typeof(VisualElement), 1d);
-        public static readonly BindableProperty RotationProperty = BindableProperty.Create(nameof(Rotation), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty VisualProperty = BindableProperty.Create(nameof(Visual), typeof(IVisual), typeof(VisualElement), VisualMarker.MatchParent);
         public static readonly BindableProperty IsFocusedProperty = BindableProperty.Create(nameof(IsFocused), typeof(bool), typeof(VisualElement), false);
         public static readonly BindableProperty StyleProperty = BindableProperty.Create(nameof(Style), typeof(Style), typeof(VisualElement), null,
             propertyChanged: (b, o, n) => ((VisualElement)b).UpdateStyle());
 
-        ResourceDictionary _resources;
         Style _implicitStyle, _appliedStyle;
         Rectangle _bounds = new Rectangle(0, 0, -1, -1);
 
@@ -221,15 +210,10 @@ namespace Xamarin.Forms
         public double HeightRequest { get => (double)GetValue(HeightRequestProperty); set => SetValue(HeightRequestProperty, value); }
         public double WidthRequest { get => (double)GetValue(WidthRequestProperty); set => SetValue(WidthRequestProperty, value); }
         public double MinimumHeightRequest { get => (double)GetValue(MinimumHeightRequestProperty); set => SetValue(MinimumHeightRequestProperty, value); }
-        public double MinimumWidthRequest { get => (double)GetValue(MinimumWidthRequestProperty); set => SetValue(MinimumWidthRequestProperty, value); }
         public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty) && IsEnabledCore; set => SetValue(IsEnabledProperty, value); }
         public bool IsVisible { get => (bool)GetValue(IsVisibleProperty); set => SetValue(IsVisibleProperty, value); }
-        public double Opacity { get => (double)GetValue(OpacityProperty); set => SetValue(OpacityProperty, value); }
-        public bool InputTransparent { get => (bool)GetValue(InputTransparentProperty); set => SetValue(InputTransparentProperty, value); }
         public double TranslationX { get => (double)GetValue(TranslationXProperty); set => SetValue(TranslationXProperty, value); }
         public double TranslationY { get => (double)GetValue(TranslationYProperty); set => SetValue(TranslationYProperty, value); }
-        public double Scale { get => (double)GetValue(ScaleProperty); set => SetValue(ScaleProperty, value); }
-        public double Rotation { get => (double)GetValue(RotationProperty); set => SetValue(RotationProperty, value); }
         public IVisual Visual { get => (IVisual)GetValue(VisualProperty); set => SetValue(VisualProperty, value); }
         public bool IsFocused => (bool)GetValue(IsFocusedProperty);
         public Style Style { get => (Style)GetValue(StyleProperty); set => SetValue(StyleProperty, value); }
@@ -237,23 +221,7 @@ namespace Xamarin.Forms
         public IList<Behavior> Behaviors { get; }
         public IList<TriggerBase> Triggers { get; }
 
-        public ResourceDictionary Resources
-        {
-            get
-            {
-                if (_resources == null) Resources = new ResourceDictionary();
-                return _resources;
-            }
-            set
-            {
-                if (_resources != null) _resources.ValuesChanged -= TreeChanged;
-                _resources = value;
-                if (value != null) value.ValuesChanged += TreeChanged;
-                TreeChanged();
-            }
-        }
-
-        internal override ResourceDictionary OwnResources => _resources;
+        public ResourceDictionary Resources { get => GetResources(); set => SetResources(value); }
 
         protected virtual bool IsEnabledCore => true;
 
@@ -263,8 +231,6 @@ namespace Xamarin.Forms
         }
 
         public Rectangle Bounds => _bounds;
-        public double X => _bounds.X;
-        public double Y => _bounds.Y;
         public double Width => _bounds.Width;
         public double Height => _bounds.Height;
 
@@ -272,10 +238,7 @@ namespace Xamarin.Forms
         {
             _bounds = bounds;
             OnPropertyChanged(nameof(Bounds));
-            SizeChanged?.Invoke(this, EventArgs.Empty);
         }
-
-        public event EventHandler SizeChanged;
         public event EventHandler<FocusEventArgs> Focused;
         public event EventHandler<FocusEventArgs> Unfocused;
 
@@ -285,7 +248,7 @@ namespace Xamarin.Forms
             if (!IsEnabled || !IsVisible) return false;
             DeviceHost.Focusing(this);
             SetValue(IsFocusedProperty, true);
-            Focused?.Invoke(this, new FocusEventArgs(this, true));
+            Focused?.Invoke(this, new FocusEventArgs());
             return true;
         }
 
@@ -294,11 +257,8 @@ namespace Xamarin.Forms
             if (!IsFocused) return;
             SetValue(IsFocusedProperty, false);
             DeviceHost.Unfocusing(this);
-            Unfocused?.Invoke(this, new FocusEventArgs(this, false));
+            Unfocused?.Invoke(this, new FocusEventArgs());
         }
-
-        void IAnimatable.BatchBegin() { }
-        void IAnimatable.BatchCommit() { }
 
         internal override void OnTreeChanged()
         {
@@ -337,12 +297,7 @@ namespace Xamarin.Forms
         public IList<IGestureRecognizer> GestureRecognizers { get; }
     }
 
-    public class FocusEventArgs : EventArgs
-    {
-        public FocusEventArgs(VisualElement visualElement, bool isFocused) { VisualElement = visualElement; IsFocused = isFocused; }
-        public VisualElement VisualElement { get; }
-        public bool IsFocused { get; }
-    }
+    public class FocusEventArgs : EventArgs { }
 
     public class ResourceDictionary : IEnumerable<KeyValuePair<string, object>>
     {
@@ -366,9 +321,6 @@ namespace Xamarin.Forms
         void Changed() => ValuesChanged?.Invoke();
 
         public ICollection<ResourceDictionary> MergedDictionaries => _merged;
-        public int Count => _values.Count;
-        public ICollection<string> Keys => _values.Keys;
-        public ICollection<object> Values => _values.Values;
 
         public object this[string index]
         {
@@ -390,9 +342,6 @@ namespace Xamarin.Forms
 
         public void Add(Style style) => Add(style.TargetType.FullName, style);
         public void Add(ResourceDictionary mergedResourceDictionary) => _merged.Add(mergedResourceDictionary);
-        public bool ContainsKey(string key) => TryGetValue(key, out _);
-        public bool Remove(string key) { var r = _values.Remove(key); if (r) Changed(); return r; }
-        public void Clear() { _values.Clear(); Changed(); }
 
         public bool TryGetValue(string key, out object value)
         {
@@ -409,7 +358,6 @@ namespace Xamarin.Forms
 
     public abstract class TypeConverter
     {
-        public virtual bool CanConvertFrom(Type sourceType) => sourceType == typeof(string);
         public virtual object ConvertFromInvariantString(string value) => throw new NotImplementedException();
     }
 
@@ -421,10 +369,6 @@ namespace Xamarin.Forms
 
     public abstract class Behavior : BindableObject, IAttachedObject
     {
-        protected Behavior() : this(typeof(BindableObject)) { }
-        internal Behavior(Type associatedType) { AssociatedType = associatedType; }
-        protected Type AssociatedType { get; }
-
         void IAttachedObject.AttachTo(BindableObject bindable) => OnAttachedTo(bindable);
         void IAttachedObject.DetachFrom(BindableObject bindable) => OnDetachingFrom(bindable);
         protected virtual void OnAttachedTo(BindableObject bindable) { }
@@ -433,7 +377,6 @@ namespace Xamarin.Forms
 
     public abstract class Behavior<T> : Behavior where T : BindableObject
     {
-        protected Behavior() : base(typeof(T)) { }
         protected override void OnAttachedTo(BindableObject bindable) { base.OnAttachedTo(bindable); OnAttachedTo((T)bindable); }
         protected override void OnDetachingFrom(BindableObject bindable) { OnDetachingFrom((T)bindable); base.OnDetachingFrom(bindable); }
         protected virtual void OnAttachedTo(T bindable) { }
@@ -454,23 +397,6 @@ namespace Xamarin.Forms
         {
             view.Layout(bounds);
             return Task.FromResult(false);
-        }
-
-        public static Task<bool> FadeTo(this VisualElement view, double opacity, uint length = 250, Easing easing = null)
-        {
-            view.Opacity = opacity;
-            return Task.FromResult(false);
-        }
-    }
-
-    public static class AnimationExtensions
-    {
-        public static void Animate<T>(this IAnimatable self, string name, Func<double, T> transform, Action<T> callback,
-            uint rate = 16, uint length = 250, Easing easing = null, Action<T, bool> finished = null, Func<bool> repeat = null)
-        {
-            var last = transform(1.0);
-            callback(last);
-            finished?.Invoke(last, false);
         }
     }
 }

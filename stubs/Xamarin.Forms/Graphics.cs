@@ -18,9 +18,6 @@ namespace Xamarin.Forms
             _r = Clamp(r); _g = Clamp(g); _b = Clamp(b); _a = Clamp(a);
         }
 
-        public Color(double r, double g, double b) : this(r, g, b, 1) { }
-        public Color(double value) : this(value, value, value, 1) { }
-
         static double Clamp(double v) => v < 0 ? 0 : v > 1 ? 1 : v;
 
         public double R => _set ? _r : -1;
@@ -41,7 +38,6 @@ namespace Xamarin.Forms
 
         public static Color FromRgb(int r, int g, int b) => FromRgba(r, g, b, 255);
         public static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0);
-        public static Color FromRgb(double r, double g, double b) => new Color(r, g, b);
 
         public static Color FromHex(string hex)
         {
@@ -62,8 +58,6 @@ namespace Xamarin.Forms
             return p != null && p.PropertyType == typeof(Color) ? (Color)p.GetValue(null) : Default;
         }
 
-        public Color MultiplyAlpha(double alpha) => new Color(R, G, B, A * alpha);
-
         public string ToHex()
         {
             int c(double v) => (int)Math.Round(v * 255);
@@ -73,8 +67,6 @@ namespace Xamarin.Forms
         public bool Equals(Color o) => _set == o._set && _r == o._r && _g == o._g && _b == o._b && _a == o._a;
         public override bool Equals(object obj) => obj is Color c && Equals(c);
         public override int GetHashCode() => HashCode.Combine(_set, _r, _g, _b, _a);
-        public static bool operator ==(Color a, Color b) => a.Equals(b);
-        public static bool operator !=(Color a, Color b) => !a.Equals(b);
         public override string ToString() => IsDefault ? "Default" : ToHex();
     }
 
@@ -88,15 +80,11 @@ namespace Xamarin.Forms
         public double Top { get; set; }
         public double Right { get; set; }
         public double Bottom { get; set; }
-        public double HorizontalThickness => Left + Right;
-        public double VerticalThickness => Top + Bottom;
 
         public static implicit operator Thickness(double uniformSize) => new Thickness(uniformSize);
         public bool Equals(Thickness o) => Left == o.Left && Top == o.Top && Right == o.Right && Bottom == o.Bottom;
         public override bool Equals(object obj) => obj is Thickness t && Equals(t);
         public override int GetHashCode() => HashCode.Combine(Left, Top, Right, Bottom);
-        public static bool operator ==(Thickness a, Thickness b) => a.Equals(b);
-        public static bool operator !=(Thickness a, Thickness b) => !a.Equals(b);
     }
 
     public struct Point
@@ -104,30 +92,21 @@ namespace Xamarin.Forms
         public Point(double x, double y) { X = x; Y = y; }
         public double X { get; set; }
         public double Y { get; set; }
-        public static Point Zero => new Point();
     }
 
     public struct Size
     {
-        public Size(double width, double height) { Width = width; Height = height; }
         public double Width { get; set; }
-        public double Height { get; set; }
         public static Size Zero => new Size();
     }
 
     public struct Rectangle
     {
         public Rectangle(double x, double y, double width, double height) { X = x; Y = y; Width = width; Height = height; }
-        public Rectangle(Point loc, Size sz) : this(loc.X, loc.Y, sz.Width, sz.Height) { }
         public double X { get; set; }
         public double Y { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }
-        public double Left => X;
-        public double Top => Y;
-        public double Right => X + Width;
-        public double Bottom => Y + Height;
-        public static Rectangle Zero => new Rectangle();
     }
 
     public struct CornerRadius
@@ -150,7 +129,6 @@ namespace Xamarin.Forms
         public GridLength(double value, GridUnitType type) { Value = value; GridUnitType = type; }
         public double Value { get; }
         public GridUnitType GridUnitType { get; }
-        public bool IsAbsolute => GridUnitType == GridUnitType.Absolute;
         public bool IsAuto => GridUnitType == GridUnitType.Auto;
         public bool IsStar => GridUnitType == GridUnitType.Star;
         public static GridLength Auto => new GridLength(1, GridUnitType.Auto);
@@ -183,10 +161,7 @@ namespace Xamarin.Forms
 
     public class SolidColorBrush : Brush
     {
-        public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(SolidColorBrush), Color.Default);
-        public SolidColorBrush() { }
-        public SolidColorBrush(Color color) { Color = color; }
-        public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
+        public SolidColorBrush(Color color) { }
     }
 
     [ContentProperty(nameof(GradientStops))]
@@ -199,9 +174,7 @@ namespace Xamarin.Forms
 
     public class LinearGradientBrush : GradientBrush
     {
-        public static readonly BindableProperty StartPointProperty = BindableProperty.Create(nameof(StartPoint), typeof(Point), typeof(LinearGradientBrush), new Point(0, 0));
         public static readonly BindableProperty EndPointProperty = BindableProperty.Create(nameof(EndPoint), typeof(Point), typeof(LinearGradientBrush), new Point(1, 1));
-        public Point StartPoint { get => (Point)GetValue(StartPointProperty); set => SetValue(StartPointProperty, value); }
         public Point EndPoint { get => (Point)GetValue(EndPointProperty); set => SetValue(EndPointProperty, value); }
     }
 
@@ -232,42 +205,28 @@ namespace Xamarin.Forms
         public static Keyboard Numeric { get; } = new Keyboard(nameof(Numeric));
         public static Keyboard Email { get; } = new Keyboard(nameof(Email));
         public static Keyboard Telephone { get; } = new Keyboard(nameof(Telephone));
-        public static Keyboard Chat { get; } = new Keyboard(nameof(Chat));
-        public static Keyboard Url { get; } = new Keyboard(nameof(Url));
-        public static Keyboard Plain { get; } = new Keyboard(nameof(Plain));
         public override string ToString() => _name;
     }
 
-    public class Easing
-    {
-        readonly Func<double, double> _f;
-        public Easing(Func<double, double> easingFunc) { _f = easingFunc; }
-        public static readonly Easing Linear = new Easing(x => x);
-        public double Ease(double v) => _f(v);
-    }
+    public class Easing { }
 
     [Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
-    [Flags] public enum TextDecorations { None = 0, Underline = 1, Strikethrough = 2 }
+    [Flags] public enum TextDecorations { None = 0, Strikethrough = 2 }
     public enum TextAlignment { Start, Center, End }
     public enum TextType { Text, Html }
-    public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
+    public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, TailTruncation }
     public enum Aspect { AspectFit, AspectFill, Fill }
     public enum StackOrientation { Vertical, Horizontal }
-    public enum ScrollOrientation { Vertical, Horizontal, Both, Neither }
-    public enum ScrollBarVisibility { Default, Always, Never }
-    public enum ScrollToPosition { MakeVisible, Start, Center, End }
-    public enum ReturnType { Default, Done, Go, Next, Search, Send }
+    public enum ScrollOrientation { Vertical, Horizontal }
+    public enum ScrollBarVisibility { Default, Never }
+    public enum ScrollToPosition { MakeVisible, Start }
+    public enum ReturnType { Default, Done, Next }
     public enum SeparatorVisibility { Default, None }
     public enum ListViewSelectionMode { None, Single }
     public enum SelectionMode { None, Single, Multiple }
-    public enum ToolbarItemOrder { Default, Primary, Secondary }
-    public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Header, Title, Subtitle, Caption }
-    public enum GestureStatus { Started, Running, Completed, Canceled }
-    public enum OpenSwipeItem { LeftItems, TopItems, RightItems, BottomItems }
-    [Flags]
-    public enum AbsoluteLayoutFlags
-    {
-        None = 0, XProportional = 1, YProportional = 2, WidthProportional = 4, HeightProportional = 8,
-        PositionProportional = 3, SizeProportional = 12, All = ~0
-    }
+    public enum ToolbarItemOrder { Default, Primary }
+    public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Title }
+    public enum GestureStatus { Started, Running, Completed }
+    public enum OpenSwipeItem { LeftItems, RightItems }
+    [Flags] public enum AbsoluteLayoutFlags { None = 0, PositionProportional = 3, All = ~0 }
 }

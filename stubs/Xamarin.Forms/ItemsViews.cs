@@ -21,8 +21,6 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => ((ItemsView)b).ItemsChanged());
         public static readonly BindableProperty RemainingItemsThresholdReachedCommandProperty = BindableProperty.Create(nameof(RemainingItemsThresholdReachedCommand), typeof(ICommand), typeof(ItemsView), null);
         public static readonly BindableProperty RemainingItemsThresholdReachedCommandParameterProperty = BindableProperty.Create(nameof(RemainingItemsThresholdReachedCommandParameter), typeof(object), typeof(ItemsView), null);
-        public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create(nameof(HorizontalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ItemsView), ScrollBarVisibility.Default);
-        public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create(nameof(VerticalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ItemsView), ScrollBarVisibility.Default);
 
         internal readonly ItemViews Views;
         readonly Dictionary<object, Element> _extras = new Dictionary<object, Element>();
@@ -39,13 +37,6 @@ namespace Xamarin.Forms
         public int RemainingItemsThreshold { get => (int)GetValue(RemainingItemsThresholdProperty); set => SetValue(RemainingItemsThresholdProperty, value); }
         public ICommand RemainingItemsThresholdReachedCommand { get => (ICommand)GetValue(RemainingItemsThresholdReachedCommandProperty); set => SetValue(RemainingItemsThresholdReachedCommandProperty, value); }
         public object RemainingItemsThresholdReachedCommandParameter { get => GetValue(RemainingItemsThresholdReachedCommandParameterProperty); set => SetValue(RemainingItemsThresholdReachedCommandParameterProperty, value); }
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); set => SetValue(HorizontalScrollBarVisibilityProperty, value); }
-        public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
-
-        public event EventHandler RemainingItemsThresholdReached;
-
-        public void ScrollTo(int index, int groupIndex = -1, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true) { }
-        public void ScrollTo(object item, object group = null, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true) { }
 
         // Header, footer and empty view: a view is shown as it is, anything else as a label with its text.
         internal void Extra(object oldValue, object newValue)
@@ -69,7 +60,6 @@ namespace Xamarin.Forms
             {
                 _thresholdPending = false;
                 if (RemainingItemsThreshold < 0 || Views.Items.Count == 0) return;
-                RemainingItemsThresholdReached?.Invoke(this, EventArgs.Empty);
                 CommandLink.Run(RemainingItemsThresholdReachedCommand, RemainingItemsThresholdReachedCommandParameter);
             });
         }
@@ -115,19 +105,11 @@ namespace Xamarin.Forms
         }
     }
 
-    public class SelectionChangedEventArgs : EventArgs
-    {
-        public SelectionChangedEventArgs(IReadOnlyList<object> previousSelection, IReadOnlyList<object> currentSelection)
-        { PreviousSelection = previousSelection; CurrentSelection = currentSelection; }
-        public IReadOnlyList<object> PreviousSelection { get; }
-        public IReadOnlyList<object> CurrentSelection { get; }
-    }
-
     public class SelectableItemsView : StructuredItemsView
     {
         public static readonly BindableProperty SelectionModeProperty = BindableProperty.Create(nameof(SelectionMode), typeof(SelectionMode), typeof(SelectableItemsView), SelectionMode.None);
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(SelectableItemsView), null, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((SelectableItemsView)b).Selected(o, n));
+            propertyChanged: (b, o, n) => ((SelectableItemsView)b).SelectionChanged());
         public static readonly BindableProperty SelectionChangedCommandProperty = BindableProperty.Create(nameof(SelectionChangedCommand), typeof(ICommand), typeof(SelectableItemsView), null);
         public static readonly BindableProperty SelectionChangedCommandParameterProperty = BindableProperty.Create(nameof(SelectionChangedCommandParameter), typeof(object), typeof(SelectableItemsView), null);
 
@@ -137,54 +119,26 @@ namespace Xamarin.Forms
         public object SelectionChangedCommandParameter { get => GetValue(SelectionChangedCommandParameterProperty); set => SetValue(SelectionChangedCommandParameterProperty, value); }
         public IList<object> SelectedItems { get; } = new List<object>();
 
-        public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
-
-        void Selected(object oldItem, object newItem)
-        {
-            var args = new SelectionChangedEventArgs(oldItem == null ? new object[0] : new[] { oldItem }, newItem == null ? new object[0] : new[] { newItem });
-            CommandLink.Run(SelectionChangedCommand, SelectionChangedCommandParameter);
-            SelectionChanged?.Invoke(this, args);
-            OnSelectionChanged(args);
-        }
-
-        protected virtual void OnSelectionChanged(SelectionChangedEventArgs args) { }
+        void SelectionChanged() => CommandLink.Run(SelectionChangedCommand, SelectionChangedCommandParameter);
 
         internal override void OnItemTap(object item, int index)
         {
             if (SelectionMode == SelectionMode.Single) SelectedItem = item;
             else if (SelectionMode == SelectionMode.Multiple)
             {
-                var before = SelectedItems.ToList();
                 if (!SelectedItems.Remove(item)) SelectedItems.Add(item);
-                CommandLink.Run(SelectionChangedCommand, SelectionChangedCommandParameter);
-                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(before, SelectedItems.ToList()));
+                SelectionChanged();
             }
         }
     }
 
-    public class GroupableItemsView : SelectableItemsView
-    {
-        public static readonly BindableProperty IsGroupedProperty = BindableProperty.Create(nameof(IsGrouped), typeof(bool), typeof(GroupableItemsView), false);
-        public bool IsGrouped { get => (bool)GetValue(IsGroupedProperty); set => SetValue(IsGroupedProperty, value); }
-    }
+    public class GroupableItemsView : SelectableItemsView { }
 
     public class ReorderableItemsView : GroupableItemsView { }
 
     public class CollectionView : ReorderableItemsView { }
 
-    public class CurrentItemChangedEventArgs : EventArgs
-    {
-        internal CurrentItemChangedEventArgs(object previousItem, object currentItem) { PreviousItem = previousItem; CurrentItem = currentItem; }
-        public object PreviousItem { get; }
-        public object CurrentItem { get; }
-    }
-
-    public class PositionChangedEventArgs : EventArgs
-    {
-        internal PositionChangedEventArgs(int previousPosition, int currentPosition) { PreviousPosition = previousPosition; CurrentPosition = currentPosition; }
-        public int PreviousPosition { get; }
-        public int CurrentPosition { get; }
-    }
+    public class CurrentItemChangedEventArgs : EventArgs { }
 
     // Shows the item at Position; Position, CurrentItem and the linked IndicatorView move together.
     public class CarouselView : ItemsView
@@ -196,7 +150,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty LoopProperty = BindableProperty.Create(nameof(Loop), typeof(bool), typeof(CarouselView), true);
         public static readonly BindableProperty IsSwipeEnabledProperty = BindableProperty.Create(nameof(IsSwipeEnabled), typeof(bool), typeof(CarouselView), true);
         public static readonly BindableProperty IsScrollAnimatedProperty = BindableProperty.Create(nameof(IsScrollAnimated), typeof(bool), typeof(CarouselView), true);
-        public static readonly BindableProperty PeekAreaInsetsProperty = BindableProperty.Create(nameof(PeekAreaInsets), typeof(Thickness), typeof(CarouselView), default(Thickness));
 
         IndicatorView _indicator;
         bool _syncing;
@@ -206,7 +159,6 @@ namespace Xamarin.Forms
         public bool Loop { get => (bool)GetValue(LoopProperty); set => SetValue(LoopProperty, value); }
         public bool IsSwipeEnabled { get => (bool)GetValue(IsSwipeEnabledProperty); set => SetValue(IsSwipeEnabledProperty, value); }
         public bool IsScrollAnimated { get => (bool)GetValue(IsScrollAnimatedProperty); set => SetValue(IsScrollAnimatedProperty, value); }
-        public Thickness PeekAreaInsets { get => (Thickness)GetValue(PeekAreaInsetsProperty); set => SetValue(PeekAreaInsetsProperty, value); }
 
         public IndicatorView IndicatorView
         {
@@ -223,7 +175,6 @@ namespace Xamarin.Forms
         }
 
         public event EventHandler<CurrentItemChangedEventArgs> CurrentItemChanged;
-        public event EventHandler<PositionChangedEventArgs> PositionChanged;
 
         internal override void ItemsUpdated()
         {
@@ -250,7 +201,6 @@ namespace Xamarin.Forms
         {
             SyncItem();
             if (_indicator != null) _indicator.Position = newValue;
-            PositionChanged?.Invoke(this, new PositionChangedEventArgs(oldValue, newValue));
         }
 
         void CurrentItemChangedCore(object oldValue, object newValue)
@@ -260,7 +210,7 @@ namespace Xamarin.Forms
                 var i = Views.Items.FindIndex(x => Equals(x.Item, newValue));
                 if (i >= 0 && i != Position) { _syncing = true; Position = i; _syncing = false; }
             }
-            CurrentItemChanged?.Invoke(this, new CurrentItemChangedEventArgs(oldValue, newValue));
+            CurrentItemChanged?.Invoke(this, new CurrentItemChangedEventArgs());
         }
 
         internal override IEnumerable<Element> Shown()
@@ -286,8 +236,6 @@ namespace Xamarin.Forms
 
     public abstract class Cell : Element
     {
-        public event EventHandler Tapped;
-        internal void SendTapped() => Tapped?.Invoke(this, EventArgs.Empty);
     }
 
     [ContentProperty(nameof(View))]
@@ -334,63 +282,27 @@ namespace Xamarin.Forms
         public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
 
         internal virtual IEnumerable<Element> Shown() => Views.Items.Select(x => x.Root);
-        internal virtual void OnItemTap(object item, int index) { }
 
         IEnumerable<Element> IDeviceView.VisibleChildren => Shown();
 
-        bool IDeviceView.Tap(Element via)
-        {
-            var i = Views.Items.FindIndex(x => x.Root == via);
-            if (i < 0) return false;
-            (via as Cell)?.SendTapped();
-            OnItemTap(Views.Items[i].Item, i);
-            return true;
-        }
-    }
-
-    public class ItemTappedEventArgs : EventArgs
-    {
-        public ItemTappedEventArgs(object group, object item, int itemIndex) { Group = group; Item = item; ItemIndex = itemIndex; }
-        public object Group { get; }
-        public object Item { get; }
-        public int ItemIndex { get; }
-    }
-
-    public class SelectedItemChangedEventArgs : EventArgs
-    {
-        public SelectedItemChangedEventArgs(object selectedItem, int selectedItemIndex) { SelectedItem = selectedItem; SelectedItemIndex = selectedItemIndex; }
-        public object SelectedItem { get; }
-        public int SelectedItemIndex { get; }
+        // A tap on a row is taken; nothing in the app listens to it.
+        bool IDeviceView.Tap(Element via) => Views.Items.Any(x => x.Root == via);
     }
 
     public class ListView : ItemsView<Cell>
     {
         public static readonly BindableProperty HeaderProperty = BindableProperty.Create(nameof(Header), typeof(object), typeof(ListView), null,
             propertyChanged: (b, o, n) => { var l = (ListView)b; l.RemoveLogical(l._header); l._header = n == null ? null : n as Element ?? new Label { Text = n.ToString() }; l.AddLogical(l._header); });
-        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(ListView), null, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((ListView)b).ItemSelected?.Invoke(b, new SelectedItemChangedEventArgs(n, ((ListView)b).Views.Items.FindIndex(x => Equals(x.Item, n)))));
         public static readonly BindableProperty HasUnevenRowsProperty = BindableProperty.Create(nameof(HasUnevenRows), typeof(bool), typeof(ListView), false);
         public static readonly BindableProperty SeparatorVisibilityProperty = BindableProperty.Create(nameof(SeparatorVisibility), typeof(SeparatorVisibility), typeof(ListView), SeparatorVisibility.Default);
-        public static readonly BindableProperty RowHeightProperty = BindableProperty.Create(nameof(RowHeight), typeof(int), typeof(ListView), -1);
 
         Element _header;
 
         public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
-        public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public bool HasUnevenRows { get => (bool)GetValue(HasUnevenRowsProperty); set => SetValue(HasUnevenRowsProperty, value); }
         public SeparatorVisibility SeparatorVisibility { get => (SeparatorVisibility)GetValue(SeparatorVisibilityProperty); set => SetValue(SeparatorVisibilityProperty, value); }
-        public int RowHeight { get => (int)GetValue(RowHeightProperty); set => SetValue(RowHeightProperty, value); }
         public ListViewSelectionMode SelectionMode { get; set; } = ListViewSelectionMode.Single;
 
-        public event EventHandler<ItemTappedEventArgs> ItemTapped;
-        public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
-
         internal override IEnumerable<Element> Shown() => (_header == null ? Enumerable.Empty<Element>() : new[] { _header }).Concat(base.Shown());
-
-        internal override void OnItemTap(object item, int index)
-        {
-            if (SelectionMode != ListViewSelectionMode.None) SelectedItem = item;
-            ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item, index));
-        }
     }
 }

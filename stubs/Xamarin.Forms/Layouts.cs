@@ -17,7 +17,6 @@ namespace Xamarin.Forms
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public bool IsClippedToBounds { get => (bool)GetValue(IsClippedToBoundsProperty); set => SetValue(IsClippedToBoundsProperty, value); }
         public IReadOnlyList<Element> Children => LogicalChildren;
-        public void ForceLayout() { }
     }
 
     [ContentProperty(nameof(Children))]
@@ -90,8 +89,6 @@ namespace Xamarin.Forms
         // The phone reads a grid row by row, left to right.
         IEnumerable<Element> IDeviceView.VisibleChildren => base.Children.Select((c, i) => (c, i))
             .OrderBy(x => GetRow(x.c)).ThenBy(x => GetColumn(x.c)).ThenBy(x => x.i).Select(x => (Element)x.c);
-
-        bool IDeviceView.Tap(Element via) => false;
     }
 
     public interface IDefinition { }
@@ -100,7 +97,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty HeightProperty = BindableProperty.Create(nameof(Height), typeof(GridLength), typeof(RowDefinition), GridLength.Star);
         public RowDefinition() { }
-        public RowDefinition(GridLength height) { Height = height; }
         public GridLength Height { get => (GridLength)GetValue(HeightProperty); set => SetValue(HeightProperty, value); }
     }
 
@@ -108,7 +104,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty WidthProperty = BindableProperty.Create(nameof(Width), typeof(GridLength), typeof(ColumnDefinition), GridLength.Star);
         public ColumnDefinition() { }
-        public ColumnDefinition(GridLength width) { Width = width; }
         public GridLength Width { get => (GridLength)GetValue(WidthProperty); set => SetValue(WidthProperty, value); }
     }
 
@@ -169,30 +164,11 @@ namespace Xamarin.Forms
         }
     }
 
-    public interface IAbsoluteList<T> : IList<T> where T : View
-    {
-        void Add(View view, Rectangle bounds, AbsoluteLayoutFlags flags = AbsoluteLayoutFlags.None);
-    }
-
     public class AbsoluteLayout : Layout<View>
     {
         public static readonly BindableProperty LayoutBoundsProperty = BindableProperty.CreateAttached("LayoutBounds", typeof(Rectangle), typeof(AbsoluteLayout), new Rectangle(0, 0, -1, -1));
         public static readonly BindableProperty LayoutFlagsProperty = BindableProperty.CreateAttached("LayoutFlags", typeof(AbsoluteLayoutFlags), typeof(AbsoluteLayout), AbsoluteLayoutFlags.None);
 
-        sealed class AbsoluteList : HookList<View>, IAbsoluteList<View>
-        {
-            public AbsoluteList(AbsoluteLayout a) : base(c => a.AddLogical(c), c => a.RemoveLogical(c)) { }
-            public void Add(View view, Rectangle bounds, AbsoluteLayoutFlags flags = AbsoluteLayoutFlags.None)
-            {
-                SetLayoutBounds(view, bounds);
-                SetLayoutFlags(view, flags);
-                Add(view);
-            }
-        }
-
-        internal override IList<View> CreateChildren() => new AbsoluteList(this);
-
-        public new IAbsoluteList<View> Children => (IAbsoluteList<View>)base.Children;
         public static Rectangle GetLayoutBounds(BindableObject bindable) => (Rectangle)bindable.GetValue(LayoutBoundsProperty);
         public static AbsoluteLayoutFlags GetLayoutFlags(BindableObject bindable) => (AbsoluteLayoutFlags)bindable.GetValue(LayoutFlagsProperty);
         public static void SetLayoutBounds(BindableObject bindable, Rectangle bounds) => bindable.SetValue(LayoutBoundsProperty, bounds);
@@ -223,13 +199,6 @@ namespace Xamarin.Forms
         public float CornerRadius { get => (float)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
     }
 
-    public class ScrolledEventArgs : EventArgs
-    {
-        public ScrolledEventArgs(double x, double y) { ScrollX = x; ScrollY = y; }
-        public double ScrollX { get; }
-        public double ScrollY { get; }
-    }
-
     [ContentProperty(nameof(Content))]
     public class ScrollView : Layout
     {
@@ -237,27 +206,14 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => { var sv = (ScrollView)b; sv.RemoveLogical(o as Element); sv.AddLogical(n as Element); });
         public static readonly BindableProperty OrientationProperty = BindableProperty.Create(nameof(Orientation), typeof(ScrollOrientation), typeof(ScrollView), ScrollOrientation.Vertical);
         public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create(nameof(HorizontalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ScrollView), ScrollBarVisibility.Default);
-        public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create(nameof(VerticalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ScrollView), ScrollBarVisibility.Default);
 
         public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
         public ScrollOrientation Orientation { get => (ScrollOrientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
         public ScrollBarVisibility HorizontalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); set => SetValue(HorizontalScrollBarVisibilityProperty, value); }
-        public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
-        public double ScrollX { get; private set; }
-        public double ScrollY { get; private set; }
         public Size ContentSize => Size.Zero;
 
-        public event EventHandler<ScrolledEventArgs> Scrolled;
-
-        public Task ScrollToAsync(double x, double y, bool animated)
-        {
-            ScrollX = x;
-            ScrollY = y;
-            Scrolled?.Invoke(this, new ScrolledEventArgs(x, y));
-            return Task.CompletedTask;
-        }
-
-        public Task ScrollToAsync(Element element, ScrollToPosition position, bool animated) => ScrollToAsync(ScrollX, ScrollY, animated);
+        public Task ScrollToAsync(double x, double y, bool animated) => Task.CompletedTask;
+        public Task ScrollToAsync(Element element, ScrollToPosition position, bool animated) => Task.CompletedTask;
     }
 
     public interface ISwipeItem { }
@@ -299,7 +255,6 @@ namespace Xamarin.Forms
         public SwipeItems LeftItems { get => (SwipeItems)GetValue(LeftItemsProperty); set => SetValue(LeftItemsProperty, value); }
 
         public void Open(OpenSwipeItem openSwipeItem, bool animated = true) => _open = openSwipeItem;
-        public void Close(bool animated = true) => _open = null;
 
         IEnumerable<Element> IDeviceView.VisibleChildren
         {
@@ -310,7 +265,5 @@ namespace Xamarin.Forms
                 if (items != null) foreach (var i in items.OfType<Element>()) yield return i;
             }
         }
-
-        bool IDeviceView.Tap(Element via) => false;
     }
 }

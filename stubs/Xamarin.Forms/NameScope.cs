@@ -8,7 +8,6 @@ namespace Xamarin.Forms.Internals
     {
         object FindByName(string name);
         void RegisterName(string name, object scopedElement);
-        void UnregisterName(string name);
     }
 
     public class NameScope : INameScope
@@ -24,8 +23,6 @@ namespace Xamarin.Forms.Internals
             if (_names.ContainsKey(name)) throw new ArgumentException($"An element with the key '{name}' already exists in NameScope", nameof(name));
             _names[name] = scopedElement;
         }
-
-        public void UnregisterName(string name) => _names.Remove(name);
 
         public static INameScope GetNameScope(BindableObject bindable) => (INameScope)bindable.GetValue(NameScopeProperty);
         public static void SetNameScope(BindableObject bindable, INameScope value) => bindable.SetValue(NameScopeProperty, value);

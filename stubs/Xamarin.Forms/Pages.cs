@@ -11,7 +11,6 @@ namespace Xamarin.Forms
     {
         static Application _current;
         Page _mainPage;
-        ResourceDictionary _resources;
         internal readonly List<Page> Modals = new List<Page>();
 
         public Application() { Current = this; }
@@ -39,31 +38,13 @@ namespace Xamarin.Forms
             }
         }
 
-        public ResourceDictionary Resources
-        {
-            get
-            {
-                if (_resources == null) Resources = new ResourceDictionary();
-                return _resources;
-            }
-            set
-            {
-                if (_resources != null) _resources.ValuesChanged -= TreeChanged;
-                _resources = value;
-                if (value != null) value.ValuesChanged += TreeChanged;
-                TreeChanged();
-            }
-        }
-
-        internal override ResourceDictionary OwnResources => _resources;
+        public ResourceDictionary Resources { get => GetResources(); set => SetResources(value); }
 
         protected virtual void OnStart() { }
         protected virtual void OnSleep() { }
         protected virtual void OnResume() { }
 
         internal void SendStart() => OnStart();
-        internal void SendSleep() => OnSleep();
-        internal void SendResume() => OnResume();
 
         // The page on screen at the top: the last modal page, else the main page.
         internal Page TopPage => Modals.Count > 0 ? Modals[Modals.Count - 1] : _mainPage;
@@ -90,20 +71,14 @@ namespace Xamarin.Forms
 
     public interface INavigation
     {
-        IReadOnlyList<Page> ModalStack { get; }
         IReadOnlyList<Page> NavigationStack { get; }
-        void InsertPageBefore(Page page, Page before);
         Task<Page> PopAsync();
         Task<Page> PopAsync(bool animated);
         Task<Page> PopModalAsync();
         Task<Page> PopModalAsync(bool animated);
-        Task PopToRootAsync();
-        Task PopToRootAsync(bool animated);
         Task PushAsync(Page page);
         Task PushAsync(Page page, bool animated);
-        Task PushModalAsync(Page page);
         Task PushModalAsync(Page page, bool animated);
-        void RemovePage(Page page);
     }
 
     // The navigation of a NavigationPage (its stack) or of the window (modal pages only).
@@ -115,30 +90,19 @@ namespace Xamarin.Forms
 
         static Application App => Application.Current ?? throw new InvalidOperationException("There is no Application.");
         NavigationPage Nav => _nav ?? throw new InvalidOperationException("PushAsync is not supported globally on Android, please use a NavigationPage.");
-
-        public IReadOnlyList<Page> ModalStack => Application.Current?.Modals.ToList() ?? new List<Page>();
         public IReadOnlyList<Page> NavigationStack => _nav?.Stack.ToList() ?? new List<Page>();
-        public void InsertPageBefore(Page page, Page before) => Nav.InsertPageBefore(page, before);
         public Task<Page> PopAsync() => PopAsync(true);
         public Task<Page> PopAsync(bool animated) => Nav.PopAsync(animated);
         public Task<Page> PopModalAsync() => PopModalAsync(true);
         public Task<Page> PopModalAsync(bool animated) => Task.FromResult(App.PopModal());
-        public Task PopToRootAsync() => PopToRootAsync(true);
-        public Task PopToRootAsync(bool animated) => Nav.PopToRootAsync(animated);
         public Task PushAsync(Page page) => PushAsync(page, true);
         public Task PushAsync(Page page, bool animated) => Nav.PushAsync(page, animated);
-        public Task PushModalAsync(Page page) => PushModalAsync(page, true);
         public Task PushModalAsync(Page page, bool animated) { App.PushModal(page); return Task.CompletedTask; }
-        public void RemovePage(Page page) => Nav.RemovePage(page);
     }
 
     public class Page : VisualElement, IDeviceView
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Page), null);
-        public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(Page), null);
-        public static readonly BindableProperty BackgroundImageSourceProperty = BindableProperty.Create(nameof(BackgroundImageSource), typeof(ImageSource), typeof(Page), null);
-        public static readonly BindableProperty IsBusyProperty = BindableProperty.Create(nameof(IsBusy), typeof(bool), typeof(Page), false);
-        public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Page), default(Thickness));
 
         internal bool HasAppeared;
 
@@ -148,14 +112,7 @@ namespace Xamarin.Forms
         }
 
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
-        public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
-        public ImageSource BackgroundImageSource { get => (ImageSource)GetValue(BackgroundImageSourceProperty); set => SetValue(BackgroundImageSourceProperty, value); }
-        public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
-        public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public IList<ToolbarItem> ToolbarItems { get; }
-
-        public event EventHandler Appearing;
-        public event EventHandler Disappearing;
 
         protected virtual void OnAppearing() { }
         protected virtual void OnDisappearing() { }
@@ -167,7 +124,6 @@ namespace Xamarin.Forms
             if (HasAppeared) return;
             HasAppeared = true;
             OnAppearing();
-            Appearing?.Invoke(this, EventArgs.Empty);
             ShownPage?.SendAppearing();
         }
 
@@ -177,7 +133,6 @@ namespace Xamarin.Forms
             HasAppeared = false;
             ShownPage?.SendDisappearing();
             OnDisappearing();
-            Disappearing?.Invoke(this, EventArgs.Empty);
         }
 
         public bool SendBackButtonPressed() => OnBackButtonPressed();
@@ -197,17 +152,7 @@ namespace Xamarin.Forms
         public async Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
             => await DeviceHost.Request("alert", title, message, accept, cancel) == accept;
 
-        public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons)
-        {
-            var all = new List<string>();
-            if (destruction != null) all.Add(destruction);
-            all.AddRange(buttons ?? new string[0]);
-            if (cancel != null) all.Add(cancel);
-            return DeviceHost.Request("sheet", title, null, all.ToArray());
-        }
-
         IEnumerable<Element> IDeviceView.VisibleChildren => ToolbarItems.Cast<Element>().Concat(LogicalChildren);
-        bool IDeviceView.Tap(Element via) => false;
     }
 
     public class TemplatedPage : Page { }
@@ -224,7 +169,6 @@ namespace Xamarin.Forms
     public class NavigationPage : Page
     {
         public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
-        public static readonly BindableProperty HasBackButtonProperty = BindableProperty.CreateAttached("HasBackButton", typeof(bool), typeof(NavigationPage), true);
         public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create(nameof(BarBackgroundColor), typeof(Color), typeof(NavigationPage), Color.Default);
         public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create(nameof(BarTextColor), typeof(Color), typeof(NavigationPage), Color.Default);
 
@@ -242,16 +186,11 @@ namespace Xamarin.Forms
         public Color BarBackgroundColor { get => (Color)GetValue(BarBackgroundColorProperty); set => SetValue(BarBackgroundColorProperty, value); }
         public Color BarTextColor { get => (Color)GetValue(BarTextColorProperty); set => SetValue(BarTextColorProperty, value); }
         public Page CurrentPage => Stack.Count == 0 ? null : Stack[Stack.Count - 1];
-        public Page RootPage => Stack.Count == 0 ? null : Stack[0];
 
         public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
         public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
-        public static bool GetHasBackButton(Page page) => (bool)page.GetValue(HasBackButtonProperty);
-        public static void SetHasBackButton(Page page, bool value) => page.SetValue(HasBackButtonProperty, value);
 
         internal override Page ShownPage => CurrentPage;
-
-        public Task PushAsync(Page page) => PushAsync(page, true);
 
         public Task PushAsync(Page page, bool animated)
         {
@@ -279,33 +218,6 @@ namespace Xamarin.Forms
             RemoveLogical(page);
             if (HasAppeared) CurrentPage.SendAppearing();
             return Task.FromResult(page);
-        }
-
-        public Task PopToRootAsync() => PopToRootAsync(true);
-
-        public Task PopToRootAsync(bool animated)
-        {
-            if (Stack.Count <= 1) return Task.CompletedTask;
-            CurrentPage.SendDisappearing();
-            foreach (var p in Stack.Skip(1).ToList()) { Stack.Remove(p); RemoveLogical(p); }
-            if (HasAppeared) CurrentPage.SendAppearing();
-            return Task.CompletedTask;
-        }
-
-        internal void InsertPageBefore(Page page, Page before)
-        {
-            var i = Stack.IndexOf(before);
-            if (i < 0) throw new ArgumentException("before must be a child of the NavigationPage", nameof(before));
-            if (Stack.Contains(page)) throw new ArgumentException("Cannot insert page which is already in the navigation stack");
-            Stack.Insert(i, page);
-            AddLogical(page);
-        }
-
-        internal void RemovePage(Page page)
-        {
-            if (page == CurrentPage) { PopAsync(); return; }
-            if (!Stack.Remove(page)) throw new ArgumentException("Page to remove must be contained on this Navigation Page");
-            RemoveLogical(page);
         }
 
         protected override bool OnBackButtonPressed()

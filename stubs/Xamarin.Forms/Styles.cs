@@ -11,7 +11,6 @@ namespace Xamarin.Forms
     {
         public BindableProperty Property { get; set; }
         public object Value { get; set; }
-        public string TargetName { get; set; }
 
         internal void Apply(BindableObject target, object owner, int rank)
         {
@@ -24,9 +23,6 @@ namespace Xamarin.Forms
     [ContentProperty(nameof(Setters))]
     public sealed class Style
     {
-        public Style() { }
-        public Style(Type targetType) { TargetType = targetType; }
-
         public Type TargetType { get; set; }
         public Style BasedOn { get; set; }
         public bool ApplyToDerivedTypes { get; set; }
@@ -53,7 +49,6 @@ namespace Xamarin.Forms
 
         public Type TargetType { get; set; }
         public IList<Setter> Setters { get; } = new List<Setter>();
-        public bool IsSealed { get; private set; }
 
         // One attached target: the condition is watched and the setters go on and off with it.
         internal sealed class Watch
@@ -65,7 +60,6 @@ namespace Xamarin.Forms
 
         void IAttachedObject.AttachTo(BindableObject bindable)
         {
-            IsSealed = true;
             var w = new Watch { Target = bindable };
             _watches[bindable] = w;
             Start(w);
@@ -139,15 +133,12 @@ namespace Xamarin.Forms
     {
         public string Name { get; set; }
         public IList<Setter> Setters { get; } = new List<Setter>();
-        public Type TargetType { get; set; }
     }
 
     [ContentProperty(nameof(States))]
     public sealed class VisualStateGroup
     {
-        public string Name { get; set; }
         public IList<VisualState> States { get; } = new List<VisualState>();
-        public Type TargetType { get; set; }
     }
 
     public class VisualStateGroupList : Collection<VisualStateGroup> { }

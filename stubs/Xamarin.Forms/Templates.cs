@@ -17,7 +17,6 @@ namespace Xamarin.Forms
         Func<object> _load;
 
         internal ElementTemplate() { }
-        internal ElementTemplate(Type type) : this(() => Activator.CreateInstance(type)) { }
         internal ElementTemplate(Func<object> loadTemplate) { _load = loadTemplate ?? throw new ArgumentNullException(nameof(loadTemplate)); }
 
         Func<object> IDataTemplate.LoadTemplate { get => _load; set => _load = value; }
@@ -33,7 +32,6 @@ namespace Xamarin.Forms
     public class DataTemplate : ElementTemplate
     {
         public DataTemplate() { }
-        public DataTemplate(Type type) : base(type) { }
         public DataTemplate(Func<object> loadTemplate) : base(loadTemplate) { }
     }
 
@@ -145,6 +143,5 @@ namespace Xamarin.Forms
         public static DataTemplate GetItemTemplate(BindableObject b) => (DataTemplate)b.GetValue(ItemTemplateProperty);
         public static void SetItemTemplate(BindableObject b, DataTemplate value) => b.SetValue(ItemTemplateProperty, value);
         public static DataTemplateSelector GetItemTemplateSelector(BindableObject b) => (DataTemplateSelector)b.GetValue(ItemTemplateSelectorProperty);
-        public static void SetItemTemplateSelector(BindableObject b, DataTemplateSelector value) => b.SetValue(ItemTemplateSelectorProperty, value);
     }
 }

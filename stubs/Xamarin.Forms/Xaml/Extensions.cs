@@ -17,11 +17,6 @@ namespace Xamarin.Forms.Xaml
     public class XamlParseException : Exception
     {
         public XamlParseException(string message, IXmlLineInfo xmlInfo, Exception innerException = null)
-            : base(xmlInfo != null && xmlInfo.HasLineInfo() ? $"Position {xmlInfo.LineNumber}:{xmlInfo.LinePosition}. {message}" : message, innerException)
-        {
-            XmlInfo = xmlInfo;
-        }
-
-        public IXmlLineInfo XmlInfo { get; }
+            : base(xmlInfo != null && xmlInfo.HasLineInfo() ? $"Position {xmlInfo.LineNumber}:{xmlInfo.LinePosition}. {message}" : message, innerException) { }
     }
 }

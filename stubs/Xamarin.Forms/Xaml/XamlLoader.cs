@@ -405,27 +405,7 @@ namespace Xamarin.Forms.Xaml
             add.Invoke(collection, new[] { item });
         }
 
-        static string ContentPropertyName(Type type)
-        {
-            foreach (var attr in type.GetCustomAttributes(true))
-                if (attr.GetType().Name == "ContentPropertyAttribute")
-                    return (string)attr.GetType().GetProperty("Name")?.GetValue(attr);
-            for (var t = type; t != null; t = t.BaseType)
-            {
-                var n = t.Name;
-                if (n == "Layout`1" || n == "StackLayout" || n == "Grid" || n == "AbsoluteLayout" || n == "FlexLayout") return "Children";
-                if (n == "ContentPage" || n == "ContentView" || n == "ScrollView" || n == "SwipeView" || n == "SwipeItemView"
-                    || n == "TabViewItem" || n == "Expander" || n == "RadioButton") return "Content";
-                if (n == "ViewCell") return "View";
-                if (n == "FormattedString") return "Spans";
-                if (n == "Style" || n == "TriggerBase" || n == "VisualState") return "Setters";
-                if (n == "VisualStateGroup") return "States";
-                if (n == "GradientBrush") return "GradientStops";
-                if (n == "TabView") return "TabItems";
-                if (n == "Label" || n == "Span" || n == "Button" || n == "Entry" || n == "Editor") return "Text";
-            }
-            return null;
-        }
+        static string ContentPropertyName(Type type) => type.GetCustomAttribute<ContentPropertyAttribute>(true)?.Name;
 
         internal sealed class NoValue
         {

@@ -96,30 +96,10 @@ namespace Xamarin.Forms.Xaml
                 return value;
             if (value is string s)
                 return ConvertFrom(s, type, e);
-            if (type.IsInstanceOfType(value))
-                return value;
-            var target = Nullable.GetUnderlyingType(type) ?? type;
-            if (target.IsInstanceOfType(value))
-                return value;
-            var op = target.GetMethods(BindingFlags.Public | BindingFlags.Static).Concat(value.GetType().GetMethods(BindingFlags.Public | BindingFlags.Static))
-                .FirstOrDefault(m => (m.Name == "op_Implicit" || m.Name == "op_Explicit") && target.IsAssignableFrom(m.ReturnType)
-                    && m.GetParameters()[0].ParameterType.IsInstanceOfType(value));
-            if (op != null)
-                return op.Invoke(null, new[] { value });
-            if (value is Color c && typeof(Brush).IsAssignableFrom(target))
-                return new SolidColorBrush(c);
-            if (value is IConvertible && (target.IsPrimitive || target == typeof(decimal)))
-                return System.Convert.ChangeType(value, target, Inv);
-            return value;
+            return Conversion.TryTo(value, type, out var converted) ? converted : value;
         }
 
         // -- strings to values --------------------------------------------------------------------------------
-
-        static readonly Dictionary<string, double> NamedSizes = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase)
-        {
-            ["Default"] = 14, ["Micro"] = 10, ["Small"] = 14, ["Medium"] = 17, ["Large"] = 22,
-            ["Body"] = 16, ["Header"] = 96, ["Title"] = 24, ["Subtitle"] = 16, ["Caption"] = 12,
-        };
 
         object ConvertFrom(string s, Type type, XElement e)
         {
@@ -133,8 +113,8 @@ namespace Xamarin.Forms.Xaml
                 return Enum.Parse(type, s.Replace(" ", ""), true);
             if (type == typeof(bool))
                 return bool.Parse(s);
-            if (type == typeof(double) && !double.TryParse(s, NumberStyles.Float, Inv, out _) && NamedSizes.TryGetValue(s, out var size))
-                return size;
+            if (type == typeof(double) && !double.TryParse(s, NumberStyles.Float, Inv, out _) && Enum.TryParse(s, true, out NamedSize size))
+                return Device.GetNamedSize(size, null);
             if (type.IsPrimitive || type == typeof(decimal))
                 return System.Convert.ChangeType(s, type, Inv);
             if (type == typeof(TimeSpan))
@@ -166,21 +146,11 @@ namespace Xamarin.Forms.Xaml
                 return new Point(v[0], v[1]);
             }
             if (type == typeof(GridLength))
-                return ParseGridLength(s);
+                return GridLengths.Parse(s).Single();
             if (type == typeof(RowDefinitionCollection))
-            {
-                var rows = new RowDefinitionCollection();
-                foreach (var part in s.Split(','))
-                    rows.Add(new RowDefinition { Height = ParseGridLength(part.Trim()) });
-                return rows;
-            }
+                return new RowDefinitionCollectionTypeConverter().ConvertFromInvariantString(s);
             if (type == typeof(ColumnDefinitionCollection))
-            {
-                var columns = new ColumnDefinitionCollection();
-                foreach (var part in s.Split(','))
-                    columns.Add(new ColumnDefinition { Width = ParseGridLength(part.Trim()) });
-                return columns;
-            }
+                return new ColumnDefinitionCollectionTypeConverter().ConvertFromInvariantString(s);
             if (type == typeof(LayoutOptions) || type == typeof(Keyboard) || type == typeof(IVisual))
                 return StaticNamed(type == typeof(IVisual) ? typeof(VisualMarker) : type, s, e);
             if (typeof(Brush).IsAssignableFrom(type))
@@ -210,30 +180,12 @@ namespace Xamarin.Forms.Xaml
 
         static double[] Numbers(string s) => s.Split(',').Select(p => double.Parse(p.Trim(), NumberStyles.Float, Inv)).ToArray();
 
-        static GridLength ParseGridLength(string s)
-        {
-            if (string.Equals(s, "auto", StringComparison.OrdinalIgnoreCase))
-                return GridLength.Auto;
-            if (s.EndsWith("*"))
-                return s.Length == 1 ? GridLength.Star : new GridLength(double.Parse(s.Substring(0, s.Length - 1), NumberStyles.Float, Inv), GridUnitType.Star);
-            return new GridLength(double.Parse(s, NumberStyles.Float, Inv));
-        }
-
         static Color ParseColor(string s, XElement e)
         {
-            if (s.StartsWith("#"))
-            {
-                var hex = s.Substring(1);
-                if (hex.Length == 3 || hex.Length == 4)
-                    hex = string.Concat(hex.Select(ch => new string(ch, 2)));
-                if (hex.Length == 6)
-                    hex = "FF" + hex;
-                if (hex.Length != 8)
-                    throw new XamlParseException($"\"{s}\" is no colour", e);
-                int Byte(int i) => int.Parse(hex.Substring(i, 2), NumberStyles.HexNumber, Inv);
-                return new Color(Byte(2) / 255.0, Byte(4) / 255.0, Byte(6) / 255.0, Byte(0) / 255.0);
-            }
-            return (Color)StaticNamed(typeof(Color), s, e);
+            var c = Color.Parse(s);
+            if (c.IsDefault && !s.Equals("Default", StringComparison.OrdinalIgnoreCase))
+                throw new XamlParseException($"\"{s}\" is no colour", e);
+            return c;
         }
 
         static object StaticNamed(Type type, string name, XElement e)
