@@ -14,24 +14,11 @@ namespace ValvaLia.Tests
 {
     // Start-up, tutorial, log-in, guest, register, profile, password, log-out and account deletion (issue 9),
     // driven on the phone as a user drives them; the phone has seen the tutorial once, so Login() (no saved user) starts at the Login page.
-    public class AcessoTests : IDisposable
+    public class AcessoTests : NovoAparelho
     {
-        readonly Util.IUsuarioLocal usuarioLocal = Util.Global.IUsuario;
-        readonly string pasta = Directory.CreateTempSubdirectory("valvalia-acesso-").FullName;
-        readonly Device.Phone phone = new Device.Phone();
-
         public AcessoTests()
         {
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", pasta);
             phone.Start();
-        }
-
-        public void Dispose()
-        {
-            DeviceHost.Reset();
-            eCommerce.Global.FirebaseToken = null;
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Ambiente.PastaDados);
-            Util.Global.IUsuario = usuarioLocal;
         }
 
         string Login()
@@ -45,20 +32,7 @@ namespace ValvaLia.Tests
         string Entrar(string login, string senha)
         {
             Login();
-            phone.Do($"type entryEmail {login}");
-            phone.Do($"type entrySenha {senha}");
-            return phone.Do("tap Entrar");
-        }
-
-        // A new customer, registered on the server only; returns his e-mail (password 2468).
-        static async Task<string> NovoCadastro()
-        {
-            var cpf = Ambiente.CpfAleatorio();
-            var cliente = await Api.Cliente.CadastrarPostAsync(new Model.Cliente
-            {
-                Nome = "Teste", Cpf = cpf, Email = $"teste{cpf}@valvalia.com.br", Senha = "2468", Celular = "0", CdEmpresa = Ambiente.CdEmpresa
-            });
-            return cliente.Email;
+            return EntrarNoLogin(login, senha);
         }
 
         static Model.Usuario Salvo => Util.Global.IUsuario.BuscarUsuarioLocal();
@@ -134,7 +108,7 @@ namespace ValvaLia.Tests
         [Fact]
         public async Task EsqueciMinhaSenhaTrocaASenhaDoCadastro()
         {
-            var email = await NovoCadastro();
+            var email = (await Ambiente.NovoCadastro()).Email;
             Login();
             Assert.Contains("-- alert: Redefinir senha\nFavor informar um e-mail ou CPF válido!", phone.Do("tap \"Esqueci minha senha\""));
             phone.Do("answer OK");

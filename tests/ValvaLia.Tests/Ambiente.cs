@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using Model;
+using Xamarin.Forms.Internals;
 using Xunit;
 
 // The app's state is static (Util.Global, Api.Servico's base address): tests run one at a time.
@@ -32,26 +34,14 @@ namespace ValvaLia.Tests
             Util.Global.IUsuario ??= new UsuarioEmMemoria();
         }
 
-        // Logs in as the app does (SHA1 of the password; a valid CPF goes in Cpf, else Email) and makes it the current user.
-        public static async Task<Model.Usuario> Logar(string emailOuCpf, string senha)
-        {
-            var cpf = Util.Rotinas.CpfValido(emailOuCpf);
-            var usuario = await Api.Usuario.UsuarioPostAsync(new Model.Usuario
-            {
-                Email = cpf ? null : emailOuCpf,
-                Cpf = cpf ? Util.Rotinas.RetiraCaracteresNaoNumericos(emailOuCpf) : null,
-                Senha = Util.Rotinas.SHA1(senha),
-                CdEmpresa = CdEmpresa
-            }, true);
-            Util.Global.UsuarioGlobal = usuario;
-            return usuario;
-        }
+        // Logs in as the app does (ViewModelBase.Logar: SHA1 of the password; a valid CPF goes in Cpf, else Email) and makes it the current user.
+        public static Task<Usuario> Logar(string emailOuCpf, string senha) => new eCommerce.ViewModel.ViewModelBase().Logar(emailOuCpf, senha, CdEmpresa);
 
-        // Registers a new customer (no points, no orders, no address) and logs in as him.
-        public static async Task<Model.Usuario> NovoCliente()
+        // Registers a new customer (no points, no orders, no address; password 2468) on the server only.
+        public static Task<Cliente> NovoCadastro()
         {
             var cpf = CpfAleatorio();
-            var cliente = await Api.Cliente.CadastrarPostAsync(new Model.Cliente
+            return Api.Cliente.CadastrarPostAsync(new Cliente
             {
                 Nome = "Teste",
                 NomeCompleto = "Cliente de Teste",
@@ -61,7 +51,57 @@ namespace ValvaLia.Tests
                 Celular = "0",
                 CdEmpresa = CdEmpresa
             });
+        }
+
+        // Registers a new customer and logs in as him.
+        public static async Task<Usuario> NovoCliente()
+        {
+            var cliente = await NovoCadastro();
             return await Logar(cliente.Email, cliente.Senha);
+        }
+
+        // A new address of the current customer in São Paulo (by default "Casa", served by branch 1).
+        public static Task<Endereco> NovoEndereco(string nome = "Casa", string cep = "01310-100", string bairro = "Bela Vista", string logradouro = "Avenida Paulista") =>
+            Api.Endereco.EnderecoPostAsync(new Endereco
+            {
+                NomeEndereco = nome, Cep = cep, Estado = "SP", Cidade = "São Paulo", CdMunicipio = 3550308,
+                Bairro = bairro, Logradouro = logradouro, Numero = "10"
+            });
+
+        // Opens the cart at branch 1 for the address, holding the items given.
+        public static async Task AbrirCarrinho(int cdEndereco, params (string nome, int qt)[] itens)
+        {
+            await Api.Ecommerce.IniciarCarrinhoPostAsync(new EcomPedidoInfo { CdClienteEndereco = cdEndereco, CdFilialEcom = 1 });
+            foreach (var (nome, qt) in itens)
+                await Colocar(nome, qt);
+        }
+
+        // A new address "Casa" served by branch 1 and the cart open there with the items given; the address.
+        public static async Task<int> CarrinhoEmCasa(params (string nome, int qt)[] itens)
+        {
+            var casa = await NovoEndereco();
+            Assert.Equal(1, casa.CdFilialEcom);
+            await AbrirCarrinho(casa.CdEndereco.Value, itens);
+            return casa.CdEndereco.Value;
+        }
+
+        // Adds qt of the first product of branch 1 found by the name to the cart.
+        public static async Task Colocar(string nome, int qt)
+        {
+            var produto = (await Api.Ecommerce.ListaProdutosGetAsync(CdEmpresa, 1, new EcomFiltro { Produto = nome })).First();
+            produto.QtdInteira = qt;
+            await Api.Ecommerce.EnviarProdutoPostAsync(produto, 1);
+        }
+
+        // The order of what the cart holds, in cash (change for R$ 100), in branch 1's first delivery window; its number.
+        public static async Task<string> Pedir(int cdEndereco)
+        {
+            var janela = (await Api.Ecommerce.ListaJanelasEntrega_v2_GetAsync(1, cdEndereco)).First().Janelas.First();
+            return await Api.Ecommerce.EfetuarPedidoComInfoPostAsync(new EcomPedidoInfo
+            {
+                CdFormaPagamento = 1, NmFormaPagamento = "Dinheiro", VlTroco = 100, AceitaTroca = 1, cdOrigem = 1,
+                CdEntrega = janela.CdEntrega, CdJanela = janela.CdJanela, HrCombinada = janela.DtInicio, HrCombinadaFim = janela.DtFim
+            });
         }
 
         public static string CpfAleatorio()
@@ -77,13 +117,62 @@ namespace ValvaLia.Tests
 
         class UsuarioEmMemoria : Util.IUsuarioLocal
         {
-            Model.Usuario usuario;
+            Usuario usuario;
 
-            public Model.Usuario BuscarUsuarioLocal() => usuario;
+            public Usuario BuscarUsuarioLocal() => usuario;
 
-            public void SalvarUsuarioLocal(Model.Usuario u) => usuario = u;
+            public void SalvarUsuarioLocal(Usuario u) => usuario = u;
 
             public void ExcluirUsuarioLocal() => usuario = null;
         }
+    }
+
+    // A test on a new phone: its own data folder (ECOM_APP_DATA), no address or filter chosen; afterwards the device is
+    // reset and the data folder, the user store and the push token are as before.
+    public abstract class NovoAparelho : IDisposable
+    {
+        readonly Util.IUsuarioLocal usuarioLocal = Util.Global.IUsuario;
+        protected readonly string pasta;
+        protected readonly Device.Phone phone = new Device.Phone();
+
+        protected NovoAparelho()
+        {
+            pasta = Directory.CreateTempSubdirectory("valvalia-" + GetType().Name + "-").FullName;
+            Environment.SetEnvironmentVariable("ECOM_APP_DATA", pasta);
+            eCommerce.Global.EcomEndereco = null;
+            eCommerce.Global.EcomFiltro = null;
+        }
+
+        public void Dispose()
+        {
+            DeviceHost.Reset();
+            eCommerce.Global.FirebaseToken = null;
+            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Ambiente.PastaDados);
+            Util.Global.IUsuario = usuarioLocal;
+        }
+
+        // Runs the commands on the phone; the screen after the last.
+        protected string Do(params string[] comandos)
+        {
+            string tela = null;
+            foreach (var comando in comandos)
+                tela = phone.Do(comando);
+            return tela;
+        }
+
+        // Starts the app twice (the tutorial, then no saved user): the Login page.
+        protected string PassarDoTutorial()
+        {
+            phone.Start();
+            var tela = phone.Start();
+            Assert.StartsWith("== Login ==", tela);
+            return tela;
+        }
+
+        // On the Login page: types the e-mail or CPF and the password and taps Entrar; the screen after.
+        protected string EntrarNoLogin(string login, string senha = "2468") => Do("type entryEmail " + login, "type entrySenha " + senha, "tap Entrar");
+
+        // The current user's main tabs, opened as the log-in opens them.
+        protected static void AbrirAbas() => DeviceHost.Run(() => { eCommerce.Global.NavigationService.NavigateToTabMainPage(false); });
     }
 }

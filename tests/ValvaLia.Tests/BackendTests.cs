@@ -31,14 +31,7 @@ namespace ValvaLia.Tests
         static async Task<int> ClienteComCarrinho()
         {
             await Ambiente.NovoCliente();
-            var endereco = await Api.Endereco.EnderecoPostAsync(new Endereco
-            {
-                NomeEndereco = "Casa", Cep = "01310-100", Estado = "SP", Cidade = "São Paulo", CdMunicipio = 3550308,
-                Bairro = "Bela Vista", Logradouro = "Avenida Paulista", Numero = "10"
-            });
-            Assert.Equal(1, endereco.CdFilialEcom);
-            await Api.Ecommerce.IniciarCarrinhoPostAsync(new EcomPedidoInfo { CdClienteEndereco = endereco.CdEndereco, CdFilialEcom = 1, RetiraNaLoja = false, EntregaExpressa = false });
-            return endereco.CdEndereco.Value;
+            return await Ambiente.CarrinhoEmCasa();
         }
 
         static async Task<EcomProduto> Produto(string nome)
@@ -82,17 +75,10 @@ namespace ValvaLia.Tests
         public async Task PedidoDoCarrinhoApareceNosPedidosESomaPontos()
         {
             var cdEndereco = await ClienteComCarrinho();
-            var arroz = await Produto("arroz");
-            arroz.QtdInteira = 3;
-            await Api.Ecommerce.EnviarProdutoPostAsync(arroz, 1);
+            await Ambiente.Colocar("arroz", 3);
             var carrinho = await Api.Ecommerce.CarrinhoGetAsync();
-            var janela = (await Api.Ecommerce.ListaJanelasEntrega_v2_GetAsync(1, cdEndereco)).First().Janelas.First();
 
-            await Api.Ecommerce.EfetuarPedidoComInfoPostAsync(new EcomPedidoInfo
-            {
-                CdFormaPagamento = 1, NmFormaPagamento = "Dinheiro", VlTroco = 100, AceitaTroca = 1, cdOrigem = 1,
-                CdEntrega = janela.CdEntrega, CdJanela = janela.CdJanela, HrCombinada = janela.DtInicio, HrCombinadaFim = janela.DtFim
-            });
+            await Ambiente.Pedir(cdEndereco);
 
             var pedido = Assert.Single(await Api.Ecommerce.ListaPedidosComItensGetAsync(1, 5));
             Assert.Equal(carrinho.CdPedido, pedido.CdPedido);

@@ -1,74 +1,23 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Model;
-using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace ValvaLia.Tests
 {
     // Home, banners, coupons, catalogue, offers, bought before, favourites and product detail (issue 10),
     // driven on the phone as a user does, by a new customer whose cart is open at branch 1.
-    public class CatalogoTests : IDisposable
+    public class CatalogoTests : NovoAparelho
     {
-        readonly Util.IUsuarioLocal usuarioLocal = Util.Global.IUsuario;
-        Device.Phone phone;
         int cdEndereco;
 
-        public CatalogoTests()
-        {
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Directory.CreateTempSubdirectory("valvalia-catalogo-").FullName);
-            eCommerce.Global.EcomEndereco = null;
-            eCommerce.Global.EcomFiltro = null;
-        }
-
-        public void Dispose()
-        {
-            DeviceHost.Reset();
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Ambiente.PastaDados);
-            Util.Global.IUsuario = usuarioLocal;
-        }
-
-        // Logs the customer in on a new phone (past the tutorial); returns the home tab.
+        // Logs the customer in on the phone (past the tutorial); returns the home tab.
         async Task<string> Entrar()
         {
             var usuario = await Ambiente.NovoCliente();
-            var endereco = await Api.Endereco.EnderecoPostAsync(new Endereco
-            {
-                NomeEndereco = "Casa", Cep = "01310-100", Estado = "SP", Cidade = "São Paulo", CdMunicipio = 3550308,
-                Bairro = "Bela Vista", Logradouro = "Avenida Paulista", Numero = "10"
-            });
-            cdEndereco = endereco.CdEndereco.Value;
-            await Api.Ecommerce.IniciarCarrinhoPostAsync(new EcomPedidoInfo { CdClienteEndereco = cdEndereco, CdFilialEcom = 1 });
-            phone = new Device.Phone();
-            phone.Start();
-            phone.Start();
-            phone.Do("type entryEmail " + usuario.Cpf);
-            phone.Do("type entrySenha 2468");
-            return phone.Do("tap Entrar");
-        }
-
-        string Do(string comando) => phone.Do(comando);
-
-        // An order (by cash, in the first delivery window) of what the cart holds.
-        async Task Pedir(params (string nome, int qt)[] itens)
-        {
-            foreach (var (nome, qt) in itens)
-                await Colocar(nome, qt);
-            var janela = (await Api.Ecommerce.ListaJanelasEntrega_v2_GetAsync(1, cdEndereco)).First().Janelas.First();
-            await Api.Ecommerce.EfetuarPedidoComInfoPostAsync(new EcomPedidoInfo
-            {
-                CdFormaPagamento = 1, NmFormaPagamento = "Dinheiro", VlTroco = 100, AceitaTroca = 1, cdOrigem = 1,
-                CdEntrega = janela.CdEntrega, CdJanela = janela.CdJanela, HrCombinada = janela.DtInicio, HrCombinadaFim = janela.DtFim
-            });
-        }
-
-        static async Task Colocar(string nome, int qt)
-        {
-            var produto = (await Api.Ecommerce.ListaProdutosGetAsync(Ambiente.CdEmpresa, 1, new EcomFiltro { Produto = nome })).First();
-            produto.QtdInteira = qt;
-            await Api.Ecommerce.EnviarProdutoPostAsync(produto, 1);
+            cdEndereco = await Ambiente.CarrinhoEmCasa();
+            PassarDoTutorial();
+            return EntrarNoLogin(usuario.Cpf);
         }
 
         [Fact]
@@ -182,7 +131,9 @@ namespace ValvaLia.Tests
         public async Task JaCompreiListaOQueOClienteJaPediu()
         {
             await Entrar();
-            await Pedir(("arroz", 3), ("leite integral", 2));
+            await Ambiente.Colocar("arroz", 3);
+            await Ambiente.Colocar("leite integral", 2);
+            await Ambiente.Pedir(cdEndereco);
             Do("tap Comprar");
             var tela = Do("tap \"Já Comprei\"");
             Assert.Contains("Arroz branco tipo 1 5 kg", tela);
@@ -232,9 +183,9 @@ namespace ValvaLia.Tests
         public async Task QuantidadeNaoPassaDe99NemDoDisponivel()
         {
             await Entrar();
-            await Colocar("mineral", 99);
-            await Colocar("ração", 15);
-            await Colocar("alface", 20);
+            await Ambiente.Colocar("mineral", 99);
+            await Ambiente.Colocar("ração", 15);
+            await Ambiente.Colocar("alface", 20);
             Do("tap Comprar");
             Do("type \"Pesquise seu Produto\" mineral");
             Do("enter \"Pesquise seu Produto\"");

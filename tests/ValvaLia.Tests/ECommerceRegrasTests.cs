@@ -14,7 +14,7 @@ namespace ValvaLia.Tests
 {
     // The rules of 001's own classes (issue 5), through the view-models that use them, on the Forms stand-in's phone:
     // dialogs are the real MessageService's alerts; navigation is recorded.
-    public class ECommerceRegrasTests
+    public class ECommerceRegrasTests : NovoAparelho
     {
         public class Navegacao : DispatchProxy
         {
@@ -38,50 +38,36 @@ namespace ValvaLia.Tests
             Global.NavigationService = nav;
             Global.MessageService = new eCommerce.Views.Implementacao.MessageService();
             Global.CdEmpresa = Ambiente.CdEmpresa;
-            Global.EcomEndereco = null;
-            Global.EcomFiltro = null;
         }
 
         [Fact]
         public void SenhaErradaMostraAMensagemDoServidorENaoGuardaUsuario()
         {
-            var anterior = Util.Global.IUsuario;
             Util.Global.IUsuario = new eCommerce.Dal.UsuarioLocal();
-            try
-            {
-                var login = DeviceHost.Run(() => new LoginViewModel(Ambiente.CdEmpresa));
-                login.Email = "529.982.247-25";
-                login.Senha = "1234";
-                DeviceHost.Run(() => login.LoginCommand.Execute(null));
-                Assert.Equal("52998224725", Util.Global.IUsuario.BuscarUsuarioLocal()?.Cpf);
+            var login = DeviceHost.Run(() => new LoginViewModel(Ambiente.CdEmpresa));
+            login.Email = "529.982.247-25";
+            login.Senha = "1234";
+            DeviceHost.Run(() => login.LoginCommand.Execute(null));
+            Assert.Equal("52998224725", Util.Global.IUsuario.BuscarUsuarioLocal()?.Cpf);
 
-                login = DeviceHost.Run(() => new LoginViewModel(Ambiente.CdEmpresa));
-                login.Email = "maria@valvalia.com.br";
-                login.Senha = "4321";
-                DeviceHost.Run(() => login.LoginCommand.Execute(null));
+            login = DeviceHost.Run(() => new LoginViewModel(Ambiente.CdEmpresa));
+            login.Email = "maria@valvalia.com.br";
+            login.Senha = "4321";
+            DeviceHost.Run(() => login.LoginCommand.Execute(null));
 
-                var alerta = DeviceHost.OpenRequest;
-                Assert.Equal("Erro", alerta.Title);
-                Assert.Equal("E-mail/CPF ou senha inválidos", alerta.Message);
-                DeviceHost.Answer("OK");
-                Assert.Null(Util.Global.IUsuario.BuscarUsuarioLocal());
-                Assert.Null(Global.UsuarioGlobal);
-            }
-            finally
-            {
-                Util.Global.IUsuario = anterior;
-            }
+            var alerta = DeviceHost.OpenRequest;
+            Assert.Equal("Erro", alerta.Title);
+            Assert.Equal("E-mail/CPF ou senha inválidos", alerta.Message);
+            DeviceHost.Answer("OK");
+            Assert.Null(Util.Global.IUsuario.BuscarUsuarioLocal());
+            Assert.Null(Global.UsuarioGlobal);
         }
 
         [Fact]
         public async Task EntregaExpressaSoAceitaProdutosDeEntregaExpressa()
         {
             await Ambiente.NovoCliente();
-            var endereco = await Api.Endereco.EnderecoPostAsync(new Endereco
-            {
-                NomeEndereco = "Trabalho", Cep = "05422-030", Estado = "SP", Cidade = "São Paulo", CdMunicipio = 3550308,
-                Bairro = "Pinheiros", Logradouro = "Rua dos Pinheiros", Numero = "500"
-            });
+            var endereco = await Ambiente.NovoEndereco("Trabalho", "05422-030", "Pinheiros", "Rua dos Pinheiros");
             var expressa = (await Api.Endereco.EnderecosGetAsync()).Single(e => e.CdEndereco == endereco.CdEndereco && e.EntregaExpressa);
             await Api.Ecommerce.IniciarCarrinhoPostAsync(new EcomPedidoInfo { CdClienteEndereco = endereco.CdEndereco, CdFilialEcom = expressa.CdFilialEcom, RetiraNaLoja = false, EntregaExpressa = true });
             Global.EcomEndereco = expressa;

@@ -1,49 +1,25 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using eCommerce;
-using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace ValvaLia.Tests
 {
     // The loyalty club's jobs (issue 13) on the phone: the app started as the phone starts it, the customer logged in
     // through the Api and the main tabs opened, then the user's commands. Maria's points move only as much as each test needs.
-    public class FidelidadeTests : IDisposable
+    public class FidelidadeTests : NovoAparelho
     {
         const string Maria = "maria@valvalia.com.br";
         static readonly CultureInfo PtBr = new CultureInfo("pt-BR");
-        readonly Util.IUsuarioLocal usuarioLocal = Util.Global.IUsuario;
-        readonly Device.Phone phone = new Device.Phone();
-
-        public FidelidadeTests()
-        {
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Directory.CreateTempSubdirectory("valvalia-fidelidade-").FullName);
-        }
-
-        public void Dispose()
-        {
-            DeviceHost.Reset();
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Ambiente.PastaDados);
-            Util.Global.IUsuario = usuarioLocal;
-        }
 
         async Task Entrar(string email, string senha)
         {
             phone.Start();
             await Ambiente.Logar(email, senha);
-            DeviceHost.Run(() => { Global.NavigationService.NavigateToTabMainPage(false); });
-        }
-
-        string Do(params string[] comandos)
-        {
-            string tela = null;
-            foreach (var comando in comandos)
-                tela = phone.Do(comando);
-            return tela;
+            AbrirAbas();
         }
 
         static int Itens(string tela) => Regex.Matches(tela, @"^  \w+#\d+ ", RegexOptions.Multiline).Count;

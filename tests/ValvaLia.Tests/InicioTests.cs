@@ -1,32 +1,14 @@
-using System;
-using System.IO;
 using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace ValvaLia.Tests
 {
     // The app started as the phone starts it: the device stand-in launches SplashActivity, which starts MainActivity.
-    public class InicioTests : IDisposable
+    public class InicioTests : NovoAparelho
     {
-        readonly Util.IUsuarioLocal usuarioLocal = Util.Global.IUsuario;
-
-        public InicioTests()
-        {
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Directory.CreateTempSubdirectory("valvalia-inicio-").FullName);
-        }
-
-        public void Dispose()
-        {
-            DeviceHost.Reset();
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Ambiente.PastaDados);
-            Util.Global.IUsuario = usuarioLocal;
-        }
-
         [Fact]
         public void PrimeiraVezMostraOTutorialDepoisOLogin()
         {
-            var phone = new Device.Phone();
-
             Assert.StartsWith("== Tutorial ==", phone.Start());
             Assert.IsType<Views.Tutorial>(DeviceHost.CurrentPage);
 
@@ -37,7 +19,6 @@ namespace ValvaLia.Tests
         [Fact]
         public void OTutorialTerminaNoLogin()
         {
-            var phone = new Device.Phone();
             var tela = phone.Start();
             for (int i = 0; i < 10 && tela.Contains("[PRÓXIMO]"); i++)
                 tela = phone.Do("tap PRÓXIMO");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -13,25 +12,11 @@ namespace ValvaLia.Tests
 {
     // Issue 12: my orders, buy again, rating, my addresses, my cards, stores, information pages and notifications,
     // run with the device's commands on a new phone each test (past the tutorial, at the Login page).
-    public class MinhaContaTests : IDisposable
+    public class MinhaContaTests : NovoAparelho
     {
-        readonly Util.IUsuarioLocal usuarioLocal = Util.Global.IUsuario;
-        readonly Device.Phone phone = new Device.Phone();
-
         public MinhaContaTests()
         {
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Directory.CreateTempSubdirectory("valvalia-conta-").FullName);
-            Global.EcomEndereco = null;
-            phone.Start();
-            Assert.StartsWith("== Login ==", phone.Start());
-        }
-
-        public void Dispose()
-        {
-            DeviceHost.Reset();
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Ambiente.PastaDados);
-            Util.Global.IUsuario = usuarioLocal;
-            Global.EcomEndereco = null;
+            PassarDoTutorial();
         }
 
         // A new customer logged in on the phone with his CPF and password 2468; returns the main tabs' screen.
@@ -40,30 +25,15 @@ namespace ValvaLia.Tests
             var usuario = await Ambiente.NovoCliente();
             if (preparar != null)
                 await preparar();
-            phone.Do("type entryEmail " + usuario.Cpf);
-            phone.Do("type entrySenha 2468");
-            var tela = phone.Do("tap Entrar");
+            var tela = EntrarNoLogin(usuario.Cpf);
             Assert.StartsWith("== TabMainPage ==", tela);
             return tela;
         }
 
-        static Task<Endereco> NovoEndereco(string nome, string cep, string bairro, string logradouro) =>
-            Api.Endereco.EnderecoPostAsync(new Endereco
-            {
-                NomeEndereco = nome, Cep = cep, Estado = "SP", Cidade = "São Paulo", CdMunicipio = 3550308,
-                Bairro = bairro, Logradouro = logradouro, Numero = "10"
-            });
-
         // An order of 3 bags of rice, delivered at "Casa" by branch 1 and paid in cash (change for R$ 100); its number.
         static async Task<string> NovoPedido()
         {
-            var casa = await NovoEndereco("Casa", "01310-100", "Bela Vista", "Avenida Paulista");
-            await Api.Ecommerce.IniciarCarrinhoPostAsync(new EcomPedidoInfo { CdClienteEndereco = casa.CdEndereco, CdFilialEcom = 1 });
-            var arroz = (await Api.Ecommerce.ListaProdutosGetAsync(Ambiente.CdEmpresa, 1, new EcomFiltro { Produto = "arroz" })).First();
-            arroz.QtdInteira = 3;
-            await Api.Ecommerce.EnviarProdutoPostAsync(arroz, 1);
-            var janela = (await Api.Ecommerce.ListaJanelasEntrega_v2_GetAsync(1, casa.CdEndereco)).First().Janelas.First();
-            return await Api.Ecommerce.EfetuarPedidoComInfoPostAsync(new EcomPedidoInfo { CdEntrega = janela.CdEntrega, CdFormaPagamento = 1, VlTroco = 100 });
+            return await Ambiente.Pedir(await Ambiente.CarrinhoEmCasa(("arroz", 3)));
         }
 
         static string Abertos(string tela) => string.Join("\n", tela.Split('\n').Where(l => l.StartsWith("(opens ")).Select(Uri.UnescapeDataString));
@@ -153,8 +123,8 @@ namespace ValvaLia.Tests
         {
             await EntrarComoNovoCliente(async () =>
             {
-                await NovoEndereco("Casa", "01310-100", "Bela Vista", "Avenida Paulista");
-                await NovoEndereco("Trabalho", "05422-030", "Pinheiros", "Rua dos Pinheiros");
+                await Ambiente.NovoEndereco();
+                await Ambiente.NovoEndereco("Trabalho", "05422-030", "Pinheiros", "Rua dos Pinheiros");
             });
             phone.Do("tap Mais");
             var tela = phone.Do("tap \"Meus endereços\"");
@@ -230,7 +200,7 @@ namespace ValvaLia.Tests
             await Ambiente.NovoCliente();
             var lojas = await Api.Lojas.ListaFiliaisGetAsync(Ambiente.CdEmpresa);
             Global.UsuarioGlobal.UsaCRM = Global.UsuarioGlobal.UsaECOM = false;
-            DeviceHost.Run(() => { Global.NavigationService.NavigateToTabMainPage(false); });
+            AbrirAbas();
 
             Assert.Contains("tabs: *Início* | Lojas | Lojas | Mais", phone.Do("show"));
             foreach (var aba in new[] { "tabPageClube", "tabPageComprar" })
@@ -277,7 +247,7 @@ namespace ValvaLia.Tests
             await Ambiente.Logar("maria@valvalia.com.br", "1234");
             var notificacoes = await Api.Notificacao.ListaNotificacaoGetAsync(1, 20);
             var lida = notificacoes.First(n => n.InLida);
-            DeviceHost.Run(() => { Global.NavigationService.NavigateToTabMainPage(false); });
+            AbrirAbas();
 
             var tela = phone.Do("show");
             Assert.Contains("== TabMainPage ==\n" + notificacoes.Count(n => !n.InLida) + "\n", tela);

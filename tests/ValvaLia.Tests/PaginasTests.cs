@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using eCommerce;
@@ -16,24 +15,15 @@ namespace ValvaLia.Tests
 {
     // The split pages (issue 6) and the missing pages (issue 7), opened through the app's own navigation
     // on the Forms stand-in's phone, with the app started as the Android head starts it (a new phone each test).
-    public class PaginasTests : IDisposable
+    public class PaginasTests : NovoAparelho
     {
         static readonly CultureInfo PtBr = new CultureInfo("pt-BR");
-        readonly Util.IUsuarioLocal usuarioLocal = Util.Global.IUsuario;
 
         public PaginasTests()
         {
             CultureInfo.CurrentCulture = PtBr;
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Directory.CreateTempSubdirectory("valvalia-paginas-").FullName);
             DeviceHost.Reset();
             DeviceHost.Start(DeviceHost.Run(() => new ValvaLia.App(null, null)));
-        }
-
-        public void Dispose()
-        {
-            DeviceHost.Reset();
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Ambiente.PastaDados);
-            Util.Global.IUsuario = usuarioLocal;
         }
 
         static T Abrir<T>(Func<Task> navegar) where T : Page
@@ -63,20 +53,9 @@ namespace ValvaLia.Tests
         static async Task<int> ClienteComCarrinho()
         {
             await Ambiente.NovoCliente();
-            var endereco = await Api.Endereco.EnderecoPostAsync(new Endereco
-            {
-                NomeEndereco = "Casa", Cep = "01310-100", Estado = "SP", Cidade = "São Paulo", CdMunicipio = 3550308,
-                Bairro = "Bela Vista", Logradouro = "Avenida Paulista", Numero = "10"
-            });
-            await Api.Ecommerce.IniciarCarrinhoPostAsync(new EcomPedidoInfo { CdClienteEndereco = endereco.CdEndereco, CdFilialEcom = 1 });
+            var casa = await Ambiente.CarrinhoEmCasa(("arroz", 3), ("banana", 2));
             Global.EcomEndereco = await Api.Endereco.EnderecoCestaGetAsync();
-            foreach (var (nome, qt) in new[] { ("arroz", 3), ("banana", 2) })
-            {
-                var produto = (await Api.Ecommerce.ListaProdutosGetAsync(Ambiente.CdEmpresa, 1, new EcomFiltro { Produto = nome })).First();
-                produto.QtdInteira = qt;
-                await Api.Ecommerce.EnviarProdutoPostAsync(produto, 1);
-            }
-            return endereco.CdEndereco.Value;
+            return casa;
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Model;
@@ -11,41 +10,18 @@ namespace ValvaLia.Tests
 {
     // Address and delivery mode, cart, delivery window, coupon, discounts, card, PIX and the order (issue 11),
     // driven on the phone as a user does, by a new customer.
-    public class PedidoTests : IDisposable
+    public class PedidoTests : NovoAparelho
     {
-        readonly Util.IUsuarioLocal usuarioLocal = Util.Global.IUsuario;
-        Device.Phone phone;
-
-        public PedidoTests()
-        {
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Directory.CreateTempSubdirectory("valvalia-pedido-").FullName);
-            eCommerce.Global.EcomEndereco = null;
-            eCommerce.Global.EcomFiltro = null;
-        }
-
-        public void Dispose()
-        {
-            DeviceHost.Reset();
-            Environment.SetEnvironmentVariable("ECOM_APP_DATA", Ambiente.PastaDados);
-            Util.Global.IUsuario = usuarioLocal;
-        }
-
         // A new customer with a home address (branch 1) and, when items are given, a cart there holding them;
-        // logged in on a new phone past the tutorial.
+        // logged in on the phone past the tutorial.
         async Task<int> Entrar(params (string nome, int qt)[] itens)
         {
             var usuario = await Ambiente.NovoCliente();
             var casa = await Endereco("Casa", "01310100");
             if (itens.Length > 0)
-                await Api.Ecommerce.IniciarCarrinhoPostAsync(new EcomPedidoInfo { CdClienteEndereco = casa, CdFilialEcom = 1 });
-            foreach (var (nome, qt) in itens)
-                await Colocar(nome, qt);
-            phone = new Device.Phone();
-            phone.Start();
-            phone.Start();
-            Do("type entryEmail " + usuario.Cpf);
-            Do("type entrySenha 2468");
-            Do("tap Entrar");
+                await Ambiente.AbrirCarrinho(casa, itens);
+            PassarDoTutorial();
+            EntrarNoLogin(usuario.Cpf);
             return casa;
         }
 
@@ -58,15 +34,6 @@ namespace ValvaLia.Tests
                 Bairro = c.bairro, Logradouro = c.logradouro, Numero = "10"
             })).CdEndereco.Value;
         }
-
-        static async Task Colocar(string nome, int qt)
-        {
-            var produto = (await Api.Ecommerce.ListaProdutosGetAsync(Ambiente.CdEmpresa, 1, new EcomFiltro { Produto = nome })).First();
-            produto.QtdInteira = qt;
-            await Api.Ecommerce.EnviarProdutoPostAsync(produto, 1);
-        }
-
-        string Do(string comando) => phone.Do(comando);
 
         // From the Comprar tab's cart header to Agendamento.
         string Agendamento(string valor)
@@ -101,7 +68,7 @@ namespace ValvaLia.Tests
             Assert.Contains("Receber em:\nCasa\n", Do("tap Casa"));
             Assert.Equal(1, (await Api.Endereco.EnderecoCestaGetAsync()).CdFilialEcom);
 
-            await Colocar("arroz", 1);
+            await Ambiente.Colocar("arroz", 1);
             Do("tap \"Receber em:\"");
             Assert.Contains("-- alert: Trocar endereço\nOs produtos existentes no carrinho serão excluídos.", Do("tap Trabalho"));
             Assert.Contains("Receber em:\nTrabalho\n", Do("answer Sim"));
@@ -221,13 +188,8 @@ namespace ValvaLia.Tests
         public async Task SaldoDeDescontoReduzOTotal()
         {
             var casa = await Entrar(("arroz", 5));
-            var janela = (await Api.Ecommerce.ListaJanelasEntrega_v2_GetAsync(1, casa)).First().Janelas.First();
-            await Api.Ecommerce.EfetuarPedidoComInfoPostAsync(new EcomPedidoInfo
-            {
-                CdFormaPagamento = 1, cdOrigem = 1, CdEntrega = janela.CdEntrega, CdJanela = janela.CdJanela
-            });
-            await Api.Ecommerce.IniciarCarrinhoPostAsync(new EcomPedidoInfo { CdClienteEndereco = casa, CdFilialEcom = 1 });
-            await Colocar("arroz", 3);
+            await Ambiente.Pedir(casa);
+            await Ambiente.AbrirCarrinho(casa, ("arroz", 3));
 
             var tela = Agendamento("R$ 84,60");
             Assert.Contains("[ ] chkUtilizaDescontoValor\nUtilizar saldo de desconto no valor de até R$ 2,49\n(Este desconto não se aplica a frete)", tela);
