@@ -29,6 +29,8 @@ namespace ValvaLia.Tests
 
             Assert.StartsWith("== Tutorial ==", phone.Start());
             Assert.IsType<Views.Tutorial>(DeviceHost.CurrentPage);
+            Assert.IsType<Xamarin.Forms.NavigationPage>(Xamarin.Forms.Application.Current.MainPage);
+            Assert.Equal("Fenletia", Xamarin.Forms.Application.Current.Resources["TxtPontos"]);
 
             Assert.StartsWith("== Login ==", phone.Start());
             Assert.IsType<eCommerce.Views.Login>(DeviceHost.CurrentPage);
@@ -39,6 +41,9 @@ namespace ValvaLia.Tests
         {
             var phone = new Device.Phone();
             var tela = phone.Start();
+            var segunda = phone.Do("tap PRÓXIMO");
+            Assert.NotEqual(tela, segunda);
+            Assert.Equal(tela, phone.Do("tap ANTERIOR"));
             for (int i = 0; i < 10 && tela.Contains("[PRÓXIMO]"); i++)
                 tela = phone.Do("tap PRÓXIMO");
 
