@@ -136,13 +136,9 @@ namespace EcomServer
     {
         public EcomPedido P { get; set; }
         public Conta Conta { get; set; }
-        public int? CdEntrega { get; set; }
-        public int Pontos { get; set; }
-        public decimal Cashback { get; set; }
         public decimal CashbackUsado { get; set; }
         public bool Avaliado { get; set; }
         public bool BaixouEstoque { get; set; }
-        public EcomPedidoPesquisa Avaliacao { get; set; }
     }
 
     public class PedidoSemente
@@ -205,7 +201,6 @@ namespace EcomServer
         [JsonIgnore] public List<Pedido> Pedidos { get; } = new List<Pedido>();
         [JsonIgnore] public Dictionary<int, EcomTransacao> TransacoesCartao { get; } = new Dictionary<int, EcomTransacao>();
         [JsonIgnore] public Dictionary<int, TransacaoPIX> CobrancasPix { get; } = new Dictionary<int, TransacaoPIX>();
-        [JsonIgnore] public List<object> Dispositivos { get; } = new List<object>();
         int sequencia = 10000;
 
         public static readonly CultureInfo PtBr = new CultureInfo("pt-BR");
@@ -239,7 +234,7 @@ namespace EcomServer
                     var p = d.Montar(cesta, c);
                     p.cdFormaPagamento = s.CdFormaPagamento;
                     p.FormaPagamento = d.NomeForma(s.CdFormaPagamento);
-                    d.Registrar(c, p, s.CdStatus, s.Data, null).Avaliado = s.Avaliado;
+                    d.Registrar(c, p, s.CdStatus, s.Data).Avaliado = s.Avaliado;
                 }
                 c.Pontos = c.Pontos.OrderBy(x => x.Data).ToList();
                 c.Cashback = c.Cashback.OrderBy(x => x.Data).ToList();
@@ -336,12 +331,7 @@ namespace EcomServer
 
         public Conta Logar(string emailOuCpf, string cpf, string senha)
         {
-            var email = (emailOuCpf ?? "").Trim();
-            if (!email.Contains('@') && Digitos(email).Length >= 11)
-                cpf = email;
-            cpf = Digitos(cpf);
-            var conta = Contas.FirstOrDefault(c => !c.Excluida && (cpf != "" ? Digitos(c.Cliente.Cpf) == cpf
-                : email != "" && string.Equals(c.Cliente.Email, email, StringComparison.OrdinalIgnoreCase)));
+            var conta = PorLogin(emailOuCpf, cpf);
             if (conta == null || !string.Equals(conta.Senha, senha, StringComparison.OrdinalIgnoreCase))
                 throw new Erro("E-mail/CPF ou senha inválidos");
             return conta;
@@ -358,6 +348,20 @@ namespace EcomServer
         {
             cpf = Digitos(cpf);
             return Contas.FirstOrDefault(c => !c.Excluida && Digitos(c.Cliente.Cpf) == cpf);
+        }
+
+        public Conta PorEmail(string email)
+        {
+            email = (email ?? "").Trim();
+            return email == "" ? null : Contas.FirstOrDefault(c => !c.Excluida && string.Equals(c.Cliente.Email, email, StringComparison.OrdinalIgnoreCase));
+        }
+
+        // A log-in: the CPF/CNPJ given, or the text itself when it is no e-mail but holds 11 digits or more; else the e-mail.
+        public Conta PorLogin(string emailOuCpf, string cpf = null)
+        {
+            if (emailOuCpf != null && !emailOuCpf.Contains('@') && Digitos(emailOuCpf).Length >= 11)
+                cpf = emailOuCpf;
+            return Digitos(cpf) != "" ? PorCpf(cpf) : PorEmail(emailOuCpf);
         }
 
         public Loja Loja(int cdFilial)
@@ -510,29 +514,32 @@ namespace EcomServer
         }
 
         // Turns a made-up order into a registered one; points and cashback go to the ledgers once it is not awaiting payment.
-        public Pedido Registrar(Conta c, EcomPedido p, byte status, DateTime data, int? cdEntrega)
+        public Pedido Registrar(Conta c, EcomPedido p, byte status, DateTime data)
         {
-            p.CdStatus = status;
-            p.Status = NomesStatus[status];
             p.DtPedido = data;
-            if (status == 99)
-                p.DtCancelado = data;
-            var pedido = new Pedido { P = p, Conta = c, CdEntrega = cdEntrega };
+            Situacao(p, status, data);
+            var pedido = new Pedido { P = p, Conta = c };
             Pedidos.Add(pedido);
             if (status != 2 && status != 99)
-                Creditar(pedido, data);
+                Creditar(c, p, data);
             return pedido;
         }
 
-        public void Creditar(Pedido pedido, DateTime data)
+        public static void Situacao(EcomPedido p, byte status, DateTime data)
         {
-            var p = pedido.P;
-            pedido.Pontos = p.QtPontos;
-            pedido.Cashback = R(Math.Max(0, p.Valor - p.VlTotalDescontos) * PrCashback / 100);
-            if (pedido.Pontos > 0)
-                LancarPontos(pedido.Conta, pedido.Pontos, $"Compra - pedido {p.CdPedido}", data);
-            if (pedido.Cashback > 0)
-                LancarCashback(pedido.Conta, pedido.Cashback, $"Cashback da compra - pedido {p.CdPedido}", data);
+            p.CdStatus = status;
+            p.Status = NomesStatus[status];
+            if (status == 99)
+                p.DtCancelado = data;
+        }
+
+        void Creditar(Conta c, EcomPedido p, DateTime data)
+        {
+            var cashback = R(Math.Max(0, p.Valor - p.VlTotalDescontos) * PrCashback / 100);
+            if (p.QtPontos > 0)
+                LancarPontos(c, p.QtPontos, $"Compra - pedido {p.CdPedido}", data);
+            if (cashback > 0)
+                LancarCashback(c, cashback, $"Cashback da compra - pedido {p.CdPedido}", data);
         }
 
         public int Saldo(Conta c)

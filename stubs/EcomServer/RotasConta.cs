@@ -93,7 +93,7 @@ namespace EcomServer
                     throw new Erro("Informe um e-mail válido");
                 if (d.PorCpf(documento) != null)
                     throw new Erro(documento.Length > 11 ? "CNPJ já cadastrado" : "CPF já cadastrado");
-                if (PorEmail(d, novo.Email) != null)
+                if (d.PorEmail(novo.Email) != null)
                     throw new Erro("E-mail já cadastrado");
 
                 novo.CdCliente = Guid.NewGuid();
@@ -116,7 +116,7 @@ namespace EcomServer
                 {
                     if (!EmailValido(novo.Email))
                         throw new Erro("Informe um e-mail válido");
-                    if (PorEmail(d, novo.Email) != null)
+                    if (d.PorEmail(novo.Email) != null)
                         throw new Erro("E-mail já cadastrado");
                     c.Cliente.Email = novo.Email.Trim();
                 }
@@ -144,7 +144,7 @@ namespace EcomServer
 
             app.MapGet("/crm/clientes/empresa/{cdEmpresa}/login/{login}/GetGerarSenha", (string login) =>
             {
-                var c = Dados.Digitos(login).Length >= 11 && !login.Contains('@') ? d.PorCpf(login) : PorEmail(d, login);
+                var c = d.PorLogin(login);
                 if (c == null)
                     throw new Erro("E-mail ou CPF não cadastrado.");
                 var senha = Random.Shared.Next(100000, 1000000).ToString();
@@ -224,20 +224,8 @@ namespace EcomServer
                 return Json(d.Municipios.Where(m => m.CdUfIbge == cdUfIbge).OrderBy(m => m.NmMunicipio));
             });
 
-            // M31: the device's push token (none on this device, but kept when sent).
-            app.MapPost("/crm/dispositivos/PostToken", async (HttpContext h) =>
-            {
-                var corpo = await Corpo<JObject>(h);
-                if (corpo != null)
-                    d.Dispositivos.Add(corpo);
-                return Json("");
-            });
-        }
-
-        static Conta PorEmail(Dados d, string email)
-        {
-            email = (email ?? "").Trim();
-            return d.Contas.FirstOrDefault(c => !c.Excluida && string.Equals(c.Cliente.Email, email, StringComparison.OrdinalIgnoreCase));
+            // M31: the device's push token (none on this device; nothing here sends pushes, so it is not kept).
+            app.MapPost("/crm/dispositivos/PostToken", () => Json(""));
         }
 
         static bool EmailValido(string email)

@@ -329,7 +329,7 @@ namespace EcomServer
                     d.Produto(linha.CdProduto).Estoque[k.CdFilial] -= linha.Qt;
                 if (usado > 0)
                     d.LancarCashback(c, -usado, $"Utilizado no pedido {p.CdPedido}");
-                var pedido = d.Registrar(c, p, status, DateTime.Now, janela?.CdEntrega);
+                var pedido = d.Registrar(c, p, status, DateTime.Now);
                 pedido.CashbackUsado = usado;
                 pedido.BaixouEstoque = true;
                 c.Cesta = null;
@@ -452,9 +452,7 @@ namespace EcomServer
                 var pedido = d.Pedidos.FirstOrDefault(p => p.Conta == c && p.P.CdPedido == cdPedido) ?? throw new Erro("Pedido não encontrado.");
                 if (pedido.P.cdFormaPagamento != 70 || pedido.P.CdStatus != 2)
                     throw new Erro("Somente pedidos PIX aguardando pagamento podem ser cancelados.");
-                pedido.P.CdStatus = 99;
-                pedido.P.Status = Dados.NomesStatus[99];
-                pedido.P.DtCancelado = DateTime.Now;
+                Dados.Situacao(pedido.P, 99, DateTime.Now);
                 foreach (var item in pedido.BaixouEstoque ? pedido.P.Itens : new List<EcomProduto>())
                     d.Produto(item.CdProduto).Estoque[pedido.P.CdFilialEcom] += item.QtPedido;
                 if (pedido.CashbackUsado > 0)
@@ -490,10 +488,7 @@ namespace EcomServer
                 {
                     var pedido = d.Pedidos.FirstOrDefault(p => p.Conta == c && p.P.CdPedido == pesquisa.cdPedido);
                     if (pedido != null)
-                    {
                         pedido.Avaliado = true;
-                        pedido.Avaliacao = pesquisa;
-                    }
                 }
                 return Json("");
             });
@@ -600,7 +595,7 @@ namespace EcomServer
                         DtFim = dia + TimeSpan.Parse(j.Fim),
                         TxJanela = $"{j.Inicio} às {j.Fim}"
                     };
-                    var ocupadas = d.Pedidos.Count(p => p.CdEntrega == e.CdEntrega && p.P.CdFilialEcom == loja.cdFilialEcom && p.P.CdStatus != 99);
+                    var ocupadas = d.Pedidos.Count(p => p.P.Entrega?.CdEntrega == e.CdEntrega && p.P.CdFilialEcom == loja.cdFilialEcom && p.P.CdStatus != 99);
                     if (e.DtInicio > agora.AddHours(1) && ocupadas < j.Capacidade)
                         lista.Add(e);
                 }
