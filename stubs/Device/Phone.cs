@@ -237,8 +237,7 @@ namespace Device
                 case MenuItem m:
                     s.Text = m.Text;
                     // A toolbar icon without text goes by its name, the view-model command it runs or its Clicked handler.
-                    s.Name = name ?? (m.Text == null ? CommandName(m, m.Command) : null)
-                        ?? (typeof(MenuItem).GetField("Clicked", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(m) as Delegate)?.Method.Name;
+                    s.Name = name ?? (m.Text == null ? CommandName(m, m.Command) : null) ?? Handler(m, "Clicked")?.Method.Name;
                     s.Line = "[" + (m.Text ?? s.Name) + "]";
                     break;
                 case TabViewItem t:
@@ -315,10 +314,12 @@ namespace Device
             var named = CommandName(e, command);
             if (named != null)
                 return named;
-            var tapped = typeof(TapGestureRecognizer).GetField("Tapped", BindingFlags.Instance | BindingFlags.NonPublic);
             // A lambda's compiler-made name says nothing: such a tap goes by what it shows.
-            return taps.Select(t => tapped?.GetValue(t) as Delegate).FirstOrDefault(d => d != null && !d.Method.Name.Contains('<'))?.Method.Name;
+            return taps.Select(t => Handler(t, "Tapped")).FirstOrDefault(d => d != null && !d.Method.Name.Contains('<'))?.Method.Name;
         }
+
+        // The handler of an event the Forms stand-in declares on T (its backing field).
+        static Delegate Handler<T>(T o, string evento) => typeof(T).GetField(evento, BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(o) as Delegate;
 
         static string CommandName(Element e, System.Windows.Input.ICommand command)
         {
