@@ -203,6 +203,24 @@ namespace ValvaLia.Tests
         }
 
         [Fact]
+        public async Task SaldoQueCobreOPedidoDispensaOPagamento()
+        {
+            await Ambiente.Logar("ana@valvalia.com.br", "5678");
+            await Api.Ecommerce.IniciarCarrinhoPostAsync(new EcomPedidoInfo { CdFilialEcom = 1, RetiraNaLoja = true });
+            await Ambiente.Colocar("arroz", 3);
+            PassarDoTutorial();
+            EntrarNoLogin("ana@valvalia.com.br", "5678");
+
+            Agendamento("R$ 74,70");
+            Assert.Contains("[x] chkUtilizaDescontoValor\nUtilizar saldo de desconto no valor de até R$ 200,00\n(Este desconto não se aplica a frete)\nPedido não necessita de pagamento", Do("check chkUtilizaDescontoValor"));
+            Do("pick \"list1#1 Escolha um horário\" 1");
+            var tela = Do("tap \"FINALIZAR COMPRA\"");
+            Assert.Contains("Valor total | R$ 0,00", tela);
+            Assert.Contains("Pagamento | Não necessita de pagamento", tela);
+            Assert.Contains("Seu pedido foi efetuado com sucesso!", Do("tap CONFIRMAR"));
+        }
+
+        [Fact]
         public async Task CartaoCadastradoPagaEmParcelas()
         {
             await Entrar(("arroz", 5));
