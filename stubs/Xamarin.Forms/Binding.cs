@@ -13,8 +13,6 @@ namespace Xamarin.Forms
     {
         public BindingMode Mode { get; set; }
         public string StringFormat { get; set; }
-        public object TargetNullValue { get; set; }
-        public object FallbackValue { get; set; }
     }
 
     public sealed class Binding : BindingBase
@@ -121,14 +119,13 @@ namespace Xamarin.Forms
             }
             if (Mode == BindingMode.OneWayToSource) return;
             object value;
-            if (!ok) value = _binding.FallbackValue ?? Property?.DefaultValue;
+            if (!ok) value = Property?.DefaultValue;
             else
             {
                 value = current;
                 if (_binding.Converter != null)
                     value = _binding.Converter.Convert(value, _targetType, _binding.ConverterParameter, CultureInfo.CurrentUICulture);
-                if (value == null && _binding.TargetNullValue != null) value = _binding.TargetNullValue;
-                else if (_binding.StringFormat != null && (_targetType == typeof(string) || _targetType == typeof(object)))
+                if (_binding.StringFormat != null && (_targetType == typeof(string) || _targetType == typeof(object)))
                     value = string.Format(CultureInfo.CurrentCulture, _binding.StringFormat, value);
             }
             if (!Conversion.TryTo(value, _targetType, out value)) return;

@@ -196,15 +196,12 @@ namespace Xamarin.Forms
 
         public static implicit operator ImageSource(string source)
             => source == null ? null : Uri.TryCreate(source, UriKind.Absolute, out var uri) && uri.Scheme != "file" ? FromUri(uri) : FromFile(source);
-
-        public static implicit operator ImageSource(Uri uri) => FromUri(uri);
     }
 
     public sealed class FileImageSource : ImageSource
     {
         public static readonly BindableProperty FileProperty = BindableProperty.Create(nameof(File), typeof(string), typeof(FileImageSource), null);
         public string File { get => (string)GetValue(FileProperty); set => SetValue(FileProperty, value); }
-        public static implicit operator FileImageSource(string file) => (FileImageSource)FromFile(file);
         public override string ToString() => "File: " + File;
     }
 
@@ -537,8 +534,6 @@ namespace Xamarin.Forms
 
     public abstract class WebViewSource : BindableObject
     {
-        public static implicit operator WebViewSource(string url) => new UrlWebViewSource { Url = url };
-        public static implicit operator WebViewSource(Uri url) => new UrlWebViewSource { Url = url?.AbsoluteUri };
     }
 
     public class UrlWebViewSource : WebViewSource

@@ -108,7 +108,7 @@ namespace Xamarin.Forms.Internals
 
         public static List<Exception> Errors { get; } = new List<Exception>();
         public static TimeSpan Now { get; private set; }
-        public static TimeSpan SettleTime { get; set; } = TimeSpan.FromMilliseconds(30);
+        public static TimeSpan SettleTime { get; } = TimeSpan.FromMilliseconds(30);
         public static bool IsMainThread => _running > 0 && SynchronizationContext.Current == Main;
 
         public static void Post(Action action) => Main.Post(s => action(), null);

@@ -262,9 +262,8 @@ namespace Xamarin.Forms
 
         internal override void OnTreeChanged()
         {
-            Style found = null;
-            for (var t = GetType(); found == null && t != null && t != typeof(Element); t = t.BaseType)
-                if (ResourceDictionary.StyleKeys.Contains(t.FullName) && TryFindResource(t.FullName, out var s) && s is Style st && (t == GetType() || st.ApplyToDerivedTypes)) found = st;
+            var key = GetType().FullName;
+            var found = ResourceDictionary.StyleKeys.Contains(key) && TryFindResource(key, out var s) ? s as Style : null;
             if (found == _implicitStyle) return;
             _implicitStyle = found;
             UpdateStyle();

@@ -96,7 +96,7 @@ namespace Xamarin.Forms
 
     public struct Size
     {
-        public double Width { get; set; }
+        public double Width { get; }
         public static Size Zero => new Size();
     }
 
@@ -118,7 +118,6 @@ namespace Xamarin.Forms
         public double TopRight { get; }
         public double BottomLeft { get; }
         public double BottomRight { get; }
-        public static implicit operator CornerRadius(double uniformRadius) => new CornerRadius(uniformRadius);
     }
 
     public enum GridUnitType { Absolute, Star, Auto }

@@ -24,20 +24,16 @@ namespace Xamarin.Forms
     public sealed class Style
     {
         public Type TargetType { get; set; }
-        public Style BasedOn { get; set; }
-        public bool ApplyToDerivedTypes { get; set; }
         public IList<Setter> Setters { get; } = new List<Setter>();
-
-        IEnumerable<Setter> All => (BasedOn?.All ?? Enumerable.Empty<Setter>()).Concat(Setters);
 
         internal void Apply(BindableObject target)
         {
-            foreach (var s in All) s.Apply(target, this, 0);
+            foreach (var s in Setters) s.Apply(target, this, 0);
         }
 
         internal void Unapply(BindableObject target)
         {
-            foreach (var s in All) if (s.Property != null) target.ClearLayer(s.Property, this);
+            foreach (var s in Setters) if (s.Property != null) target.ClearLayer(s.Property, this);
         }
     }
 

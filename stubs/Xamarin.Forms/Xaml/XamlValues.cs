@@ -121,8 +121,6 @@ namespace Xamarin.Forms.Xaml
                 return ParseTimeSpan(s);
             if (type == typeof(Type))
                 return ResolveTypeName(s, e);
-            if (type == typeof(Uri))
-                return new Uri(s, UriKind.RelativeOrAbsolute);
             if (type == typeof(Color))
                 return ParseColor(s, e);
             if (type == typeof(Thickness))
@@ -157,15 +155,8 @@ namespace Xamarin.Forms.Xaml
                 return new SolidColorBrush(ParseColor(s, e));
             if (type == typeof(BindableProperty))
                 return ResolveProperty(s, e);
-            if (type.IsAssignableFrom(typeof(List<string>)))
-                return s.Split(',').Select(p => p.Trim()).ToList();
-            var op = type.GetMethods(BindingFlags.Public | BindingFlags.Static)
-                .FirstOrDefault(m => m.Name == "op_Implicit" && m.GetParameters()[0].ParameterType == typeof(string) && type.IsAssignableFrom(m.ReturnType));
-            if (op != null)
-                return op.Invoke(null, new object[] { s });
-            var parse = type.GetMethod("Parse", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(string) }, null);
-            if (parse != null)
-                return parse.Invoke(null, new object[] { s });
+            if (Conversion.TryTo(s, type, out var converted))
+                return converted;
             throw new XamlParseException($"Cannot convert \"{s}\" into {type.FullName}", e);
         }
 
