@@ -38,20 +38,14 @@ namespace Xamarin.Forms
         public object Source { get; set; }
     }
 
-    public enum RelativeBindingSourceMode { TemplatedParent, Self, FindAncestor, FindAncestorBindingContext }
+    public enum RelativeBindingSourceMode { FindAncestor }
 
+    // The nearest ancestor of AncestorType.
     public sealed class RelativeBindingSource
     {
-        public RelativeBindingSource(RelativeBindingSourceMode mode, Type ancestorType = null, int ancestorLevel = 1)
-        {
-            Mode = mode;
-            AncestorType = ancestorType;
-            AncestorLevel = ancestorLevel;
-        }
+        public RelativeBindingSource(RelativeBindingSourceMode mode, Type ancestorType = null) => AncestorType = ancestorType;
 
-        public RelativeBindingSourceMode Mode { get; }
         public Type AncestorType { get; }
-        public int AncestorLevel { get; }
     }
 
     // One applied binding: follows the path from its source, listening to INotifyPropertyChanged on every step.
@@ -91,14 +85,8 @@ namespace Xamarin.Forms
             var src = _binding.Source;
             if (src == null) return ForBindingContext ? _target.InheritedContext : _target.BindingContext;
             if (!(src is RelativeBindingSource rel)) return src;
-            if (rel.Mode == RelativeBindingSourceMode.Self) return _target;
-            var level = rel.AncestorLevel;
             for (var e = (_target as Element)?.Parent; e != null; e = e.Parent)
-            {
-                if (rel.AncestorType != null && !rel.AncestorType.IsInstanceOfType(e)) continue;
-                if (--level > 0) continue;
-                return rel.Mode == RelativeBindingSourceMode.FindAncestorBindingContext ? e.BindingContext : e;
-            }
+                if (rel.AncestorType == null || rel.AncestorType.IsInstanceOfType(e)) return e;
             return null;
         }
 
@@ -175,7 +163,8 @@ namespace Xamarin.Forms
 
         static readonly ConcurrentDictionary<(Type, string), PropertyInfo> Props = new ConcurrentDictionary<(Type, string), PropertyInfo>();
 
-        static PropertyInfo Prop(Type type, string name) => Props.GetOrAdd((type, name), k =>
+        // The most derived public property of that name (a `new` property hides its base's).
+        internal static PropertyInfo Prop(Type type, string name) => Props.GetOrAdd((type, name), k =>
             k.Item1.GetProperties(BindingFlags.Public | BindingFlags.Instance)
                 .Where(p => p.Name == k.Item2 && p.GetIndexParameters().Length == 0)
                 .OrderByDescending(p => Depth(p.DeclaringType)).FirstOrDefault());

@@ -107,23 +107,7 @@ namespace Xamarin.Forms
         public GridLength Width { get => (GridLength)GetValue(WidthProperty); set => SetValue(WidthProperty, value); }
     }
 
-    public class DefinitionCollection<T> : IList<T> where T : IDefinition
-    {
-        readonly List<T> _list = new List<T>();
-        public T this[int index] { get => _list[index]; set => _list[index] = value; }
-        public int Count => _list.Count;
-        public bool IsReadOnly => false;
-        public void Add(T item) => _list.Add(item);
-        public void Clear() => _list.Clear();
-        public bool Contains(T item) => _list.Contains(item);
-        public void CopyTo(T[] array, int arrayIndex) => _list.CopyTo(array, arrayIndex);
-        public IEnumerator<T> GetEnumerator() => _list.GetEnumerator();
-        public int IndexOf(T item) => _list.IndexOf(item);
-        public void Insert(int index, T item) => _list.Insert(index, item);
-        public bool Remove(T item) => _list.Remove(item);
-        public void RemoveAt(int index) => _list.RemoveAt(index);
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
+    public class DefinitionCollection<T> : System.Collections.ObjectModel.Collection<T> where T : IDefinition { }
 
     public sealed class RowDefinitionCollection : DefinitionCollection<RowDefinition> { }
     public sealed class ColumnDefinitionCollection : DefinitionCollection<ColumnDefinition> { }

@@ -124,8 +124,6 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => Of(b)?.SetSource((IEnumerable)n));
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.CreateAttached("ItemTemplate", typeof(DataTemplate), typeof(BindableLayout), null,
             propertyChanged: (b, o, n) => Of(b)?.Rebuild());
-        public static readonly BindableProperty ItemTemplateSelectorProperty = BindableProperty.CreateAttached("ItemTemplateSelector", typeof(DataTemplateSelector), typeof(BindableLayout), null,
-            propertyChanged: (b, o, n) => Of(b)?.Rebuild());
 
         static readonly System.Runtime.CompilerServices.ConditionalWeakTable<BindableObject, ItemViews> Views = new System.Runtime.CompilerServices.ConditionalWeakTable<BindableObject, ItemViews>();
 
@@ -133,7 +131,7 @@ namespace Xamarin.Forms
         {
             if (!(b is Layout<View> layout)) return null;
             return Views.GetValue(b, k => new ItemViews(layout,
-                () => GetItemTemplateSelector(layout) ?? GetItemTemplate(layout),
+                () => GetItemTemplate(layout),
                 (i, e) => layout.Children.Insert(Math.Min(i, layout.Children.Count), e as View ?? (e as ViewCell)?.View),
                 e => layout.Children.Remove(e as View ?? (e as ViewCell)?.View), null));
         }
@@ -142,6 +140,5 @@ namespace Xamarin.Forms
         public static void SetItemsSource(BindableObject b, IEnumerable value) => b.SetValue(ItemsSourceProperty, value);
         public static DataTemplate GetItemTemplate(BindableObject b) => (DataTemplate)b.GetValue(ItemTemplateProperty);
         public static void SetItemTemplate(BindableObject b, DataTemplate value) => b.SetValue(ItemTemplateProperty, value);
-        public static DataTemplateSelector GetItemTemplateSelector(BindableObject b) => (DataTemplateSelector)b.GetValue(ItemTemplateSelectorProperty);
     }
 }

@@ -113,9 +113,8 @@ namespace Xamarin.Forms.Xaml
                     return CreateTemplate(e);
                 if (!e.HasElements && !string.IsNullOrWhiteSpace(e.Value) && (type.IsValueType || ContentPropertyName(type) == null))
                     return ConvertFrom(e.Value.Trim(), type, e);
-                var consumed = new HashSet<XName>();
-                var obj = Instantiate(type, e, consumed);
-                Fill(e, obj, consumed);
+                var obj = Activator.CreateInstance(type);
+                Fill(e, obj);
                 return obj;
             }
             catch (Exception ex) when (!(ex is XamlParseException) && !(ex is PendingReference))
@@ -124,37 +123,11 @@ namespace Xamarin.Forms.Xaml
             }
         }
 
+        // x:String and the like: the element's text as that type.
         object CreateX(XElement e)
         {
-            string text = e.Value;
-            switch (e.Name.LocalName)
-            {
-                case "Null": return null;
-                case "Type": return ResolveTypeName((string)e.Attribute("TypeName"), e);
-                case "Static": return StaticMember((string)e.Attribute("Member"), e);
-                case "Reference": return Reference((string)e.Attribute("Name"));
-            }
             var type = ResolveType(X2009, e.Name.LocalName, e);
-            return type == typeof(string) ? text : ConvertFrom(text.Trim(), type, e);
-        }
-
-        object Instantiate(Type type, XElement e, HashSet<XName> consumed)
-        {
-            if (type.IsValueType || type.GetConstructor(Type.EmptyTypes) != null)
-                return Activator.CreateInstance(type);
-            foreach (var ctor in type.GetConstructors())
-            {
-                var ps = ctor.GetParameters();
-                var attrs = ps.Select(p => e.Attributes().FirstOrDefault(a => a.Name.Namespace == XNamespace.None
-                    && string.Equals(a.Name.LocalName, p.Name, StringComparison.OrdinalIgnoreCase))).ToArray();
-                if (ps.Length == 0 || attrs.Any(a => a == null))
-                    continue;
-                var args = ps.Select((p, i) => Coerce(Value(attrs[i].Value, e), p.ParameterType, e)).ToArray();
-                foreach (var a in attrs)
-                    consumed.Add(a.Name);
-                return ctor.Invoke(args);
-            }
-            throw new XamlParseException($"Cannot create an instance of {type.FullName}", e);
+            return type == typeof(string) ? e.Value : ConvertFrom(e.Value.Trim(), type, e);
         }
 
         object CreateTemplate(XElement e)
@@ -188,7 +161,7 @@ namespace Xamarin.Forms.Xaml
         }
 
         // Applies x:Name, attributes and children of e onto obj.
-        void Fill(XElement e, object obj, HashSet<XName> consumed = null)
+        void Fill(XElement e, object obj)
         {
             stack.Add(obj);
             try
@@ -203,7 +176,7 @@ namespace Xamarin.Forms.Xaml
                 }
                 foreach (var a in e.Attributes())
                 {
-                    if (a.IsNamespaceDeclaration || IsX(a.Name.Namespace) || (consumed != null && consumed.Contains(a.Name)))
+                    if (a.IsNamespaceDeclaration || IsX(a.Name.Namespace))
                         continue;
                     if (a.Name.Namespace != XNamespace.None && !a.Name.LocalName.Contains('.'))
                         continue; // design-time and compatibility attributes

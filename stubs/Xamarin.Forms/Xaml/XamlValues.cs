@@ -40,8 +40,7 @@ namespace Xamarin.Forms.Xaml
             {
                 var t = obj.GetType();
                 m.Event = t.GetEvent(name);
-                m.Clr = t.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.Name == name && p.GetIndexParameters().Length == 0)
-                    .OrderByDescending(p => Depth(p.DeclaringType)).FirstOrDefault();
+                m.Clr = BindingExpression.Prop(t, name);
                 m.Bp = t.GetField(name + "Property", S)?.GetValue(null) as BindableProperty;
             }
             else
@@ -54,13 +53,6 @@ namespace Xamarin.Forms.Xaml
             if (m.Type == null && m.Event == null)
                 throw new XamlParseException($"No property, BindableProperty, or event found for \"{name}\" on {(owner ?? obj.GetType()).Name}", e);
             return m;
-        }
-
-        static int Depth(Type t)
-        {
-            int d = 0;
-            for (; t != null; t = t.BaseType) d++;
-            return d;
         }
 
         void Assign(object obj, Member member, object value, XElement e)
@@ -239,8 +231,6 @@ namespace Xamarin.Forms.Xaml
         {
             if (raw == null || !raw.StartsWith("{"))
                 return raw;
-            if (raw.StartsWith("{}"))
-                return raw.Substring(2);
             int i = 0;
             return Evaluate(ParseMarkup(raw, ref i), e);
         }
@@ -349,19 +339,11 @@ namespace Xamarin.Forms.Xaml
                 case "Type":
                     var t = Arg(m.Positional ?? m.Arg("TypeName"));
                     return t as Type ?? ResolveTypeName((string)t, e);
-                case "Null":
-                    return null;
                 case "Reference":
                     return Reference(Text(m.Positional ?? m.Arg("Name")));
                 case "RelativeSource":
                     var at = Arg(m.Arg("AncestorType"));
-                    var ancestor = at as Type ?? (at is string an ? ResolveTypeName(an, e) : null);
-                    var level = m.Arg("AncestorLevel") is string lv ? int.Parse(lv, Inv) : 1;
-                    var mode = Text(m.Positional ?? m.Arg("Mode")) is string md
-                        ? (RelativeBindingSourceMode)Enum.Parse(typeof(RelativeBindingSourceMode), md, true)
-                        : ancestor != null && !typeof(Element).IsAssignableFrom(ancestor) ? RelativeBindingSourceMode.FindAncestorBindingContext
-                        : RelativeBindingSourceMode.FindAncestor;
-                    return new RelativeBindingSource(mode, ancestor, level);
+                    return new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, at as Type ?? (at is string an ? ResolveTypeName(an, e) : null));
             }
             throw new XamlParseException($"Markup extension {m.Name} is not supported", e);
         }
