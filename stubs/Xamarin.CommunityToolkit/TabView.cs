@@ -88,7 +88,7 @@ namespace Xamarin.CommunityToolkit.UI.Views
         public static readonly BindableProperty IconProperty = BindableProperty.Create(nameof(Icon), typeof(ImageSource), typeof(TabViewItem), null);
         public static readonly BindableProperty IconSelectedProperty = BindableProperty.Create(nameof(IconSelected), typeof(ImageSource), typeof(TabViewItem), null);
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(TabViewItem), null,
-            propertyChanged: (b, o, n) => { var t = (TabViewItem)b; t.RemoveLogicalChild(o as Element); t.AddLogicalChild(n as Element); });
+            propertyChanged: ContentChanged);
         public static readonly BindableProperty IsSelectedProperty = BindableProperty.Create(nameof(IsSelected), typeof(bool), typeof(TabViewItem), false,
             propertyChanged: (b, o, n) => { var t = (TabViewItem)b; if ((bool)n) t.Owner?.ItemSelected(t); });
 

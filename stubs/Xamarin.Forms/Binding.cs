@@ -105,7 +105,6 @@ namespace Xamarin.Forms
                 if (i == _parts.Length - 1) { _leafOwner = current; _leafName = _parts[i]; }
                 ok = TryGet(current, _parts[i], out current);
             }
-            if (Mode == BindingMode.OneWayToSource) return;
             object value;
             if (!ok) value = Property?.DefaultValue;
             else
@@ -125,7 +124,7 @@ namespace Xamarin.Forms
         // TwoWay: the target changed by itself; write the value back to the source's last property.
         public void PushBack(object value)
         {
-            if (_detached || Mode != BindingMode.TwoWay && Mode != BindingMode.OneWayToSource) return;
+            if (_detached || Mode != BindingMode.TwoWay) return;
             if (_leafOwner == null || _leafName == null) return;
             var prop = Prop(_leafOwner.GetType(), _leafName);
             if (prop == null || !prop.CanWrite || prop.GetIndexParameters().Length > 0) return;
@@ -140,7 +139,7 @@ namespace Xamarin.Forms
 
         void Subscribe(object obj, string name)
         {
-            if (!(obj is INotifyPropertyChanged npc) || Mode == BindingMode.OneTime) return;
+            if (!(obj is INotifyPropertyChanged npc)) return;
             PropertyChangedEventHandler h = (s, e) =>
             {
                 if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == name) Apply();

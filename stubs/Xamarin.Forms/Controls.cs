@@ -472,7 +472,7 @@ namespace Xamarin.Forms
     public class RadioButton : TemplatedView, IDeviceView
     {
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(object), typeof(RadioButton), null,
-            propertyChanged: (b, o, n) => { var r = (RadioButton)b; r.RemoveLogical(o as Element); r.AddLogical(n as View); });
+            propertyChanged: ContentChanged);
         public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(RadioButton), false, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((RadioButton)b).CheckedChangedCore((bool)n));
         public static readonly BindableProperty GroupNameProperty = BindableProperty.Create(nameof(GroupName), typeof(string), typeof(RadioButton), null);

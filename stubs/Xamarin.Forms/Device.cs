@@ -38,14 +38,13 @@ namespace Xamarin.Forms
     public class Command : ICommand
     {
         readonly Action<object> _execute;
-        readonly Func<object, bool> _canExecute;
 
         public Command(Action<object> execute) { _execute = execute ?? throw new ArgumentNullException(nameof(execute)); }
         public Command(Action execute) : this(o => execute()) { if (execute == null) throw new ArgumentNullException(nameof(execute)); }
 
         public event EventHandler CanExecuteChanged;
 
-        public bool CanExecute(object parameter) => _canExecute == null || _canExecute(parameter);
+        public bool CanExecute(object parameter) => true;
         public void Execute(object parameter) => _execute(parameter);
     }
 
@@ -60,15 +59,7 @@ namespace Xamarin.Forms
         }
     }
 
-    public enum DependencyFetchTarget { GlobalInstance, NewInstance }
-
-    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
-    public class DependencyAttribute : Attribute
-    {
-        internal Type Implementor { get; }
-    }
-
-    // One instance per registration, created at the first Get; [assembly: Dependency] types are found in loaded assemblies.
+    // One instance per registration, created at the first Get.
     public static class DependencyService
     {
         static readonly Dictionary<Type, Type> Types = new Dictionary<Type, Type>();
@@ -80,19 +71,11 @@ namespace Xamarin.Forms
             lock (Lock) { Types[typeof(T)] = typeof(TImpl); Instances.Remove(typeof(T)); }
         }
 
-        public static T Get<T>(DependencyFetchTarget fetchTarget = DependencyFetchTarget.GlobalInstance) where T : class
+        public static T Get<T>() where T : class
         {
             lock (Lock)
             {
-                if (!Types.TryGetValue(typeof(T), out var impl))
-                {
-                    impl = AppDomain.CurrentDomain.GetAssemblies()
-                        .SelectMany(a => a.GetCustomAttributes<DependencyAttribute>())
-                        .Select(d => d.Implementor).FirstOrDefault(t => typeof(T).IsAssignableFrom(t));
-                    if (impl == null) return null;
-                    Types[typeof(T)] = impl;
-                }
-                if (fetchTarget == DependencyFetchTarget.NewInstance) return (T)Activator.CreateInstance(impl, true);
+                if (!Types.TryGetValue(typeof(T), out var impl)) return null;
                 if (!Instances.TryGetValue(typeof(T), out var instance)) Instances[typeof(T)] = instance = Activator.CreateInstance(impl, true);
                 return (T)instance;
             }

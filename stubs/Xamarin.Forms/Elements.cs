@@ -69,6 +69,14 @@ namespace Xamarin.Forms
             if (child.Parent == this) child.Parent = null;
         }
 
+        // A Content property changed: the old content leaves the logical children, the new one joins them.
+        protected static void ContentChanged(BindableObject owner, object oldValue, object newValue)
+        {
+            var e = (Element)owner;
+            e.RemoveLogicalChild(oldValue as Element);
+            e.AddLogicalChild(newValue as Element);
+        }
+
         internal void AddLogical(Element child) => AddLogicalChild(child);
         internal void InsertLogical(int index, Element child) => InsertLogicalChild(index, child);
         internal void RemoveLogical(Element child) => RemoveLogicalChild(child);

@@ -222,7 +222,7 @@ namespace Xamarin.Forms
     public enum ReturnType { Default, Done, Next }
     public enum SeparatorVisibility { Default, None }
     public enum ListViewSelectionMode { None, Single }
-    public enum SelectionMode { None, Single, Multiple }
+    public enum SelectionMode { None, Single }
     public enum ToolbarItemOrder { Default, Primary }
     public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Title }
     public enum GestureStatus { Started, Running, Completed }

@@ -117,18 +117,12 @@ namespace Xamarin.Forms
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public ICommand SelectionChangedCommand { get => (ICommand)GetValue(SelectionChangedCommandProperty); set => SetValue(SelectionChangedCommandProperty, value); }
         public object SelectionChangedCommandParameter { get => GetValue(SelectionChangedCommandParameterProperty); set => SetValue(SelectionChangedCommandParameterProperty, value); }
-        public IList<object> SelectedItems { get; } = new List<object>();
 
         void SelectionChanged() => CommandLink.Run(SelectionChangedCommand, SelectionChangedCommandParameter);
 
         internal override void OnItemTap(object item, int index)
         {
             if (SelectionMode == SelectionMode.Single) SelectedItem = item;
-            else if (SelectionMode == SelectionMode.Multiple)
-            {
-                if (!SelectedItems.Remove(item)) SelectedItems.Add(item);
-                SelectionChanged();
-            }
         }
     }
 

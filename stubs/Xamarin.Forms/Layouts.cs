@@ -165,7 +165,7 @@ namespace Xamarin.Forms
     public class ContentView : TemplatedView
     {
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentView), null,
-            propertyChanged: (b, o, n) => { var cv = (ContentView)b; cv.RemoveLogical(o as Element); cv.AddLogical(n as Element); });
+            propertyChanged: ContentChanged);
 
         public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
     }
@@ -187,7 +187,7 @@ namespace Xamarin.Forms
     public class ScrollView : Layout
     {
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ScrollView), null,
-            propertyChanged: (b, o, n) => { var sv = (ScrollView)b; sv.RemoveLogical(o as Element); sv.AddLogical(n as Element); });
+            propertyChanged: ContentChanged);
         public static readonly BindableProperty OrientationProperty = BindableProperty.Create(nameof(Orientation), typeof(ScrollOrientation), typeof(ScrollView), ScrollOrientation.Vertical);
         public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create(nameof(HorizontalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ScrollView), ScrollBarVisibility.Default);
 

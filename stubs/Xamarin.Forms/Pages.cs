@@ -161,7 +161,7 @@ namespace Xamarin.Forms
     public class ContentPage : TemplatedPage
     {
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentPage), null,
-            propertyChanged: (b, o, n) => { var p = (ContentPage)b; p.RemoveLogical(o as Element); p.AddLogical(n as Element); });
+            propertyChanged: ContentChanged);
 
         public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
     }
