@@ -202,7 +202,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty FileProperty = BindableProperty.Create(nameof(File), typeof(string), typeof(FileImageSource), null);
         public string File { get => (string)GetValue(FileProperty); set => SetValue(FileProperty, value); }
-        public override string ToString() => "File: " + File;
     }
 
     public sealed class UriImageSource : ImageSource
@@ -210,7 +209,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty UriProperty = BindableProperty.Create(nameof(Uri), typeof(Uri), typeof(UriImageSource), null);
         public Uri Uri { get => (Uri)GetValue(UriProperty); set => SetValue(UriProperty, value); }
         public bool CachingEnabled { get; set; } = true;
-        public override string ToString() => "Uri: " + Uri;
     }
 
     public class StreamImageSource : ImageSource { }

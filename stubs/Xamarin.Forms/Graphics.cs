@@ -128,12 +128,9 @@ namespace Xamarin.Forms
         public GridLength(double value, GridUnitType type) { Value = value; GridUnitType = type; }
         public double Value { get; }
         public GridUnitType GridUnitType { get; }
-        public bool IsAuto => GridUnitType == GridUnitType.Auto;
-        public bool IsStar => GridUnitType == GridUnitType.Star;
         public static GridLength Auto => new GridLength(1, GridUnitType.Auto);
         public static GridLength Star => new GridLength(1, GridUnitType.Star);
         public static implicit operator GridLength(double absoluteValue) => new GridLength(absoluteValue);
-        public override string ToString() => IsAuto ? "Auto" : IsStar ? Value + "*" : Value.ToString(CultureInfo.InvariantCulture);
     }
 
     public enum LayoutAlignment { Start, Center, End, Fill }
@@ -153,10 +150,7 @@ namespace Xamarin.Forms
         public static readonly LayoutOptions FillAndExpand = new LayoutOptions(LayoutAlignment.Fill, true);
     }
 
-    public abstract class Brush : Element
-    {
-        public static implicit operator Brush(Color color) => new SolidColorBrush(color);
-    }
+    public abstract class Brush : Element { }
 
     public class SolidColorBrush : Brush
     {
@@ -197,14 +191,12 @@ namespace Xamarin.Forms
 
     public sealed class Keyboard
     {
-        readonly string _name;
-        Keyboard(string name) { _name = name; }
-        public static Keyboard Default { get; } = new Keyboard(nameof(Default));
-        public static Keyboard Text { get; } = new Keyboard(nameof(Text));
-        public static Keyboard Numeric { get; } = new Keyboard(nameof(Numeric));
-        public static Keyboard Email { get; } = new Keyboard(nameof(Email));
-        public static Keyboard Telephone { get; } = new Keyboard(nameof(Telephone));
-        public override string ToString() => _name;
+        Keyboard() { }
+        public static Keyboard Default { get; } = new Keyboard();
+        public static Keyboard Text { get; } = new Keyboard();
+        public static Keyboard Numeric { get; } = new Keyboard();
+        public static Keyboard Email { get; } = new Keyboard();
+        public static Keyboard Telephone { get; } = new Keyboard();
     }
 
     public class Easing { }
