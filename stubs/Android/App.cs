@@ -16,7 +16,7 @@ namespace Android.App
         public string Theme { get; set; }
     }
 
-    public class Activity : ContextWrapper
+    public class Activity : Context
     {
         public Intent Intent { get; private set; }
 
@@ -55,10 +55,6 @@ namespace Android.Content
     public abstract class Context
     {
         public virtual void StartActivity(Intent intent) => Android.App.Activity.Launch(intent);
-    }
-
-    public class ContextWrapper : Context
-    {
     }
 
     public class Intent

@@ -37,22 +37,15 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public abstract class ViewRenderer<TView, TNativeView> where TView : View where TNativeView : global::Android.Views.View
+    public class PickerRenderer
     {
-        protected ViewRenderer(Context context)
+        public PickerRenderer(Context context)
         {
         }
 
-        public TNativeView Control { get; protected set; }
+        public global::Android.Widget.EditText Control { get; }
 
-        protected virtual void OnElementChanged(ElementChangedEventArgs<TView> e)
-        {
-        }
-    }
-
-    public class PickerRenderer : ViewRenderer<Picker, global::Android.Widget.EditText>
-    {
-        public PickerRenderer(Context context) : base(context)
+        protected virtual void OnElementChanged(ElementChangedEventArgs<Picker> e)
         {
         }
     }

@@ -76,18 +76,8 @@ namespace Xamarin.Forms
         IEnumerable<Element> IDeviceView.VisibleChildren => FormattedText?.Spans ?? Enumerable.Empty<Element>();
     }
 
-    public class GestureElement : Element
-    {
-        public GestureElement()
-        {
-            GestureRecognizers = new HookList<IGestureRecognizer>(g => Own(g as Element), g => Disown(g as Element));
-        }
-
-        public IList<IGestureRecognizer> GestureRecognizers { get; }
-    }
-
     [ContentProperty(nameof(Text))]
-    public class Span : GestureElement
+    public class Span : Element
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(Span), "");
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(Span), Color.Default);
@@ -95,6 +85,12 @@ namespace Xamarin.Forms
         public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create(nameof(FontAttributes), typeof(FontAttributes), typeof(Span), FontAttributes.None);
         public static readonly BindableProperty TextDecorationsProperty = BindableProperty.Create(nameof(TextDecorations), typeof(TextDecorations), typeof(Span), TextDecorations.None);
 
+        public Span()
+        {
+            GestureRecognizers = new HookList<IGestureRecognizer>(g => Own(g as Element), g => Disown(g as Element));
+        }
+
+        public IList<IGestureRecognizer> GestureRecognizers { get; }
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
@@ -562,15 +558,13 @@ namespace Xamarin.Forms
 
     public interface IGestureRecognizer : System.ComponentModel.INotifyPropertyChanged { }
 
-    public class GestureRecognizer : Element, IGestureRecognizer { }
-
     public class TappedEventArgs : EventArgs
     {
         public TappedEventArgs(object parameter) { Parameter = parameter; }
         public object Parameter { get; }
     }
 
-    public sealed class TapGestureRecognizer : GestureRecognizer
+    public sealed class TapGestureRecognizer : Element, IGestureRecognizer
     {
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(TapGestureRecognizer), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(TapGestureRecognizer), null);
@@ -596,14 +590,12 @@ namespace Xamarin.Forms
         public double TotalY { get; }
     }
 
-    public class PanGestureRecognizer : GestureRecognizer
+    public class PanGestureRecognizer : Element, IGestureRecognizer
     {
         public event EventHandler<PanUpdatedEventArgs> PanUpdated;
     }
 
-    public class BaseMenuItem : Element { }
-
-    public class MenuItem : BaseMenuItem, IDeviceView
+    public class MenuItem : Element, IDeviceView
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(MenuItem), null);
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(MenuItem), null);

@@ -264,7 +264,7 @@ namespace Xamarin.Forms.Internals
             for (var e = element; e != null && !(e is Page); via = e, e = e.Parent)
             {
                 if (e is VisualElement ve && !ve.IsEnabled) return;
-                var gestures = (e as View)?.GestureRecognizers ?? (e as GestureElement)?.GestureRecognizers;
+                var gestures = (e as View)?.GestureRecognizers ?? (e as Span)?.GestureRecognizers;
                 var taps = gestures?.OfType<TapGestureRecognizer>().ToList();
                 if (taps != null && taps.Count > 0)
                 {

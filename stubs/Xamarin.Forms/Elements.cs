@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms: Element, NavigableElement, VisualElement, View, resources, name scopes and behaviors.
+// Stand-in for Xamarin.Forms: Element, VisualElement, View, resources, name scopes and behaviors.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -175,20 +175,7 @@ namespace Xamarin.Forms
         }
     }
 
-    public class NavigableElement : Element
-    {
-        public INavigation Navigation
-        {
-            get
-            {
-                for (Element e = this; e != null; e = e.Parent)
-                    if (e is NavigationPage np) return np.Nav;
-                return PageNavigation.Window;
-            }
-        }
-    }
-
-    public class VisualElement : NavigableElement
+    public class VisualElement : Element
     {
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
         public static readonly BindableProperty BackgroundProperty = BindableProperty.Create(nameof(Background), typeof(Brush), typeof(VisualElement), null);
@@ -228,6 +215,16 @@ namespace Xamarin.Forms
 
         public IList<Behavior> Behaviors { get; }
         public IList<TriggerBase> Triggers { get; }
+
+        public INavigation Navigation
+        {
+            get
+            {
+                for (Element e = this; e != null; e = e.Parent)
+                    if (e is NavigationPage np) return np.Nav;
+                return PageNavigation.Window;
+            }
+        }
 
         public ResourceDictionary Resources { get => GetResources(); set => SetResources(value); }
 
@@ -361,11 +358,6 @@ namespace Xamarin.Forms
 
         public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => _values.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    public abstract class TypeConverter
-    {
-        public virtual object ConvertFromInvariantString(string value) => throw new NotImplementedException();
     }
 
     public interface IAttachedObject

@@ -91,30 +91,28 @@ namespace Xamarin.Forms
             .OrderBy(x => GetRow(x.c)).ThenBy(x => GetColumn(x.c)).ThenBy(x => x.i).Select(x => (Element)x.c);
     }
 
-    public interface IDefinition { }
-
-    public sealed class RowDefinition : BindableObject, IDefinition
+    public sealed class RowDefinition : BindableObject
     {
         public static readonly BindableProperty HeightProperty = BindableProperty.Create(nameof(Height), typeof(GridLength), typeof(RowDefinition), GridLength.Star);
         public RowDefinition() { }
         public GridLength Height { get => (GridLength)GetValue(HeightProperty); set => SetValue(HeightProperty, value); }
     }
 
-    public sealed class ColumnDefinition : BindableObject, IDefinition
+    public sealed class ColumnDefinition : BindableObject
     {
         public static readonly BindableProperty WidthProperty = BindableProperty.Create(nameof(Width), typeof(GridLength), typeof(ColumnDefinition), GridLength.Star);
         public ColumnDefinition() { }
         public GridLength Width { get => (GridLength)GetValue(WidthProperty); set => SetValue(WidthProperty, value); }
     }
 
-    public class DefinitionCollection<T> : System.Collections.ObjectModel.Collection<T> where T : IDefinition { }
+    public class DefinitionCollection<T> : System.Collections.ObjectModel.Collection<T> { }
 
     public sealed class RowDefinitionCollection : DefinitionCollection<RowDefinition> { }
     public sealed class ColumnDefinitionCollection : DefinitionCollection<ColumnDefinition> { }
 
-    public class RowDefinitionCollectionTypeConverter : TypeConverter
+    public class RowDefinitionCollectionTypeConverter
     {
-        public override object ConvertFromInvariantString(string value)
+        public object ConvertFromInvariantString(string value)
         {
             var c = new RowDefinitionCollection();
             foreach (var l in GridLengths.Parse(value)) c.Add(new RowDefinition { Height = l });
@@ -122,9 +120,9 @@ namespace Xamarin.Forms
         }
     }
 
-    public class ColumnDefinitionCollectionTypeConverter : TypeConverter
+    public class ColumnDefinitionCollectionTypeConverter
     {
-        public override object ConvertFromInvariantString(string value)
+        public object ConvertFromInvariantString(string value)
         {
             var c = new ColumnDefinitionCollection();
             foreach (var l in GridLengths.Parse(value)) c.Add(new ColumnDefinition { Width = l });

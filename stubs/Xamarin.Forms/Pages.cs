@@ -155,10 +155,8 @@ namespace Xamarin.Forms
         IEnumerable<Element> IDeviceView.VisibleChildren => ToolbarItems.Cast<Element>().Concat(LogicalChildren);
     }
 
-    public class TemplatedPage : Page { }
-
     [ContentProperty(nameof(Content))]
-    public class ContentPage : TemplatedPage
+    public class ContentPage : Page
     {
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentPage), null,
             propertyChanged: ContentChanged);

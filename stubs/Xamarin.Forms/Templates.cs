@@ -12,12 +12,12 @@ namespace Xamarin.Forms
         Func<object> LoadTemplate { get; set; }
     }
 
-    public class ElementTemplate : IDataTemplate
+    public class DataTemplate : IDataTemplate
     {
         Func<object> _load;
 
-        internal ElementTemplate() { }
-        internal ElementTemplate(Func<object> loadTemplate) { _load = loadTemplate ?? throw new ArgumentNullException(nameof(loadTemplate)); }
+        public DataTemplate() { }
+        public DataTemplate(Func<object> loadTemplate) { _load = loadTemplate ?? throw new ArgumentNullException(nameof(loadTemplate)); }
 
         Func<object> IDataTemplate.LoadTemplate { get => _load; set => _load = value; }
 
@@ -27,12 +27,6 @@ namespace Xamarin.Forms
             if (this is DataTemplateSelector) throw new InvalidOperationException("Cannot call CreateContent directly on a DataTemplateSelector");
             return _load();
         }
-    }
-
-    public class DataTemplate : ElementTemplate
-    {
-        public DataTemplate() { }
-        public DataTemplate(Func<object> loadTemplate) : base(loadTemplate) { }
     }
 
     public abstract class DataTemplateSelector : DataTemplate
