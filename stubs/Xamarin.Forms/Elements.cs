@@ -324,17 +324,8 @@ namespace Xamarin.Forms
         internal static readonly HashSet<string> StyleKeys = new HashSet<string>();
         void Changed() => ValuesChanged?.Invoke();
 
-        public ICollection<ResourceDictionary> MergedDictionaries => _merged;
-
         public object this[string index]
-        {
-            get
-            {
-                if (TryGetValue(index, out var v)) return v;
-                throw new KeyNotFoundException($"The resource '{index}' is not present in the dictionary.");
-            }
-            set { _values[index] = value; if (value is Style) StyleKeys.Add(index); Changed(); }
-        }
+            => TryGetValue(index, out var v) ? v : throw new KeyNotFoundException($"The resource '{index}' is not present in the dictionary.");
 
         public void Add(string key, object value)
         {

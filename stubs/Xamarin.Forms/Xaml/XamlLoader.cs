@@ -322,8 +322,6 @@ namespace Xamarin.Forms.Xaml
                 return;
             }
             var current = member.Get(obj);
-            if (current == null && member.Type == typeof(ResourceDictionary))
-                Assign(obj, member, current = new ResourceDictionary(), e);
             if (current is ResourceDictionary rd)
             {
                 stack.Add(rd);
@@ -358,8 +356,6 @@ namespace Xamarin.Forms.Xaml
                 rd.Add(key, value);
             else if (value is Style style)
                 rd.Add(style);
-            else if (value is ResourceDictionary merged)
-                rd.MergedDictionaries.Add(merged);
             else
                 throw new XamlParseException("Resources in a ResourceDictionary need an x:Key", el);
         }
