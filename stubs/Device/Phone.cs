@@ -186,7 +186,7 @@ namespace Device
             switch (e)
             {
                 case Label l:
-                    s.Text = s.Line = l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(x => x.Text)) : l.Text;
+                    s.Text = s.Line = l.FormattedText?.ToString() ?? l.Text;
                     if (l.TextType == TextType.Html)
                         s.Text = s.Line = Plain(s.Text);
                     break;
@@ -232,7 +232,7 @@ namespace Device
                     s.Line = a.IsRunning ? "(loading)" : null;
                     break;
                 case WebView w:
-                    s.Line = w.Source is HtmlWebViewSource h ? Plain(h.Html) : "web: " + (w.Source as UrlWebViewSource)?.Url;
+                    s.Line = Plain((w.Source as HtmlWebViewSource)?.Html);
                     break;
                 case MenuItem m:
                     s.Text = m.Text;

@@ -530,12 +530,6 @@ namespace Xamarin.Forms
     {
     }
 
-    public class UrlWebViewSource : WebViewSource
-    {
-        public static readonly BindableProperty UrlProperty = BindableProperty.Create(nameof(Url), typeof(string), typeof(UrlWebViewSource), null);
-        public string Url { get => (string)GetValue(UrlProperty); set => SetValue(UrlProperty, value); }
-    }
-
     public class HtmlWebViewSource : WebViewSource
     {
         public static readonly BindableProperty HtmlProperty = BindableProperty.Create(nameof(Html), typeof(string), typeof(HtmlWebViewSource), null);
