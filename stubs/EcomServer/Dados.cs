@@ -11,6 +11,7 @@ using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Http;
 using Model;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace EcomServer
 {
@@ -201,6 +202,7 @@ namespace EcomServer
         [JsonIgnore] public List<Pedido> Pedidos { get; } = new List<Pedido>();
         [JsonIgnore] public Dictionary<int, EcomTransacao> TransacoesCartao { get; } = new Dictionary<int, EcomTransacao>();
         [JsonIgnore] public Dictionary<int, TransacaoPIX> CobrancasPix { get; } = new Dictionary<int, TransacaoPIX>();
+        [JsonIgnore] public Dictionary<string, JObject> Dispositivos { get; } = new Dictionary<string, JObject>();
         int sequencia = 10000;
 
         public static readonly CultureInfo PtBr = new CultureInfo("pt-BR");

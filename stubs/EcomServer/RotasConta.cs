@@ -225,7 +225,13 @@ namespace EcomServer
             });
 
             // M31: the device's push token (none on this device; nothing here sends pushes, so it is not kept).
-            app.MapPost("/crm/dispositivos/PostToken", () => Json(""));
+            app.MapPost("/crm/dispositivos/PostToken", async (HttpContext h) =>
+            {
+                var dispositivo = await Corpo<JObject>(h) ?? new JObject();
+                d.Dispositivos[(string)dispositivo["Token"] ?? ""] = dispositivo;
+                Console.WriteLine($"EcomServer: token do aparelho {dispositivo["Token"]}: IdAplicativo {dispositivo["IdAplicativo"]}, CdEmpresa {dispositivo["CdEmpresa"]}, Logado {dispositivo["Logado"]}");
+                return Json("");
+            });
         }
 
         static bool EmailValido(string email)

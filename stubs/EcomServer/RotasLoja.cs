@@ -184,7 +184,7 @@ namespace EcomServer
                 Preparar(d, c, info, true);
                 c.Cesta.Linhas.AddRange(antigas);
                 var faltaram = new List<string>();
-                foreach (var item in corpo["produtos"]?.ToObject<List<EcomProduto>>() ?? new List<EcomProduto>())
+                foreach (var item in Ler<List<EcomProduto>>(corpo["produtos"]?.ToString()) ?? new List<EcomProduto>())
                 {
                     try
                     {

@@ -1,6 +1,8 @@
-// Stand-in for Plugin.FirebasePushNotification: the members this app uses. This device has no push service,
-// so the token is none and never refreshes.
+// Stand-in for Plugin.FirebasePushNotification: the members this app uses. This device's push token is made
+// on its first use and kept in the app's data folder (push-token.txt), as a phone keeps its own; it never refreshes.
 using System;
+using System.IO;
+using Xamarin.Essentials;
 
 namespace Plugin.FirebasePushNotification
 {
@@ -19,11 +21,21 @@ namespace Plugin.FirebasePushNotification
 
     public static class CrossFirebasePushNotification
     {
-        public static IFirebasePushNotification Current { get; } = new NoPushService();
+        public static IFirebasePushNotification Current { get; } = new DevicePushService();
 
-        class NoPushService : IFirebasePushNotification
+        class DevicePushService : IFirebasePushNotification
         {
-            public string Token => null;
+            public string Token
+            {
+                get
+                {
+                    var file = Path.Combine(FileSystem.AppDataDirectory, "push-token.txt");
+                    if (!File.Exists(file))
+                        File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+                    return File.ReadAllText(file);
+                }
+            }
+
             public event FirebasePushNotificationTokenEventHandler OnTokenRefresh;
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.Tracing;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -135,7 +134,10 @@ namespace ValvaLia.Tests
 
             Assert.Contains("-- alert: Convidado", phone.Do("tap \"Meu perfil\""));
             Assert.StartsWith("== Login ==", phone.Do("answer Sim"));
-            phone.Do("back");
+            Assert.Contains("-- alert: Sair\nDeseja sair do aplicativo?", phone.Do("back"));
+            phone.Do("answer Não");
+            phone.Do("tap \"Entrar como convidado\"");
+            phone.Do("tap Mais");
             Assert.StartsWith("== Login ==", phone.Do("tap Sair"));
         }
 
@@ -234,6 +236,8 @@ namespace ValvaLia.Tests
             phone.Do("tap Mais");
             Assert.StartsWith("== Login ==", phone.Do("tap Sair"));
             Assert.Null(Salvo);
+            Assert.Contains("-- alert: Sair\nDeseja sair do aplicativo?", phone.Do("back"));
+            Assert.StartsWith("== Login ==", phone.Do("answer Não"));
 
             Entrar("joao@valvalia.com.br", "4321");
             Assert.Contains("-- alert: Sair\nDeseja sair do aplicativo?", phone.Do("back"));
@@ -244,37 +248,22 @@ namespace ValvaLia.Tests
             Assert.True(phone.Ended);
         }
 
-        // The runtime's HttpClient events name each request's path.
-        sealed class Requisicoes : EventListener
-        {
-            public readonly List<string> Caminhos = new List<string>();
-
-            protected override void OnEventSourceCreated(EventSource source)
-            {
-                if (source.Name == "System.Net.Http") EnableEvents(source, EventLevel.Informational);
-            }
-
-            protected override void OnEventWritten(EventWrittenEventArgs e)
-            {
-                if (e.EventName == "RequestStart")
-                    lock (Caminhos) Caminhos.Add((string)e.Payload[e.PayloadNames.IndexOf("pathAndQuery")]);
-            }
-        }
-
+        // The phone's own push token (App keeps it) reaches the server with the log-in; the server prints what it recorded.
         [Fact]
-        public void OTokenDoPushSoVaiAoServidorQuandoHa()
+        public void OTokenDoPushDoAparelhoVaiAoServidorAoEntrar()
         {
-            using var requisicoes = new Requisicoes();
-            Entrar("joao@valvalia.com.br", "4321");
-            phone.Do("tap Mais");
-            phone.Do("tap Sair");
-            Assert.DoesNotContain(requisicoes.Caminhos, c => c.EndsWith("PostToken"));
-
-            Entrar("joao@valvalia.com.br", "4321");
-            eCommerce.Global.FirebaseToken = "token-do-aparelho";
-            phone.Do("tap Mais");
-            phone.Do("tap Sair");
-            Assert.Contains("/api/crm/dispositivos/PostToken", requisicoes.Caminhos);
+            var console = Console.Out;
+            var servidor = new StringWriter();
+            Console.SetOut(servidor);
+            try
+            {
+                Entrar("joao@valvalia.com.br", "4321");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains($"EcomServer: token do aparelho {eCommerce.Global.FirebaseToken}: IdAplicativo 5, CdEmpresa 118, Logado True", servidor.ToString());
         }
     }
 }

@@ -11,11 +11,14 @@ namespace ValvaLia.Tests
     {
         int cdEndereco;
 
-        // Logs the customer in on the phone (past the tutorial); returns the home tab.
-        async Task<string> Entrar()
+        // Logs the customer in on the phone (past the tutorial); returns the home tab. Without a cart, he has only the address "Casa".
+        async Task<string> Entrar(bool carrinho = true)
         {
             var usuario = await Ambiente.NovoCliente();
-            cdEndereco = await Ambiente.CarrinhoEmCasa();
+            if (carrinho)
+                cdEndereco = await Ambiente.CarrinhoEmCasa();
+            else
+                await Ambiente.NovoEndereco();
             PassarDoTutorial();
             return EntrarNoLogin(usuario.Cpf);
         }
@@ -23,17 +26,20 @@ namespace ValvaLia.Tests
         [Fact]
         public async Task InicioMostraBannersOfertasECuponsEAdicionaPelaOferta()
         {
-            var tela = await Entrar();
+            var tela = await Entrar(false);
             Assert.Contains("list1#1 [ClicouBannerCommand https://ecommidia.example/118/banners/1.png]", tela);
             Assert.Contains("Ofertas da TV\nlist list2:\n  list2#1 Banana prata (kg) | (500 g) | Por: R$ 2,99 | [ADICIONAR]", tela);
             Assert.Contains("Cupons para usar em nossas lojas", tela);
             Assert.Contains("0\nR$ 0,00\n", tela);
 
-            tela = Do("tap \"list2#2 ADICIONAR\"");
+            Assert.StartsWith("== Entrega ==", Do("tap \"list2#2 ADICIONAR\""));
+            Assert.StartsWith("== TabMainPage ==", Do("tap collectionView#1"));
+            Do("tap \"list2#2 ADICIONAR\"");
+            tela = Do("tap \"list2#3 ADICIONAR\"");
             Assert.Contains("list2#2 1 | Arroz branco tipo 1 5 kg", tela);
-            Assert.Contains("1\nR$ 34,80\n", tela);
+            Assert.Contains("2\nR$ 37,59\n", tela);
             Assert.Contains("banners/2.png", Do("wait 5"));
-            Assert.StartsWith("== Carrinho ==", Do("tap \"R$ 34,80\""));
+            Assert.StartsWith("== Carrinho ==", Do("tap \"R$ 37,59\""));
         }
 
         [Fact]

@@ -66,9 +66,10 @@ namespace ValvaLia.Tests
         [Fact]
         public async Task ComprarDeNovoPedeOEnderecoEDepoisMantemOuTrocaOsItensDoCarrinho()
         {
-            await EntrarComoNovoCliente(() => NovoPedido());
+            await EntrarComoNovoCliente(async () => await Ambiente.Pedir(await Ambiente.CarrinhoEmCasa(("arroz", 3), ("maçã", 2))));
             phone.Do("tap Mais");
             phone.Do("tap \"Meus pedidos\"");
+            async Task<string> Quantidades() => string.Join(" ", (await Api.Ecommerce.CarrinhoGetAsync()).Itens.Select(i => $"{i.NmProduto}: {i.QtPedido:0.#}"));
 
             var tela = phone.Do("tap \"listaPedidos#1 Comprar de novo\"");
             Assert.StartsWith("== Entrega ==", tela);
@@ -76,16 +77,17 @@ namespace ValvaLia.Tests
 
             tela = phone.Do("tap \"listaPedidos#1 Comprar de novo\"");
             Assert.StartsWith("== Carrinho ==", tela);
-            Assert.Equal(3, (await Api.Ecommerce.CarrinhoGetAsync()).Itens.Single().QtPedido);
+            Assert.Contains("Maçã gala (kg)(500 g) | [ExcluirProdutosCommand] | Preço: R$ 4,95 | [DiminuirProdutosCommand] | 2 | [AumentarProdutosCommand] | Total: R$ 9,90", tela);
+            Assert.Equal("Arroz branco tipo 1 5 kg: 3 Maçã gala (kg): 1", await Quantidades());
 
-            foreach (var (resposta, quantidade) in new[] { ("Sim", 6), ("Não", 3) })
+            foreach (var (resposta, quantidades) in new[] { ("Sim", "Arroz branco tipo 1 5 kg: 6 Maçã gala (kg): 2"), ("Não", "Arroz branco tipo 1 5 kg: 3 Maçã gala (kg): 1") })
             {
                 phone.Do("back");
                 phone.Do("tap \"Meus pedidos\"");
                 tela = phone.Do("tap \"listaPedidos#1 Comprar de novo\"");
                 Assert.Contains("-- alert: Itens\nJá existem itens no seu carrinho, deseja mantê-los?\n-- [Sim] [Não]", tela);
                 Assert.StartsWith("== Carrinho ==", phone.Do("answer " + resposta));
-                Assert.Equal(quantidade, (await Api.Ecommerce.CarrinhoGetAsync()).Itens.Single().QtPedido);
+                Assert.Equal(quantidades, await Quantidades());
             }
         }
 

@@ -12,5 +12,11 @@ namespace eCommerce.Views
             InitializeComponent();
             BindingContext = new LoginViewModel(Global.CdEmpresa);
         }
+
+        protected override bool OnBackButtonPressed()
+        {
+            ((LoginViewModel)BindingContext).SairDoAppPergunta();
+            return true;
+        }
     }
 }

@@ -61,6 +61,7 @@ namespace eCommerce.ViewModel
 
             Model.Usuario usuario = await Api.Usuario.UsuarioPostAsync(login, true);
             Global.UsuarioGlobal = usuario;
+            Global.FirebaseTokenPost(true);
             return usuario;
         }
 

@@ -262,6 +262,7 @@ namespace eCommerce.ViewModel
             MessagingCenter.Subscribe<ContentPage, string>(this, "JaTemEnderecoCarrinho", async (sender, args) =>
             {
                 var ofertas = await Ecommerce.ListaOfertasDaTVGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0);
+                Global.TrataProdutosEntregaExpressa(ofertas);
                 if (ofertas.Count > 0)
                 {
                     OfertasDaTVIsVisible = true;
