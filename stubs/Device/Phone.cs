@@ -87,6 +87,7 @@ namespace Device
                         break;
                     case "pick":
                         var (target, choice) = Split(rest);
+                        choice = Unquote(choice);
                         var picker = (Picker)Find(target, e => e is Picker);
                         var index = picker.Items.IndexOf(picker.Items.FirstOrDefault(i => string.Equals(i, choice, StringComparison.OrdinalIgnoreCase)));
                         DeviceHost.Pick(picker, index >= 0 ? index : int.Parse(choice) - 1);
@@ -356,10 +357,10 @@ namespace Device
             target = Unquote(target);
             var all = Walk();
             var m = Regex.Match(target, @"^(\S*)#(\d+)(?:\s+(.+))?$");
-            if (m.Success)
+            var list = m.Success ? all.FirstOrDefault(x => x.Item == 0 && x.Name != null && x.Line?.StartsWith("list ") == true
+                && (m.Groups[1].Value == "" || x.Name == m.Groups[1].Value))?.Name : null;
+            if (list != null)
             {
-                var list = all.FirstOrDefault(x => x.Item == 0 && x.Name != null && x.Line?.StartsWith("list ") == true
-                    && (m.Groups[1].Value == "" || x.Name == m.Groups[1].Value))?.Name;
                 var item = all.FirstOrDefault(x => x.List == list && x.Item == int.Parse(m.Groups[2].Value))?.Element
                     ?? throw new ArgumentException($"No item {target} on screen.");
                 if (!m.Groups[3].Success)
@@ -367,6 +368,11 @@ namespace Device
                 all = all.Where(x => Inside(x.Element, item)).ToList();
                 target = Unquote(m.Groups[3].Value);
             }
+            // TEXT#N: the Nth control that TEXT finds.
+            var nth = Regex.Match(target, @"^(.+)#(\d+)$");
+            var skip = nth.Success ? int.Parse(nth.Groups[2].Value) - 1 : 0;
+            if (nth.Success)
+                target = nth.Groups[1].Value;
             bool Is(Shown s, Func<string, bool> test) => s.Name != null && test(s.Name) || s.Text != null && test(s.Text);
             var tests = new Func<string, bool>[]
             {
@@ -376,11 +382,11 @@ namespace Device
             };
             foreach (var test in tests)
             {
-                var found = all.FirstOrDefault(s => kind(s.Element) && Is(s, test));
+                var found = all.Where(s => kind(s.Element) && Is(s, test)).Skip(skip).FirstOrDefault();
                 if (found != null)
                     return found.Element;
                 // A control without text of its own goes by the text beside it.
-                var beside = all.FirstOrDefault(s => Is(s, test));
+                var beside = all.Where(s => Is(s, test)).Skip(skip).FirstOrDefault();
                 var near = beside == null ? null : all.FirstOrDefault(s => kind(s.Element) && s.Element.Parent == beside.Element.Parent);
                 if (near != null)
                     return near.Element;

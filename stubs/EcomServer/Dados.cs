@@ -515,9 +515,12 @@ namespace EcomServer
             p.PrParaProximoPonto = R((gasto - p.QtPontos * porPonto) / porPonto);
         }
 
-        // Turns a made-up order into a registered one; points and cashback go to the ledgers once it is not awaiting payment.
+        // Turns a made-up order into a registered one, each line at the price it was charged; points and cashback go to the
+        // ledgers once it is not awaiting payment.
         public Pedido Registrar(Conta c, EcomPedido p, byte status, DateTime data)
         {
+            foreach (var i in p.Itens.Where(i => i.PrecoPromocao > 0))
+                i.Preco = i.PrecoPromocao.Value;
             p.DtPedido = data;
             Situacao(p, status, data);
             var pedido = new Pedido { P = p, Conta = c };

@@ -307,7 +307,6 @@ namespace EcomServer
 
                 var usado = Beneficio(d, c, p, info.Beneficios?.DescontoValor ?? 0);
                 p.VlTotalDescontos += usado;
-                d.Pontuar(p);
                 var forma = info.CdFormaPagamento ?? 0;
                 byte status = 1;
                 if (forma == 10 ? p.VlTotal > 0 : forma == 2 ? !loja.CartaoOnline : forma == 70 ? !loja.Pix : !loja.Pagamentos.Contains(forma))
@@ -408,7 +407,7 @@ namespace EcomServer
                 var cdPedido = DoCliente(d, c, t.NumeroPedido ?? t.CodigoPedido);
                 if (d.Pedidos.Any(p => p.P.CdPedido == cdPedido && (p.P.CdStatus != 2 || p.P.cdFormaPagamento != 70)))
                     throw new Erro("Este pedido não aguarda pagamento por PIX.");
-                var valor = t.Valor ?? t.PIX?.Valor ?? 0;
+                var valor = t.PIX?.Valor ?? 0;
                 if (valor <= 0)
                     throw new Erro("Valor inválido para o PIX.");
                 var id = "PEDIDO" + cdPedido;
@@ -435,7 +434,7 @@ namespace EcomServer
                     TextContent = texto,
                     ValidadeMinutos = pix.ValidadeMinutos,
                     dtAguardaPagamento = DateTime.Now.AddMinutes(pix.ValidadeMinutos),
-                    PIX = new PagamentoPIX { cdFilial = cdFilial, Valor = t.PIX?.Valor ?? valor, Descricao = t.PIX?.Descricao }
+                    PIX = new PagamentoPIX { cdFilial = cdFilial, Valor = valor, Descricao = t.PIX?.Descricao }
                 });
             });
 

@@ -54,7 +54,7 @@ namespace ValvaLia.Tests
             Assert.DoesNotContain("Arroz", tela);
 
             tela = phone.Do("tap \"listaPedidos#1 Exibir detalhe\"");
-            Assert.Matches(@"Arroz branco tipo 1 5 kg \| Preço: R\$ [\d,]+ \| Qtde: 3 \| Total:", tela);
+            Assert.Contains("Arroz branco tipo 1 5 kg | Preço: R$ 24,90 | Qtde: 3 | Total: R$ 74,70", tela);
             Assert.Contains("Recolher", tela);
 
             var whatsapp = Abertos(phone.Do("tap \"listaPedidos#1 AbreWhatsappCommand\""));
@@ -114,9 +114,12 @@ namespace ValvaLia.Tests
 
             phone.Do("tap list3#5");
             phone.Do("type Observação Fácil");
+            phone.Do("type \"Observação#2\" Cedo");
+            phone.Do("type \"Observação#3\" Frescos");
             Assert.StartsWith("== TabMainPage ==", phone.Do("tap OK"));
             var avaliacao = lista.Single();
-            Assert.Equal((3, 4, 5, "Fácil"), (avaliacao.NotaAppSite, avaliacao.NotaEntrega, avaliacao.NotaProdutos, avaliacao.ObsAppSite));
+            Assert.Equal((3, 4, 5, "Fácil", "Cedo", "Frescos"),
+                (avaliacao.NotaAppSite, avaliacao.NotaEntrega, avaliacao.NotaProdutos, avaliacao.ObsAppSite, avaliacao.ObsEntrega, avaliacao.ObsProdutos));
             Assert.NotNull(avaliacao.dtResposta);
         }
 

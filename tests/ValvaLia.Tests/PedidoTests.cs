@@ -92,7 +92,7 @@ namespace ValvaLia.Tests
             Assert.Contains("pickerEstado: SP", tela);
             Assert.Contains("picker: Limeira (Cidade)", tela);
             Assert.Contains("pickerBairro: - (Bairro) {1 Centro | 2 Jardim Piratininga | 3 Vila Cláudia}", tela);
-            Do("pick pickerBairro 2");
+            Do("pick pickerBairro \"Jardim Piratininga\"");
             Do("type entryNumero 12");
             Assert.Contains("-- alert: Erro\nInforme os campos em vermelho", Do("tap CADASTRAR"));
             Do("answer OK");
@@ -199,7 +199,11 @@ namespace ValvaLia.Tests
             Do("tap \"Cartão na entrega\"");
             Do("tap Visa");
             Do("pick \"list1#1 Escolha um horário\" 1");
-            Assert.Contains("Descontos | R$ 2,49", Do("tap \"FINALIZAR COMPRA\""));
+            tela = Do("tap \"FINALIZAR COMPRA\"");
+            Assert.Contains("Descontos | R$ 2,49", tela);
+            Assert.Contains("Novas fenletia | 74", tela);
+            Do("tap CONFIRMAR");
+            Assert.Equal(74, (await Api.Extrato.ListaExtratoGetAsync(1, 30)).First().Quantidade);
         }
 
         [Fact]
@@ -285,15 +289,15 @@ namespace ValvaLia.Tests
         [Fact]
         public async Task PixMostraOCodigoAguardaEPodeSerGeradoDeNovoOuCancelado()
         {
-            await Entrar(("arroz", 3));
-            Agendamento("R$ 84,60");
+            await Entrar(("arroz", 2), ("banana", 3));
+            Agendamento("R$ 68,67");
             Do("pick \"list1#1 Escolha um horário\" 1");
             Do("tap PIX");
             Assert.Contains("Pagamento | PIX", Do("tap \"FINALIZAR COMPRA\""));
             var tela = Do("tap CONFIRMAR");
             var pedido = await UltimoPedido();
             Assert.StartsWith("== PedidoPix ==", tela);
-            Assert.Contains($"Seu pedido N° {pedido.CdPedido} se encontra aguardando pagamento.\nValor: R$ 84,60", tela);
+            Assert.Contains($"Seu pedido N° {pedido.CdPedido} se encontra aguardando pagamento.\nValor: R$ 68,67", tela);
             Assert.Contains("(snack bar: Código Pix copiado)", Do("tap \"COPIAR CÓDIGO PIX\""));
             Assert.StartsWith("000201", Xamarin.Essentials.Clipboard.Text);
             Assert.StartsWith("== PedidoPix ==", Do("wait 6"));
