@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Model;
@@ -9,14 +10,30 @@ namespace Api
     {
         public static async Task<List<EcomBanner>> ListaBannersAppGetAsync(int cdEmpresa, TipoBanner tipo)
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<EcomBanner>($"v2/shop/banner/empresa/{cdEmpresa}/tipo/{(int)tipo}/GetBannersApp");
+            try
+            {
+                string caminho = $"v2/shop/banner/empresa/{cdEmpresa}/tipo/{(int)tipo}/GetBannersApp";
+                Servico servico = new Servico();
+                return await servico.GetAsync<EcomBanner>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<List<EcomProduto>> ListaProdutosGetAsync(int cdEmpresa, int cdFilialEcom, int cdBanner)
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<EcomProduto>($"v2/shop/banner/{cdBanner}/empresa/{cdEmpresa}/filial/{cdFilialEcom}/GetProdutos");
+            try
+            {
+                string caminho = $"v2/shop/banner/{cdBanner}/empresa/{cdEmpresa}/filial/{cdFilialEcom}/GetProdutos";
+                Servico servico = new Servico();
+                return await servico.GetAsync<EcomProduto>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
     }
 }

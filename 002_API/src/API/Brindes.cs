@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Model;
@@ -8,38 +9,86 @@ namespace Api
     {
         public static async Task<List<BrindeGrupo>> ListaBrindesGruposGetAsync(int cdEmpresa)
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<BrindeGrupo>($"crm/brindes/empresa/{cdEmpresa}/GetGrupos");
+            try
+            {
+                string caminho = $"crm/brindes/empresa/{cdEmpresa}/GetGrupos";
+                Servico servico = new Servico();
+                return await servico.GetAsync<BrindeGrupo>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<List<BrindeEmpresa>> ListaBrindesPorGrupoGetAsync(int cdEmpresa, int cdGrupo)
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<BrindeEmpresa>($"crm/brindes/empresa/{cdEmpresa}/grupo/{cdGrupo}/GetBrindes");
+            try
+            {
+                string caminho = $"crm/brindes/empresa/{cdEmpresa}/grupo/{cdGrupo}/GetBrindes";
+                Servico servico = new Servico();
+                return await servico.GetAsync<BrindeEmpresa>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<List<BrindeEmpresa>> ListaBrindes_v2_GetAsync(int cdEmpresa, int pagina, int qtdePorPagina)
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<BrindeEmpresa>($"v2/crm/brindes/empresa/{cdEmpresa}/GetBrindes?Pagina={pagina}&quantidadePorpagina={qtdePorPagina}");
+            try
+            {
+                string caminho = $"v2/crm/brindes/empresa/{cdEmpresa}/GetBrindes?Pagina={pagina}&quantidadePorpagina={qtdePorPagina}";
+                Servico servico = new Servico();
+                return await servico.GetAsync<BrindeEmpresa>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<int> ResgataBrindesGetAsync(int codigoBrinde)
         {
-            Servico servico = new Servico();
-            return await servico.GetItemAsync<int>($"crm/brindes/{codigoBrinde}/GetResgatar");
+            try
+            {
+                string caminho = $"crm/brindes/{codigoBrinde}/GetResgatar";
+                Servico servico = new Servico();
+                return await servico.GetItemAsync<int>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<List<BrindeCliente>> ListaBrindesClienteGetAsync(int pagina, int qtdePorPagina)
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<BrindeCliente>($"v2/crm/brindes/GetBrindesCliente?Pagina={pagina}&quantidadePorpagina={qtdePorPagina}");
+            try
+            {
+                string caminho = $"v2/crm/brindes/GetBrindesCliente?Pagina={pagina}&quantidadePorpagina={qtdePorPagina}";
+                Servico servico = new Servico();
+                return await servico.GetAsync<BrindeCliente>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<int> RetornaBrindesGetAsync(int numero)
         {
-            Servico servico = new Servico();
-            return await servico.GetItemAsync<int>($"crm/brindes/cliente/{numero}/GetRetornar");
+            try
+            {
+                string caminho = $"crm/brindes/cliente/{numero}/GetRetornar";
+                Servico servico = new Servico();
+                return await servico.GetItemAsync<int>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
     }
 }

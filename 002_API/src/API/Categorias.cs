@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Model;
@@ -8,14 +9,30 @@ namespace Api
     {
         public static async Task<List<Categoria>> ListaCategoriasGetAsync(int cdEmpresa)
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<Categoria>($"v2/shop/categoria/empresa/{cdEmpresa}/GetCategorias");
+            try
+            {
+                string caminho = $"v2/shop/categoria/empresa/{cdEmpresa}/GetCategorias";
+                Servico servico = new Servico();
+                return await servico.GetAsync<Categoria>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<IList<EcomProduto>> ListaProdutoSubCategoriasGetAsync(int cdEmpresa, int cdFilialEcom, int cdSubCategoria)
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<EcomProduto>($"v2/shop/categoria/empresa/{cdEmpresa}/filial/{cdFilialEcom}/subcategoria/{cdSubCategoria}/GetProdutos");
+            try
+            {
+                string caminho = $"v2/shop/categoria/empresa/{cdEmpresa}/filial/{cdFilialEcom}/subcategoria/{cdSubCategoria}/GetProdutos";
+                Servico servico = new Servico();
+                return await servico.GetAsync<EcomProduto>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
     }
 }

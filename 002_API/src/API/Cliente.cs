@@ -10,74 +10,170 @@ namespace Api
     {
         public static async Task<Model.Cliente> ClienteGetAsync()
         {
-            Servico servico = new Servico();
-            return await servico.GetItemAsync<Model.Cliente>("crm/clientes/GetCliente");
+            try
+            {
+                string caminho = $"crm/clientes/GetCliente";
+                Servico servico = new Servico();
+                return await servico.GetItemAsync<Model.Cliente>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<Model.Cliente> ClientePorCPFGetAsync(int cdEmpresa, string cpf)
         {
-            Servico servico = new Servico();
-            return await servico.GetItemAsync<Model.Cliente>($"crm/clientes/empresa/{cdEmpresa}/cpf/{cpf}/GetCliente");
+            try
+            {
+                string caminho = $"crm/clientes/empresa/{cdEmpresa}/cpf/{cpf}/GetCliente";
+                Servico servico = new Servico();
+                return await servico.GetItemAsync<Model.Cliente>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<Model.Cliente> CadastrarPostAsync(Model.Cliente cliente)
         {
-            Servico servico = new Servico();
-            return await servico.PostAsync<Model.Cliente>("crm/clientes/PostCliente", JsonConvert.SerializeObject(cliente));
+            try
+            {
+                string caminho = $"crm/clientes/PostCliente";
+                Servico servico = new Servico();
+                return await servico.PostAsync<Model.Cliente>(caminho, JsonConvert.SerializeObject(cliente));
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task CadastrarPutAsync(Model.Cliente cliente)
         {
-            Servico servico = new Servico();
-            await servico.PutAsync<string>("crm/clientes/PutCliente", JsonConvert.SerializeObject(cliente));
+            try
+            {
+                string caminho = $"crm/clientes/PutCliente";
+                Servico servico = new Servico();
+                await servico.PutAsync<string>(caminho, JsonConvert.SerializeObject(cliente));
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task FotoPutAsync(Model.Cliente cliente)
         {
-            Servico servico = new Servico();
-            await servico.PutAsync<string>("crm/clientes/PutFoto", JsonConvert.SerializeObject(cliente));
+            try
+            {
+                string caminho = $"crm/clientes/PutFoto";
+                Servico servico = new Servico();
+                await servico.PutAsync<string>(caminho, JsonConvert.SerializeObject(cliente));
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<int> CompartilhaPontosGetAsync(int quantidade, string cpfDestino)
         {
-            Servico servico = new Servico();
-            return await servico.GetItemAsync<int>($"crm/pontos/cpf/{cpfDestino}/quantidade/{quantidade}/GetCompartilhaPontos");
+            try
+            {
+                string caminho = $"crm/pontos/cpf/{cpfDestino}/quantidade/{quantidade}/GetCompartilhaPontos";
+                Servico servico = new Servico();
+                return await servico.GetItemAsync<int>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task GerarSenhaGetAsync(int cdEmpresa, string emailOuCpf)
         {
-            Servico servico = new Servico();
-            await servico.GetItemAsync<string>($"crm/clientes/empresa/{cdEmpresa}/login/{Uri.EscapeDataString(emailOuCpf ?? "")}/GetGerarSenha");
+            try
+            {
+                string caminho = $"crm/clientes/empresa/{cdEmpresa}/login/{emailOuCpf}/GetGerarSenha";
+                Servico servico = new Servico();
+                await servico.GetItemAsync<string>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<List<EcomProduto>> ListaMeusCuponsGetAsync()
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<EcomProduto>("v2/shop/ofertacupom/GetMeusCupons");
+            try
+            {
+                string caminho = $"v2/shop/ofertacupom/GetMeusCupons";
+                Servico servico = new Servico();
+                return await servico.GetAsync<EcomProduto>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<List<Transacao>> ListaTransacaoGetAsync()
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<Transacao>("crm/transacoes/GetTransacoes");
+            try
+            {
+                string caminho = $"crm/transacoes/GetTransacoes";
+                Servico servico = new Servico();
+                return await servico.GetAsync<Transacao>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<Transacao> TransacaoGetAsync(Guid cdTransacao)
         {
-            Servico servico = new Servico();
-            return await servico.GetItemAsync<Transacao>($"crm/transacoes/{cdTransacao}/GetTransacao");
+            try
+            {
+                string caminho = $"crm/transacoes/{cdTransacao}/GetTransacao";
+                Servico servico = new Servico();
+                return await servico.GetItemAsync<Transacao>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task TrocarSenhaPutAsync(string senhaAntiga, string senhaNova)
         {
-            Servico servico = new Servico();
-            await servico.PutAsync<string>("crm/clientes/PutTrocarSenha", JsonConvert.SerializeObject(new { SenhaAntiga = senhaAntiga, SenhaNova = senhaNova }));
+            try
+            {
+                string caminho = $"crm/clientes/PutTrocarSenha";
+                Servico servico = new Servico();
+                await servico.PutAsync<string>(caminho, JsonConvert.SerializeObject(new { SenhaAntiga = senhaAntiga, SenhaNova = senhaNova }));
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task ValidaTransacaoPutAsync(Guid cdTransacao, bool confirmada)
         {
-            Servico servico = new Servico();
-            await servico.PutAsync<string>($"crm/transacoes/{cdTransacao}/confirmada/{confirmada.ToString().ToLower()}/PutValidaTransacao", "");
+            try
+            {
+                string caminho = $"crm/transacoes/{cdTransacao}/confirmada/{confirmada.ToString().ToLower()}/PutValidaTransacao";
+                Servico servico = new Servico();
+                await servico.PutAsync<string>(caminho, "");
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
     }
 }

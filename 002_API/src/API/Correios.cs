@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Model;
@@ -8,14 +9,30 @@ namespace Api
     {
         public static async Task<Correio> GetBairrosCepCorreiosAsync(string cep, int cdEmpresa)
         {
-            Servico servico = new Servico();
-            return await servico.GetItemAsync<Correio>($"crm/correios/empresa/{cdEmpresa}/cep/{cep}/GetBairros");
+            try
+            {
+                string caminho = $"crm/correios/empresa/{cdEmpresa}/cep/{cep}/GetBairros";
+                Servico servico = new Servico();
+                return await servico.GetItemAsync<Correio>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<List<Municipio>> MunicipiosGetAsync(int cdUfIbge)
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<Municipio>($"crm/correios/estado/{cdUfIbge}/GetMunicipios");
+            try
+            {
+                string caminho = $"crm/correios/estado/{cdUfIbge}/GetMunicipios";
+                Servico servico = new Servico();
+                return await servico.GetAsync<Municipio>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
     }
 }

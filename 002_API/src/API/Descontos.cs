@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Model;
@@ -8,26 +9,58 @@ namespace Api
     {
         public static async Task<List<DescontoEmAberto>> GetDescontoEmAberto(string cdCliente)
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<DescontoEmAberto>($"crm/descontos/cliente/{cdCliente}/GetDescontoEmAberto");
+            try
+            {
+                string caminho = $"crm/descontos/cliente/{cdCliente}/GetDescontoEmAberto";
+                Servico servico = new Servico();
+                return await servico.GetAsync<DescontoEmAberto>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<List<DescontosUsados>> ListaDescontosUsadosGetAsync(string cdCliente)
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<DescontosUsados>($"crm/descontos/cliente/{cdCliente}/GetDescontosUsados");
+            try
+            {
+                string caminho = $"crm/descontos/cliente/{cdCliente}/GetDescontosUsados";
+                Servico servico = new Servico();
+                return await servico.GetAsync<DescontosUsados>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task<List<Model.Cashback>> ListaCashbackUtilizacaoGetAsync(int pagina, int qtdePorPagina)
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<Model.Cashback>($"v2/crm/cashback/GetUtilizacao?Pagina={pagina}&quantidadePorpagina={qtdePorPagina}");
+            try
+            {
+                string caminho = $"v2/crm/cashback/GetUtilizacao?Pagina={pagina}&quantidadePorpagina={qtdePorPagina}";
+                Servico servico = new Servico();
+                return await servico.GetAsync<Model.Cashback>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task CompartilhaDescontoGetAsync(string cpf)
         {
-            Servico servico = new Servico();
-            await servico.GetItemAsync<string>($"crm/descontos/cpf/{cpf}/GetCompartilhaDesconto");
+            try
+            {
+                string caminho = $"crm/descontos/cpf/{cpf}/GetCompartilhaDesconto";
+                Servico servico = new Servico();
+                await servico.GetItemAsync<string>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
     }
 }

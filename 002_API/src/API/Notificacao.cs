@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -7,14 +8,30 @@ namespace Api
     {
         public static async Task<List<Model.Notificacao>> ListaNotificacaoGetAsync(int pagina, int qtdePorPagina)
         {
-            Servico servico = new Servico();
-            return await servico.GetAsync<Model.Notificacao>($"v2/crm/notificacoes/GetNotificacoes?Pagina={pagina}&quantidadePorpagina={qtdePorPagina}");
+            try
+            {
+                string caminho = $"v2/crm/notificacoes/GetNotificacoes?Pagina={pagina}&quantidadePorpagina={qtdePorPagina}";
+                Servico servico = new Servico();
+                return await servico.GetAsync<Model.Notificacao>(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
 
         public static async Task ExcluirNotificacaoDeleteAsync(Model.Notificacao notificacao)
         {
-            Servico servico = new Servico();
-            await servico.DeleteAsync($"v2/crm/notificacoes/{notificacao.IdNotificacao}/DeleteNotificacao");
+            try
+            {
+                string caminho = $"v2/crm/notificacoes/{notificacao.IdNotificacao}/DeleteNotificacao";
+                Servico servico = new Servico();
+                await servico.DeleteAsync(caminho);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
         }
     }
 }
