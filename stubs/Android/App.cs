@@ -43,10 +43,9 @@ namespace Android.App
         }
     }
 
-    [Flags]
     public enum ActivityFlags
     {
-        NoAnimation = 0x10000
+        NoAnimation
     }
 }
 

@@ -162,7 +162,7 @@ namespace Xamarin.Forms
                 var ns = NameScope.GetNameScope(e);
                 if (ns != null) return ns.FindByName(name);
             }
-            throw new InvalidOperationException("this element is not in a namescope");
+            throw new InvalidOperationException("The element has no name scope.");
         }
     }
 
@@ -325,11 +325,11 @@ namespace Xamarin.Forms
         void Changed() => ValuesChanged?.Invoke();
 
         public object this[string index]
-            => TryGetValue(index, out var v) ? v : throw new KeyNotFoundException($"The resource '{index}' is not present in the dictionary.");
+            => TryGetValue(index, out var v) ? v : throw new KeyNotFoundException($"No resource with key '{index}'.");
 
         public void Add(string key, object value)
         {
-            if (_values.ContainsKey(key)) throw new ArgumentException($"A resource with the key '{key}' is already present in the ResourceDictionary.");
+            if (_values.ContainsKey(key)) throw new ArgumentException($"The key '{key}' is in the dictionary already.");
             _values.Add(key, value);
             if (value is Style) StyleKeys.Add(key);
             Changed();

@@ -202,7 +202,7 @@ namespace Xamarin.Forms
     public class Easing { }
 
     [Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
-    [Flags] public enum TextDecorations { None = 0, Strikethrough = 2 }
+    public enum TextDecorations { None, Strikethrough }
     public enum TextAlignment { Start, Center, End }
     public enum TextType { Text, Html }
     public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, TailTruncation }
@@ -219,5 +219,5 @@ namespace Xamarin.Forms
     public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Title }
     public enum GestureStatus { Started, Running, Completed }
     public enum OpenSwipeItem { LeftItems, RightItems }
-    [Flags] public enum AbsoluteLayoutFlags { None = 0, PositionProportional = 3, All = ~0 }
+    public enum AbsoluteLayoutFlags { None, PositionProportional, All }
 }

@@ -20,7 +20,7 @@ namespace Xamarin.Forms.Internals
 
         public void RegisterName(string name, object scopedElement)
         {
-            if (_names.ContainsKey(name)) throw new ArgumentException($"An element with the key '{name}' already exists in NameScope", nameof(name));
+            if (_names.ContainsKey(name)) throw new ArgumentException($"The name '{name}' is taken in this scope", nameof(name));
             _names[name] = scopedElement;
         }
 

@@ -59,7 +59,7 @@ namespace Xamarin.Forms
 
         internal Page PopModal()
         {
-            if (Modals.Count == 0) throw new InvalidOperationException("PopModalAsync failed because modal stack is currently empty.");
+            if (Modals.Count == 0) throw new InvalidOperationException("No modal page to pop.");
             var page = Modals[Modals.Count - 1];
             page.SendDisappearing();
             Modals.RemoveAt(Modals.Count - 1);
@@ -89,7 +89,7 @@ namespace Xamarin.Forms
         public static readonly PageNavigation Window = new PageNavigation(null);
 
         static Application App => Application.Current ?? throw new InvalidOperationException("There is no Application.");
-        NavigationPage Nav => _nav ?? throw new InvalidOperationException("PushAsync is not supported globally on Android, please use a NavigationPage.");
+        NavigationPage Nav => _nav ?? throw new InvalidOperationException("This page is not inside a NavigationPage.");
         public IReadOnlyList<Page> NavigationStack => _nav?.Stack.ToList() ?? new List<Page>();
         public Task<Page> PopAsync() => PopAsync(true);
         public Task<Page> PopAsync(bool animated) => Nav.PopAsync(animated);
@@ -193,7 +193,7 @@ namespace Xamarin.Forms
         public Task PushAsync(Page page, bool animated)
         {
             if (page == null) throw new ArgumentNullException(nameof(page));
-            if (Stack.Contains(page)) throw new InvalidOperationException("Page must not already be in the navigation stack.");
+            if (Stack.Contains(page)) throw new InvalidOperationException("The page is on the stack already.");
             var old = CurrentPage;
             Stack.Add(page);
             AddLogical(page);

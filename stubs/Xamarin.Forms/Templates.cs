@@ -23,8 +23,8 @@ namespace Xamarin.Forms
 
         public object CreateContent()
         {
-            if (_load == null) throw new InvalidOperationException("LoadTemplate should not be null");
-            if (this is DataTemplateSelector) throw new InvalidOperationException("Cannot call CreateContent directly on a DataTemplateSelector");
+            if (_load == null) throw new InvalidOperationException("The template has nothing to load.");
+            if (this is DataTemplateSelector) throw new InvalidOperationException("A DataTemplateSelector makes no content itself: select a template first.");
             return _load();
         }
     }
@@ -34,7 +34,7 @@ namespace Xamarin.Forms
         public DataTemplate SelectTemplate(object item, BindableObject container)
         {
             var t = OnSelectTemplate(item, container);
-            if (t is DataTemplateSelector) throw new NotSupportedException("DataTemplateSelector.OnSelectTemplate must not return another DataTemplateSelector");
+            if (t is DataTemplateSelector) throw new NotSupportedException("A DataTemplateSelector chose another DataTemplateSelector.");
             return t;
         }
 

@@ -17,6 +17,6 @@ namespace Xamarin.Forms.Xaml
     public class XamlParseException : Exception
     {
         public XamlParseException(string message, IXmlLineInfo xmlInfo, Exception innerException = null)
-            : base(xmlInfo != null && xmlInfo.HasLineInfo() ? $"Position {xmlInfo.LineNumber}:{xmlInfo.LinePosition}. {message}" : message, innerException) { }
+            : base(xmlInfo != null && xmlInfo.HasLineInfo() ? $"{message} (line {xmlInfo.LineNumber}, column {xmlInfo.LinePosition})" : message, innerException) { }
     }
 }

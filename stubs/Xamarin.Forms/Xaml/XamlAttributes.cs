@@ -4,10 +4,9 @@ using System;
 
 namespace Xamarin.Forms.Xaml
 {
-    [Flags]
     public enum XamlCompilationOptions
     {
-        Compile = 1 << 1,
+        Compile,
     }
 
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class, Inherited = false)]

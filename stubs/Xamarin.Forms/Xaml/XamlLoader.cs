@@ -42,7 +42,7 @@ namespace Xamarin.Forms.Xaml
         {
             var all = sources.GetOrAdd(callingType.Assembly, ReadSources);
             if (!all.TryGetValue(callingType.FullName, out var xml))
-                throw new XamlParseException($"No embedded XAML found for {callingType.FullName}", null);
+                throw new XamlParseException($"XAML: {callingType.FullName} has no embedded .xaml file", null);
             var doc = XDocument.Parse(xml, LoadOptions.SetLineInfo);
             var loader = new XamlLoader(view, callingType.Assembly, null, new List<object>());
             if (view is BindableObject bindable)
@@ -85,7 +85,7 @@ namespace Xamarin.Forms.Xaml
         void Register(string name, object value, IXmlLineInfo line)
         {
             if (named.ContainsKey(name))
-                throw new XamlParseException($"An element with the name \"{name}\" already exists in this NameScope", line);
+                throw new XamlParseException($"XAML: the name '{name}' is used twice", line);
             named[name] = value;
             names.RegisterName(name, value);
         }
@@ -253,12 +253,12 @@ namespace Xamarin.Forms.Xaml
                 deferred.Add(() =>
                 {
                     try { Apply(); }
-                    catch (PendingReference p) { throw new XamlParseException($"Can not find the object referenced by `{p.Name}`", e); }
+                    catch (PendingReference p) { throw new XamlParseException($"XAML: no element named '{p.Name}'", e); }
                 });
             }
             catch (Exception ex) when (!(ex is XamlParseException))
             {
-                throw new XamlParseException($"Cannot assign property \"{local}\": {ex.Message}", e, ex);
+                throw new XamlParseException($"XAML: could not set '{local}': {ex.Message}", e, ex);
             }
         }
 
@@ -274,7 +274,7 @@ namespace Xamarin.Forms.Xaml
                         return;
                     }
                 }
-            throw new XamlParseException($"No method {handler} with a signature matching {ev.Name} on {root.GetType().FullName}", e);
+            throw new XamlParseException($"XAML: {root.GetType().FullName} has no method {handler} that fits {ev.Name}", e);
         }
 
         void SetPropertyElement(object obj, XElement p)
@@ -357,7 +357,7 @@ namespace Xamarin.Forms.Xaml
             else if (value is Style style)
                 rd.Add(style);
             else
-                throw new XamlParseException("Resources in a ResourceDictionary need an x:Key", el);
+                throw new XamlParseException("XAML: a resource other than a Style has no x:Key", el);
         }
 
         static MethodInfo AddMethod(object collection, Type item = null)

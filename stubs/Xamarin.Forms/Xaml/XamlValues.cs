@@ -51,7 +51,7 @@ namespace Xamarin.Forms.Xaml
             }
             m.Type = m.Clr?.PropertyType ?? m.Bp?.ReturnType ?? m.SetStatic?.GetParameters()[1].ParameterType ?? m.GetStatic?.ReturnType;
             if (m.Type == null && m.Event == null)
-                throw new XamlParseException($"No property, BindableProperty, or event found for \"{name}\" on {(owner ?? obj.GetType()).Name}", e);
+                throw new XamlParseException($"XAML: '{(owner ?? obj.GetType()).Name}' has no property or event '{name}'", e);
             return m;
         }
 
@@ -149,7 +149,7 @@ namespace Xamarin.Forms.Xaml
                 return ResolveProperty(s, e);
             if (Conversion.TryTo(s, type, out var converted))
                 return converted;
-            throw new XamlParseException($"Cannot convert \"{s}\" into {type.FullName}", e);
+            throw new XamlParseException($"XAML: '{s}' does not read as {type.FullName}", e);
         }
 
         // "1" is a day, "10:00:00:00" ten days, as TimeSpan's own text; also "d.hh:mm:ss".
@@ -203,7 +203,7 @@ namespace Xamarin.Forms.Xaml
                     owner = o.GetType();
             }
             var bp = owner?.GetField(s + "Property", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy)?.GetValue(null) as BindableProperty;
-            return bp ?? throw new XamlParseException($"Cannot resolve property \"{s}\" on {owner?.Name}", e);
+            return bp ?? throw new XamlParseException($"XAML: '{owner?.Name}' has no bindable property '{s}'", e);
         }
 
         // -- markup extensions --------------------------------------------------------------------------------
@@ -360,7 +360,7 @@ namespace Xamarin.Forms.Xaml
             }
             if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out var app))
                 return app;
-            throw new XamlParseException($"StaticResource not found for key {key}", e);
+            throw new XamlParseException($"XAML: no resource with key '{key}'", e);
         }
 
         object StaticMember(string s, XElement e)
@@ -387,14 +387,14 @@ namespace Xamarin.Forms.Xaml
             int colon = name.IndexOf(':');
             var ns = colon < 0 ? e.GetDefaultNamespace() : e.GetNamespaceOfPrefix(name.Substring(0, colon));
             if (ns == null)
-                throw new XamlParseException($"Undeclared xmlns prefix in {name}", e);
+                throw new XamlParseException($"XAML: the prefix of '{name}' is not declared", e);
             return ResolveType(ns.NamespaceName, name.Substring(colon + 1), e);
         }
 
         Type ResolveType(string ns, string name, XElement e)
         {
             var type = types.GetOrAdd(assembly.FullName + "|" + ns + "|" + name, _ => Lookup(ns, name));
-            return type ?? throw new XamlParseException($"Type {name} not found in xmlns {ns}", e);
+            return type ?? throw new XamlParseException($"XAML: no type '{name}' in '{ns}'", e);
         }
 
         Type Lookup(string ns, string name)
