@@ -4,7 +4,6 @@ using eCommerce.CustomRenderes;
 using eCommerce.ViewModel.Interface;
 using ValvaLia.Droid.CustomRenderes;
 using ValvaLia.Droid.CustomRendereres;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -32,6 +31,5 @@ namespace ValvaLia.Droid
 
     public class AppVersionAndBuild : IAppVersionAndBuild
     {
-        public string Versao => VersionTracking.CurrentVersion;
     }
 }
