@@ -5,12 +5,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Http;
 using Model;
 using Newtonsoft.Json;
+using Util;
 
 namespace EcomServer
 {
@@ -34,7 +33,7 @@ namespace EcomServer
 
         public bool Atende(string cep, bool expressa = false)
         {
-            long.TryParse(Dados.Digitos(cep), out long n);
+            long.TryParse(Rotinas.RetiraCaracteresNaoNumericos(cep), out long n);
             return (expressa ? CepsExpressa : Ceps).Any(f => n >= f[0] && n <= f[1]);
         }
     }
@@ -218,7 +217,7 @@ namespace EcomServer
                 b.qtProdutos = b.Produtos.Count;
             foreach (var c in d.Contas)
             {
-                c.Senha = Sha1(c.Senha);
+                c.Senha = Rotinas.SHA1(c.Senha);
                 c.Cliente.CdCliente ??= Guid.NewGuid();
                 c.Cliente.CdEmpresa = d.Empresa.Codigo;
                 foreach (var e in c.Enderecos)
@@ -267,16 +266,6 @@ namespace EcomServer
             return ++sequencia;
         }
 
-        public static string Digitos(string texto)
-        {
-            return new string((texto ?? "").Where(char.IsDigit).ToArray());
-        }
-
-        public static string Sha1(string texto)
-        {
-            return Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(texto ?? ""))).ToLowerInvariant();
-        }
-
         public static decimal R(decimal valor)
         {
             return Math.Round(valor, 2);
@@ -285,23 +274,6 @@ namespace EcomServer
         public static string Moeda(decimal valor)
         {
             return "R$ " + valor.ToString("N2", PtBr);
-        }
-
-        // Mod-11 check digits of a CPF (11 digits) or a CNPJ (14 digits).
-        public static bool DocumentoValido(string d)
-        {
-            if ((d.Length != 11 && d.Length != 14) || d.Distinct().Count() == 1)
-                return false;
-            for (int n = d.Length - 2; n < d.Length; n++)
-            {
-                int soma = 0;
-                for (int i = 0; i < n; i++)
-                    soma += (d[i] - '0') * (d.Length == 11 ? n + 1 - i : (n - i - 1) % 8 + 2);
-                int resto = soma % 11;
-                if (d[n] - '0' != (resto < 2 ? 0 : 11 - resto))
-                    return false;
-            }
-            return true;
         }
 
         public static List<T> Pagina<T>(IEnumerable<T> lista, HttpContext h, int porPagina)
@@ -346,8 +318,8 @@ namespace EcomServer
 
         public Conta PorCpf(string cpf)
         {
-            cpf = Digitos(cpf);
-            return Contas.FirstOrDefault(c => !c.Excluida && Digitos(c.Cliente.Cpf) == cpf);
+            cpf = Rotinas.RetiraCaracteresNaoNumericos(cpf);
+            return Contas.FirstOrDefault(c => !c.Excluida && Rotinas.RetiraCaracteresNaoNumericos(c.Cliente.Cpf) == cpf);
         }
 
         public Conta PorEmail(string email)
@@ -359,9 +331,9 @@ namespace EcomServer
         // A log-in: the CPF/CNPJ given, or the text itself when it is no e-mail but holds 11 digits or more; else the e-mail.
         public Conta PorLogin(string emailOuCpf, string cpf = null)
         {
-            if (emailOuCpf != null && !emailOuCpf.Contains('@') && Digitos(emailOuCpf).Length >= 11)
+            if (emailOuCpf != null && !emailOuCpf.Contains('@') && Rotinas.RetiraCaracteresNaoNumericos(emailOuCpf).Length >= 11)
                 cpf = emailOuCpf;
-            return Digitos(cpf) != "" ? PorCpf(cpf) : PorEmail(emailOuCpf);
+            return Rotinas.RetiraCaracteresNaoNumericos(cpf) != "" ? PorCpf(cpf) : PorEmail(emailOuCpf);
         }
 
         public Loja Loja(int cdFilial)
@@ -496,7 +468,7 @@ namespace EcomServer
                 Complemento = endereco?.Complemento,
                 CEP = endereco?.Cep
             };
-            long.TryParse(Digitos(c.Cliente.Cpf), out long cpf);
+            long.TryParse(Rotinas.RetiraCaracteresNaoNumericos(c.Cliente.Cpf), out long cpf);
             p.CPF = cpf;
             p.VlReserva = R(p.VlTotal + pesados * (p.PrReserva ?? 0) / 100);
             Pontuar(p);
@@ -582,7 +554,7 @@ namespace EcomServer
         // A card as stored: masked number, brand from the BIN table, a token for later transactions.
         public EcomPgto Tokenizar(EcomPgto cartao)
         {
-            var numero = Digitos(cartao.Numero);
+            var numero = Rotinas.RetiraCaracteresNaoNumericos(cartao.Numero);
             var bin = BinDe(numero);
             if (numero.Length < 13 || bin == null || !Luhn(numero))
                 throw new Erro("Número do cartão inválido.");

@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Model;
 using Newtonsoft.Json.Linq;
+using Util;
 using static EcomServer.Servidor;
 
 namespace EcomServer
@@ -84,12 +85,12 @@ namespace EcomServer
             app.MapPost("/crm/clientes/PostCliente", async (HttpContext h) =>
             {
                 var novo = await Corpo<Cliente>(h) ?? throw new Erro("Informe os dados do cadastro.");
-                var documento = Dados.Digitos(novo.Cpf);
-                if (!Dados.DocumentoValido(documento))
+                var documento = Rotinas.RetiraCaracteresNaoNumericos(novo.Cpf);
+                if (!(documento.Length > 11 ? Rotinas.CnpjValido(documento) : Rotinas.CpfValido(documento)))
                     throw new Erro(documento.Length > 11 ? "Informe um CNPJ válido!" : "Informe um CPF válido!");
                 if ((novo.Senha ?? "").Length < 4 || novo.Senha.Length > 8)
                     throw new Erro("A senha deve ter entre 4 e 8 números!");
-                if (!EmailValido(novo.Email))
+                if (!Rotinas.EmailValido(novo.Email))
                     throw new Erro("Informe um e-mail válido");
                 if (d.PorCpf(documento) != null)
                     throw new Erro(documento.Length > 11 ? "CNPJ já cadastrado" : "CPF já cadastrado");
@@ -104,7 +105,7 @@ namespace EcomServer
                 var cliente = Copia(novo);
                 cliente.Senha = null;
                 cliente.Token = null;
-                d.Contas.Add(new Conta { Cliente = cliente, Senha = Dados.Sha1(novo.Senha) });
+                d.Contas.Add(new Conta { Cliente = cliente, Senha = Rotinas.SHA1(novo.Senha) });
                 return Json(novo);
             });
 
@@ -114,7 +115,7 @@ namespace EcomServer
                 var novo = await Corpo<Cliente>(h) ?? throw new Erro("Informe os dados do cadastro.");
                 if (!string.IsNullOrWhiteSpace(novo.Email) && !string.Equals(novo.Email, c.Cliente.Email, StringComparison.OrdinalIgnoreCase))
                 {
-                    if (!EmailValido(novo.Email))
+                    if (!Rotinas.EmailValido(novo.Email))
                         throw new Erro("Informe um e-mail válido");
                     if (d.PorEmail(novo.Email) != null)
                         throw new Erro("E-mail já cadastrado");
@@ -148,7 +149,7 @@ namespace EcomServer
                 if (c == null)
                     throw new Erro("E-mail ou CPF não cadastrado.");
                 var senha = Random.Shared.Next(100000, 1000000).ToString();
-                c.Senha = Dados.Sha1(senha);
+                c.Senha = Rotinas.SHA1(senha);
                 Console.WriteLine($"EcomServer: nova senha de {c.Cliente.Email}: {senha}");
                 return Json("");
             });
@@ -215,7 +216,7 @@ namespace EcomServer
             app.MapGet("/crm/correios/empresa/{cdEmpresa}/cep/{cep}/GetBairros", (string cep, HttpContext h) =>
             {
                 d.Sessao(h, out _);
-                return Json(d.Ceps.FirstOrDefault(x => x.cep == Dados.Digitos(cep)) ?? throw new Erro("CEP não encontrado"));
+                return Json(d.Ceps.FirstOrDefault(x => x.cep == Rotinas.RetiraCaracteresNaoNumericos(cep)) ?? throw new Erro("CEP não encontrado"));
             });
 
             app.MapGet("/crm/correios/estado/{cdUfIbge}/GetMunicipios", (int cdUfIbge, HttpContext h) =>
@@ -228,16 +229,11 @@ namespace EcomServer
             app.MapPost("/crm/dispositivos/PostToken", () => Json(""));
         }
 
-        static bool EmailValido(string email)
-        {
-            return System.Text.RegularExpressions.Regex.IsMatch((email ?? "").Trim(), @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
-        }
-
         static Endereco SalvarEndereco(Dados d, Conta c, Endereco e, bool novo)
         {
             if (e == null)
                 throw new Erro("Informe o endereço.");
-            e.Cep = Dados.Digitos(e.Cep);
+            e.Cep = Rotinas.RetiraCaracteresNaoNumericos(e.Cep);
             if (e.Cep.Length != 8)
                 throw new Erro("CEP inválido.");
             if (new[] { e.NomeEndereco, e.Estado, e.Cidade, e.Bairro, e.Logradouro, e.Numero }.Any(string.IsNullOrWhiteSpace))

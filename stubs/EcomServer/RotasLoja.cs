@@ -12,6 +12,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Model;
 using Newtonsoft.Json.Linq;
+using Util;
 using static EcomServer.Servidor;
 
 namespace EcomServer
@@ -340,7 +341,7 @@ namespace EcomServer
             app.MapGet("/shop/pagamento/cartao/filial/{cdFilial}/CodBin/{bin}", (string bin, HttpContext h) =>
             {
                 d.Cliente(h);
-                var b = d.BinDe(Dados.Digitos(bin));
+                var b = d.BinDe(Rotinas.RetiraCaracteresNaoNumericos(bin));
                 return Json(b == null ? null : new EcomPgto { CdFormaPagamento = 2, Online = true, CdTefCartao = b.CdTefCartao, NmTefCartao = b.NmTefCartao, UrlImagem = b.UrlImagem });
             });
 
