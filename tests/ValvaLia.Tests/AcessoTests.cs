@@ -51,19 +51,16 @@ namespace ValvaLia.Tests
             Assert.Equal("joao@valvalia.com.br", eCommerce.Global.UsuarioGlobal.Email);
         }
 
+        // In the seed, João has no order waiting for a rating and Maria's delivered order 1002 waits for hers; no test rates it.
         [Fact]
-        public async Task UsuarioSalvoAbreAsAbasOuAAvaliacaoPendente()
+        public void UsuarioSalvoAbreAsAbasOuAAvaliacaoPendente()
         {
             Entrar("joao@valvalia.com.br", "4321");
             Assert.Contains("tabs: *Início*", phone.Start());
             Assert.IsType<eCommerce.Views.TabMainPage>(DeviceHost.CurrentPage);
 
-            // Maria's delivered order waits for its rating unless another test has rated it on this server.
             Entrar("maria@valvalia.com.br", "1234");
-            var pendentes = (await Api.Ecommerce.PedidoParaAvaliacaoGetAsync()).Count > 0;
-            var tela = phone.Start();
-            Assert.Equal(pendentes, tela.StartsWith("== AvaliarPedido =="));
-            Assert.Equal(!pendentes, tela.Contains("tabs: *Início*"));
+            Assert.StartsWith("== AvaliarPedido ==\nNão avaliar\nAvaliação do Pedido 1002", phone.Start());
         }
 
         [Fact]
@@ -98,8 +95,7 @@ namespace ValvaLia.Tests
             Assert.Contains("tabs: *Início*", Entrar("joao@valvalia.com.br", "4321"));
             Assert.Equal("joao@valvalia.com.br", Salvo.Email);
 
-            var tela = Entrar("529.982.247-25", "1234");
-            Assert.True(tela.StartsWith("== AvaliarPedido ==") || tela.Contains("tabs: *Início*"), tela);
+            Assert.StartsWith("== AvaliarPedido ==", Entrar("529.982.247-25", "1234"));
             Assert.Equal("52998224725", Salvo.Cpf);
             Assert.Equal(Util.Rotinas.SHA1("1234"), Salvo.Senha);
         }

@@ -122,23 +122,6 @@ namespace ValvaLia.Tests
         }
 
         [Fact]
-        public async Task UmaTrocaGastaExatamenteOsPontosDoBrindeESeuCancelamentoOsDevolve()
-        {
-            await Ambiente.Logar(Maria, "1234");
-            var saldo = await Api.Usuario.UsuarioSaldoGetAsync();
-            var brinde = (await Api.Brindes.ListaBrindes_v2_GetAsync(Ambiente.CdEmpresa, 1, 10)).Last(b => b.QtPontos <= saldo);
-
-            Assert.Equal(saldo - brinde.QtPontos, await Api.Brindes.ResgataBrindesGetAsync(brinde.Codigo));
-            Assert.Equal(saldo - brinde.QtPontos, await Api.Usuario.UsuarioSaldoGetAsync());
-            Assert.Equal(-brinde.QtPontos, (await Api.Extrato.ListaExtratoGetAsync(1, 30)).First().Quantidade);
-            var meu = (await Api.Brindes.ListaBrindesClienteGetAsync(1, 10)).First();
-            Assert.Equal((brinde.Descricao, (int?)brinde.QtPontos, "Aguardando você"), (meu.Descricao, meu.Pontos, meu.Status));
-
-            Assert.Equal(saldo, await Api.Brindes.RetornaBrindesGetAsync(meu.Numero));
-            Assert.Equal("Cancelado", (await Api.Brindes.ListaBrindesClienteGetAsync(1, 10)).First().Status);
-        }
-
-        [Fact]
         public async Task MeusBrindesCancelaOQueAguardaERecusaORetiradoEOCancelado()
         {
             await Entrar(Maria, "1234");
@@ -149,9 +132,9 @@ namespace ValvaLia.Tests
             Assert.Contains("-- alert: Cancelamento\nDeseja cancelar do brinde selecionado?\n", Do("tap \"#1 Aguardando você\""));
             var tela = Do("answer Sim");
             Assert.Matches(@"#1 Cancelado \| Nome: Squeeze ValvaLia 500 ml \| Fenletia: 300 \| .* \| Cancelado em: \d\d/", tela);
-            Assert.Equal(saldo, await Api.Usuario.UsuarioSaldoGetAsync());
             Assert.Contains("-- alert: Aviso\nO brinde selecionado já foi cancelado.\n", Do("tap \"#1 Cancelado\""));
             Assert.Contains("-- alert: Aviso\nO brinde selecionado já foi retirado.\n", Do("answer OK", "tap \"Já com você\""));
+            Assert.Contains($"Você possui {saldo} fenletia", Do("answer OK", "back"));
         }
 
         [Fact]

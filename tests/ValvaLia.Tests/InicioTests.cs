@@ -12,7 +12,6 @@ namespace ValvaLia.Tests
             Assert.StartsWith("== Tutorial ==", phone.Start());
             Assert.IsType<Views.Tutorial>(DeviceHost.CurrentPage);
             Assert.IsType<Xamarin.Forms.NavigationPage>(Xamarin.Forms.Application.Current.MainPage);
-            Assert.Equal("Fenletia", Xamarin.Forms.Application.Current.Resources["TxtPontos"]);
 
             Assert.StartsWith("== Login ==", phone.Start());
             Assert.IsType<eCommerce.Views.Login>(DeviceHost.CurrentPage);

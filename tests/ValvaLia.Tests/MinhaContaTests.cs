@@ -240,6 +240,8 @@ namespace ValvaLia.Tests
                 Assert.Contains(Paragrafo(await Api.Ecommerce.MenusRodapeOpcaoHtmlGetAsync(Ambiente.CdEmpresa, cdOpcao)), tela);
                 phone.Do("back");
             }
+            Assert.Contains("== Cupom Verde ==\nCupom Verde\nO cupom das suas compras em formato digital, sem papel.", phone.Do("tap \"Cupom Verde\""));
+            phone.Do("back");
 
             Global.UsuarioGlobal.CdMenuOpcaoSobreNos = 99;
             Assert.Contains("-- alert: Erro\nPágina não encontrada.\n", phone.Do("tap \"Sobre nós\""));

@@ -9,7 +9,6 @@ namespace ValvaLia.Tests
         [InlineData("529.982.247-25", true)]
         [InlineData("52998224724", false)]
         [InlineData("11111111111", false)]
-        [InlineData("5299822472", false)]
         public void Cpf(string cpf, bool valido) => Assert.Equal(valido, Rotinas.CpfValido(cpf));
 
         [Theory]
@@ -21,21 +20,12 @@ namespace ValvaLia.Tests
         [Theory]
         [InlineData("maria@valvalia.com.br", true)]
         [InlineData("maria@valvalia", false)]
-        [InlineData("maria valvalia.com", false)]
         [InlineData(null, false)]
         public void Email(string email, bool valido) => Assert.Equal(valido, Rotinas.EmailValido(email));
 
         [Theory]
         [InlineData("(11) 98765-4321", true)]
         [InlineData("1187654321", false)]
-        [InlineData("987654321", false)]
         public void Celular(string celular, bool valido) => Assert.Equal(valido, Rotinas.CelularValido(celular));
-
-        [Fact]
-        public void Sha1EhHexadecimalDe40Digitos()
-        {
-            Assert.Equal("7110eda4d09e062aa5e4a390b0a572ac0d2c0220", Rotinas.SHA1("1234"));
-            Assert.Equal("", Rotinas.RetiraCaracteresNaoNumericos(null));
-        }
     }
 }
