@@ -225,7 +225,7 @@ namespace EcomServer
                 return Json(d.Municipios.Where(m => m.CdUfIbge == cdUfIbge).OrderBy(m => m.NmMunicipio));
             });
 
-            // M31: the device's push token (none on this device; nothing here sends pushes, so it is not kept).
+            // M31: the device's push token, kept by token with what came with it and printed (nothing here sends pushes).
             app.MapPost("/crm/dispositivos/PostToken", async (HttpContext h) =>
             {
                 var dispositivo = await Corpo<JObject>(h) ?? new JObject();
