@@ -219,6 +219,7 @@ namespace ValvaLia.Tests
             phone.Do("type entrySenha 2468");
 
             Assert.Contains("Tem certeza que deseja excluir sua conta?", phone.Do("tap EXCLUIR"));
+            eCommerce.Global.UsuarioGlobal.Token = "expirado";
             Assert.Contains("-- alert: Conta\nConta excluída com sucesso! ", phone.Do("answer Sim"));
             Assert.StartsWith("== Login ==", phone.Do("answer OK"));
             Assert.Null(Salvo);

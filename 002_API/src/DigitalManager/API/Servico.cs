@@ -485,7 +485,7 @@ namespace Api
 
                             RequestHeader(client);
 
-                            response = await client.DeleteAsync(url);
+                            response = await client.SendAsync(new HttpRequestMessage(HttpMethod.Delete, url) { Content = new StringContent(json, Encoding.UTF8, "application/json") });
                         }
 
                         string resultado = await response.Content.ReadAsStringAsync();
