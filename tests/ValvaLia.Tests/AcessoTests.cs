@@ -58,6 +58,12 @@ namespace ValvaLia.Tests
             Entrar("joao@valvalia.com.br", "4321");
             Assert.Contains("tabs: *Início*", phone.Start());
             Assert.IsType<eCommerce.Views.TabMainPage>(DeviceHost.CurrentPage);
+            var extras = new Bundle();
+            extras.PutString("codigoNotificacao", "c0a80101-0000-4000-8000-000000000001");
+            extras.PutString("tipoNotificacao", "TRANSACAO");
+            Assert.Contains("-- alert: Erro\nTransação não encontrada.", phone.Start(extras));
+            Assert.Contains("tabs: *Início*", phone.Do("answer OK"));
+            Assert.Equal("joao@valvalia.com.br", Salvo.Email);
 
             Entrar("maria@valvalia.com.br", "1234");
             Assert.StartsWith("== AvaliarPedido ==\nNão avaliar\nAvaliação do Pedido 1002", phone.Start());

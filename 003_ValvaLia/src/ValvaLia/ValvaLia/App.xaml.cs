@@ -78,16 +78,23 @@ namespace ValvaLia
                             eCommerce.Global.FirebaseTokenPost(true);
                             MainPage = new NavigationPage(new eCommerce.Views.TabMainPage(false));
 
-                            var pedidos = await Api.Ecommerce.PedidoParaAvaliacaoGetAsync();
-                            if (tipoNotificacao == "TRANSACAO")
-                            {                            
-                                Model.Transacao t = await Api.Cliente.TransacaoGetAsync(new Guid(codigoNotificacao));
-                                MainPage = new NavigationPage(new eCommerce.Views.TransacaoDetalhe(t));
+                            try
+                            {
+                                var pedidos = await Api.Ecommerce.PedidoParaAvaliacaoGetAsync();
+                                if (tipoNotificacao == "TRANSACAO")
+                                {
+                                    Model.Transacao t = await Api.Cliente.TransacaoGetAsync(new Guid(codigoNotificacao));
+                                    MainPage = new NavigationPage(new eCommerce.Views.TransacaoDetalhe(t));
+                                }
+                                else if (pedidos != null && pedidos.Count > 0)
+                                    MainPage = new NavigationPage(new eCommerce.Views.AvaliarPedido(pedidos));
+                                else
+                                    MainPage = new NavigationPage(new eCommerce.Views.TabMainPage(false));
                             }
-                            else if (pedidos != null && pedidos.Count > 0)
-                                MainPage = new NavigationPage(new eCommerce.Views.AvaliarPedido(pedidos));
-                            else
-                                MainPage = new NavigationPage(new eCommerce.Views.TabMainPage(false));
+                            catch (Exception ex)
+                            {
+                                await eCommerce.Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
+                            }
                         }
                         catch (Exception ex)
                         {
