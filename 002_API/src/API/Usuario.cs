@@ -47,6 +47,8 @@ namespace Api
 					
 					string json = JsonConvert.SerializeObject(login, Newtonsoft.Json.Formatting.None, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
 					Usuarioresult = await servico.PostAsync<Model.Usuario>(path, json);
+					if (Usuarioresult == null)
+						return null;
 					Usuarioresult.Nome = login.Nome;
 					Usuarioresult.Email = login.Email;
 					Usuarioresult.Cpf = login.Cpf;
