@@ -36,7 +36,8 @@ namespace ValvaLia.Droid.CustomRenderes
             }
 
             Bitmap resized = Bitmap.CreateScaledBitmap(bitmap, (int)newWidth, (int)newHeight, true);
-            bitmap.Recycle();
+            if (resized != bitmap)
+                bitmap.Recycle();
 
             Matrix matrix = new Matrix();
             if (inCamera)
@@ -45,7 +46,8 @@ namespace ValvaLia.Droid.CustomRenderes
             }
             
             Bitmap rotatedBitmap = Bitmap.CreateBitmap(resized, 0, 0, resized.Width, resized.Height, matrix, true);
-            resized.Recycle();
+            if (rotatedBitmap != resized)
+                resized.Recycle();
             
             using MemoryStream stream = new MemoryStream();
             rotatedBitmap.Compress(Bitmap.CompressFormat.Png, 100, stream);
