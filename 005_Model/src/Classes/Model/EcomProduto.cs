@@ -84,7 +84,7 @@ namespace Model
 
         public IEnumerable<string> PrimeirasRestricoes => Restricoes?.Count() >= 4 ? Restricoes?.Take(4) : Restricoes;
 
-        public IEnumerable<string> UltimasRestricoes => Restricoes?.Count() >= 4 ? Restricoes?.Skip(4) : Restricoes;
+        public IEnumerable<string> UltimasRestricoes => Restricoes?.Count() >= 4 ? Restricoes?.Skip(4) : Enumerable.Empty<string>();
 
         public decimal QtPedido { get; set; }
         public decimal QtAtendida { get; set; }
@@ -184,7 +184,7 @@ namespace Model
                     var preco = Preco;
                     if (Fracionamento != 0 && Fracionamento != 1)
                         preco = Math.Round(Preco * Fracionamento, 2);
-                    return string.Format("\nDe {0:C2}   Por {1:C2}", preco, PrecoComFator);
+                    return string.Format("\nDe {0:C2}   Por {1:C2}", preco, PrecoPromocaoComFator);
                 }
                 return string.Format("\n{0:C2}", PrecoComFator);
             }
@@ -215,7 +215,7 @@ namespace Model
                 var valor = PrecoPromocao ?? Preco;
                 if (valor > 0 && valor < Preco)
                 {
-                    return string.Format("{0:C2}", PrecoComFator);
+                    return string.Format("{0:C2}", PrecoPromocaoComFator);
                 }
                 return string.Format("\n{0:C2}", PrecoComFator);
             }
@@ -254,7 +254,7 @@ namespace Model
         {
             get
             {
-                if (MenorPrecoDasFiliais > 0 && MenorPrecoDasFiliais > PrecoPromocaoComFator)
+                if (MenorPrecoDasFiliais > 0 && MenorPrecoDasFiliais > (PrecoPromocao > 0 ? PrecoPromocaoComFator : PrecoComFator))
                 {
                     if (PrOferta > 0)
                         return false;
