@@ -160,7 +160,7 @@ namespace Model
             get
             {
                 string restricao = string.Empty;
-                foreach (RestricaoCliente r in Restricoes)
+                foreach (RestricaoCliente r in Restricoes ?? new List<RestricaoCliente>())
                 {
                     restricao += ", " + r?.Restricao?.NmRestricaoCliente;
                 }
