@@ -63,6 +63,9 @@ namespace Model
                 if (String.IsNullOrWhiteSpace(this.NomeSecao))
                     return this.NomeSecaoPai;
 
+                if (String.IsNullOrWhiteSpace(this.NomeSecaoPai))
+                    return this.NomeSecao;
+
                 return this.NomeSecaoPai + " - " + NomeSecao;
             }
         }
