@@ -115,6 +115,9 @@ namespace ValvaLia.Tests
             tela = Do("tap LimparFiltro_Clicked");
             Assert.Contains("listViewProdutos#1 Banana prata", tela);
             Assert.Contains("listViewProdutos#2 Maçã gala", tela);
+
+            Do("tap \"listViewProdutos#2 FavoritarCommand\"", "tap MostrarFiltrosCommand", "check Promoção", "check Favoritos", "check Hortifrúti");
+            Assert.Contains("list listViewProdutos: (empty)", Do("tap Filtrar"));
         }
 
         static int Itens(string tela, string lista) => tela.Split('\n').Count(l => l.StartsWith($"  {lista}#"));
@@ -131,6 +134,11 @@ namespace ValvaLia.Tests
             Assert.Equal(ofertas.Count, Itens(tela, "list1"));
             Assert.Contains("list1#1 1 | Banana prata", Do("tap \"list1#1 AdicionarProdutosCommand\""));
             Assert.Equal(1, await Api.Ecommerce.QtdItensCarrinhoGetAsync());
+
+            Do("tap \"list1#4 FavoritarCommand\"", "tap MostrarFiltrosCommand", "check Promoção");
+            Assert.Equal(ofertas.Count, Itens(Do("tap Filtrar"), "list1"));
+            Do("tap MostrarFiltrosCommand", "check Hortifrúti", "check \"Low Carb\"", "check \"Cacau Sul\"");
+            Assert.Contains("list list1: (empty)", Do("tap Filtrar"));
         }
 
         [Fact]

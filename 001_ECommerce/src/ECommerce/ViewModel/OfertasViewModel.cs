@@ -268,7 +268,7 @@ namespace eCommerce.ViewModel
                 TemFiltro = false;
                 if (Global.EcomFiltro?.Tipos?.Count() > 0)
                 {
-                    List<EcomProduto> lista = new List<EcomProduto>();
+                    List<EcomProduto> lista = null;
 
                     foreach (TiposDeFiltro Filtro in Global.EcomFiltro.Tipos)
                     {
@@ -278,23 +278,23 @@ namespace eCommerce.ViewModel
                             switch (Filtro.Codigo)
                             {
                                 case FiltrosTipo.COMPRADOSUTILIZADOS:
-                                    foreach (var item in Filtro.FiltrosItens)
+                                    foreach (var item in Filtro.FiltrosItens.Where(m => m.Checked))
                                         switch (item.Codigo)
                                         {
                                             case FiltrosTipoItens.JACOMPRADOS:
-                                                if (lista.Count > 0)
+                                                if (lista != null)
                                                     lista = lista.Where(t => t.Comprado).ToList();
                                                 else
                                                     lista = _listaProdutosOriginal.Where(t => t.Comprado).ToList();
                                                 break;
                                             case FiltrosTipoItens.OFERTAS:
-                                                if (lista.Count > 0)
+                                                if (lista != null)
                                                     lista = lista.Where(t => t.InPromocao).ToList();
                                                 else
                                                     lista = _listaProdutosOriginal.Where(t => t.InPromocao).ToList();
                                                 break;
                                             case FiltrosTipoItens.FAVORITOS:
-                                                if (lista.Count > 0)
+                                                if (lista != null)
                                                     lista = lista.Where(t => t.Favorito).ToList();
                                                 else
                                                     lista = _listaProdutosOriginal.Where(t => t.Favorito).ToList();
@@ -302,7 +302,7 @@ namespace eCommerce.ViewModel
                                         }
                                     break;
                                 case FiltrosTipo.CATEGORIA:
-                                    if (lista.Count > 0)
+                                    if (lista != null)
                                         lista = (from produto in lista
                                                  join categoria in Filtro.FiltrosItens on produto.Categoria?.Trim() equals categoria.Nome.Trim() into listaJoin
                                                  where listaJoin.Any(b => b.Checked)
@@ -314,7 +314,7 @@ namespace eCommerce.ViewModel
                                                  select produto).ToList();
                                     break;
                                 case FiltrosTipo.RESTRICAO:
-                                    if (lista.Count > 0)
+                                    if (lista != null)
                                         lista = (from produto in lista
                                                  from produtorestricao in produto.Restricoes
                                                  join restricao in Filtro.FiltrosItens on produtorestricao.Trim() equals restricao.Nome.Trim() into listaJoin
@@ -328,7 +328,7 @@ namespace eCommerce.ViewModel
                                                  select produto).ToList();
                                     break;
                                 case FiltrosTipo.PAIS:
-                                    if (lista.Count > 0)
+                                    if (lista != null)
                                         lista = (from produto in lista
                                                  join pais in Filtro.FiltrosItens on produto.Pais equals pais.Nome into listaJoin
                                                  where listaJoin.Any(b => b.Checked)
@@ -340,7 +340,7 @@ namespace eCommerce.ViewModel
                                                  select produto).ToList();
                                     break;
                                 case FiltrosTipo.MARCAS:
-                                    if (lista.Count > 0)
+                                    if (lista != null)
                                         lista = (from produto in lista
                                                  join marcas in Filtro.FiltrosItens on produto.Marca?.Trim() equals marcas.Nome.Trim() into listaJoin
                                                  where listaJoin.Any(b => b.Checked)

@@ -210,7 +210,7 @@ namespace eCommerce.ViewModel
                 TemFiltro = false;
                 if (Global.EcomFiltro?.Tipos?.Count() > 0)
                 {
-                    var listaProdutos = new List<Model.EcomProduto>();
+                    List<Model.EcomProduto> listaProdutos = null;
                     foreach (var tipo in Global.EcomFiltro.Tipos)
                     {
                         if (tipo.FiltrosItens.Count(m => m.Checked) > 0)
@@ -224,19 +224,19 @@ namespace eCommerce.ViewModel
                                         switch (item.Codigo)
                                         {
                                             case Model.FiltrosTipoItens.MinhasCompras:
-                                                if (listaProdutos.Count() > 0)
+                                                if (listaProdutos != null)
                                                     listaProdutos = listaProdutos.Where(t => t.Comprado).ToList();
                                                 else
                                                     listaProdutos = _listaProdutosOriginal.Where(t => t.Comprado).ToList();
                                                 break;
                                             case Model.FiltrosTipoItens.Promocao:
-                                                if (listaProdutos.Count() > 0)
+                                                if (listaProdutos != null)
                                                     listaProdutos = listaProdutos.Where(t => t.InPromocao).ToList();
                                                 else
                                                     listaProdutos = _listaProdutosOriginal.Where(t => t.InPromocao).ToList();
                                                 break;
                                             case Model.FiltrosTipoItens.MeusFavoritos:
-                                                if (listaProdutos.Count() > 0)
+                                                if (listaProdutos != null)
                                                     listaProdutos = listaProdutos.Where(t => t.Favorito).ToList();
                                                 else
                                                     listaProdutos = _listaProdutosOriginal.Where(t => t.Favorito).ToList();
@@ -245,7 +245,7 @@ namespace eCommerce.ViewModel
                                     }
                                     break;
                                 case Model.FiltrosTipo.Categorias:
-                                    if (listaProdutos.Count() > 0)
+                                    if (listaProdutos != null)
                                     {
                                         listaProdutos = listaProdutos.Join(tipo.FiltrosItens, produto => produto.Categoria?.Trim(), categoria => categoria.Nome.Trim(),
                                             (produto, categoria) => new { produto, categoria })
@@ -261,7 +261,7 @@ namespace eCommerce.ViewModel
                                     }
                                     break;
                                 case Model.FiltrosTipo.Restricao:
-                                    if (listaProdutos.Count() > 0)
+                                    if (listaProdutos != null)
                                     {
                                         listaProdutos = listaProdutos.SelectMany(produto => produto.Restricoes, (produto, produtorestricao) => new { produto, produtorestricao })
                                             .Join(tipo.FiltrosItens, b => b.produtorestricao.Trim(), restricao => restricao.Nome.Trim(),
@@ -279,7 +279,7 @@ namespace eCommerce.ViewModel
                                     }
                                     break;
                                 case Model.FiltrosTipo.Pais:
-                                    if (listaProdutos.Count() > 0)
+                                    if (listaProdutos != null)
                                     {
                                         listaProdutos = listaProdutos.Join(tipo.FiltrosItens, produto => produto.Pais, pais => pais.Nome,
                                             (produto, pais) => new { produto, pais }).Where(b => b.pais.Checked).Select(b => b.produto).ToList();
@@ -291,7 +291,7 @@ namespace eCommerce.ViewModel
                                     }
                                     break;                                    
                                 case Model.FiltrosTipo.Marca:
-                                    if (listaProdutos.Count() > 0)
+                                    if (listaProdutos != null)
                                     {
                                         listaProdutos = listaProdutos.Join(tipo.FiltrosItens, produto => produto.Marca?.Trim(), marcas => marcas.Nome.Trim(),
                                             (produto, marcas) => new { produto, marcas }).Where(b => b.marcas.Checked).Select(b => b.produto).ToList();
