@@ -81,8 +81,15 @@ namespace eCommerce.ViewModel
         {
             if (!_IsConvidado)
             {
-                QtdItensNoCarrinho = await Api.Ecommerce.QtdItensCarrinhoGetAsync();
-                ValorCarrinho = await Api.Ecommerce.CarrinhoValorTotalGetAsync();
+                try
+                {
+                    QtdItensNoCarrinho = await Api.Ecommerce.QtdItensCarrinhoGetAsync();
+                    ValorCarrinho = await Api.Ecommerce.CarrinhoValorTotalGetAsync();
+                }
+                catch (Exception e)
+                {
+                    await Global.MessageService.ShowMessageAsync(e.Message, "Erro");
+                }
             }
         }
 
