@@ -136,6 +136,7 @@ namespace eCommerce.ViewModel
                 }
                 catch (Exception e)
                 {
+                    produto.QtPedido = produto.QtCarrinho;
                     await Global.MessageService.ShowMessageAsync(e.Message, "Erro");
                 }
                 finally
@@ -207,8 +208,9 @@ namespace eCommerce.ViewModel
                         produto.Favorito = await Api.Ecommerce.IncluirFavoritoPostAsync(Global.CdEmpresa, produto.CdProduto);
                     ListaProdutos[ListaProdutos.IndexOf(produto)] = produto;
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    await Global.MessageService.ShowMessageAsync(e.Message, "Erro");
                 }
                 finally
                 {

@@ -402,6 +402,7 @@ namespace eCommerce.ViewModel
                 }
                 catch (Exception ex)
                 {
+                    produto.QtPedido = produto.QtCarrinho;
                     await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
                 }
                 finally
@@ -503,8 +504,9 @@ namespace eCommerce.ViewModel
 
                     ListaProdutosFiltrada[ListaProdutosFiltrada.IndexOf(produto)] = produto;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
                 }
                 finally
                 {
@@ -608,7 +610,7 @@ namespace eCommerce.ViewModel
                 {
                     Produto = searchBarText
                 };
-                var listaProdutos = await Api.Ecommerce.ListaProdutosGetAsync(Global.CdEmpresa, Global.EcomEndereco.CdFilialEcom, filtro);
+                var listaProdutos = await Api.Ecommerce.ListaProdutosGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0, filtro);
                 _listaProdutosOriginal = listaProdutos;
                 Global.TrataProdutosEntregaExpressa(_listaProdutosOriginal.ToList(), false);
                 ListaProdutosFiltrada = new ObservableCollection<Model.EcomProduto>(_listaProdutosOriginal);

@@ -12,7 +12,7 @@ namespace eCommerce.Views
         eCommerce.ViewModel.OfertasViewModel ofertasPraVoceViewModel;
 
 
-        double x, y;
+        double x, y, inicioX, inicioY;
 
 
         public Ofertas(bool isConvidado)
@@ -43,9 +43,14 @@ namespace eCommerce.Views
 
             switch (e.StatusType)
             {
+                case GestureStatus.Started:
+                    inicioX = view.TranslationX;
+                    inicioY = view.TranslationY;
+                    break;
+
                 case GestureStatus.Running:
-                    x = view.TranslationX + e.TotalX;
-                    y = view.TranslationY + e.TotalY;
+                    x = inicioX + e.TotalX;
+                    y = inicioY + e.TotalY;
 
                     view.TranslateTo(x, y);
                     break;
