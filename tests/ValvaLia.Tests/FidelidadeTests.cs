@@ -61,10 +61,17 @@ namespace ValvaLia.Tests
             Assert.Contains(destino.NomeCompleto, tela);
             Assert.Contains("Informe um valor maior que zero.", Do("type Quantidade 0", "tap ENVIAR"));
             Assert.Contains("Saldo insuficiente!", Do($"type Quantidade {saldo + 1}", "tap ENVIAR"));
+            Assert.Contains("Informe um valor inteiro.", Do("type Quantidade 1,5", "tap ENVIAR"));
 
             tela = Do("type Quantidade 10", "tap ENVIAR");
             Assert.Contains($"-- alert: Compartilhar\nVocê compartilhou 10 fenletia com {destino.NomeCompleto}\n", tela);
             Assert.Contains($"Você possui {saldo - 10} fenletia", tela);
+
+            // ENVIAR tapped again while the share is on its way: the points go once.
+            Do("answer OK", "tap Compartilhar", "type \"CPF/CNPJ do destinatário\" " + destino.Cpf, "tap IR", "type Quantidade 10");
+            var clube = (eCommerce.ViewModel.ClubeViewModel)Xamarin.Forms.Internals.DeviceHost.CurrentPage.BindingContext;
+            Xamarin.Forms.Internals.DeviceHost.Run(() => { clube.NextCommand.Execute(null); clube.NextCommand.Execute(null); clube.NextCommand.Execute(null); });
+            Assert.Equal(saldo - 20, await Api.Usuario.UsuarioSaldoGetAsync());
         }
 
         [Fact]
@@ -104,6 +111,11 @@ namespace ValvaLia.Tests
             Assert.Equal(32, Itens(tela));
             Assert.Contains($"#1 31 Fenletia Pontos enviados para Maria Valvalia da Silva {DateTime.Today:dd/MM/yyyy}\n", tela);
             Assert.Contains($"#32 1 Fenletia Pontos recebidos de Maria Valvalia da Silva {DateTime.Today:dd/MM/yyyy}\n", tela);
+
+            // The end of the list reached while the extract reloads: the page stays loading.
+            var extrato = (eCommerce.ViewModel.MeuExtratoViewModel)Xamarin.Forms.Internals.DeviceHost.CurrentPage.BindingContext;
+            Xamarin.Forms.Internals.DeviceHost.Run(() => { extrato.LoadCommand.Execute(null); extrato.RemainingItemsThresholdReachedCommand.Execute(null); tela = phone.Screen; });
+            Assert.Contains("(loading)", tela);
         }
 
         [Fact]
@@ -119,6 +131,12 @@ namespace ValvaLia.Tests
 
             Assert.Contains("-- alert: Brinde\nSqueeze ValvaLia 500 ml solicitado com sucesso!\n\nVá até uma de nossas lojas e retire seu brinde em um de nossos caixas!\n", tela);
             Assert.Contains($"Você possui {saldo - 300} fenletia", tela);
+
+            // The end of the list reached while the gifts reload: the page stays loading.
+            Do("answer OK");
+            var brindes = (eCommerce.ViewModel.TrocarBrindesViewModel)Xamarin.Forms.Internals.DeviceHost.CurrentPage.BindingContext;
+            Xamarin.Forms.Internals.DeviceHost.Run(() => { brindes.LoadCommand.Execute(null); brindes.RemainingItemsThresholdReachedCommand.Execute(null); tela = phone.Screen; });
+            Assert.Contains("(loading)", tela);
         }
 
         [Fact]
@@ -135,6 +153,12 @@ namespace ValvaLia.Tests
             Assert.Contains("-- alert: Aviso\nO brinde selecionado já foi cancelado.\n", Do("tap \"#1 Cancelado\""));
             Assert.Contains("-- alert: Aviso\nO brinde selecionado já foi retirado.\n", Do("answer OK", "tap \"Já com você\""));
             Assert.Contains($"Você possui {saldo} fenletia", Do("answer OK", "back"));
+
+            // The end of the list reached while my gifts reload: the page stays loading.
+            Do("tap \"Meus brindes\"");
+            var meus = (eCommerce.ViewModel.MeusBrindesViewModel)Xamarin.Forms.Internals.DeviceHost.CurrentPage.BindingContext;
+            Xamarin.Forms.Internals.DeviceHost.Run(() => { meus.LoadCommand.Execute(null); meus.RemainingItemsThresholdReachedCommand.Execute(null); tela = phone.Screen; });
+            Assert.Contains("(loading)", tela);
         }
 
         [Fact]

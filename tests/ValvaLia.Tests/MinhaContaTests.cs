@@ -121,6 +121,12 @@ namespace ValvaLia.Tests
             Assert.Equal((3, 4, 5, "Fácil", "Cedo", "Frescos"),
                 (avaliacao.NotaAppSite, avaliacao.NotaEntrega, avaliacao.NotaProdutos, avaliacao.ObsAppSite, avaliacao.ObsEntrega, avaliacao.ObsProdutos));
             Assert.NotNull(avaliacao.dtResposta);
+
+            // Saving fails (the account was deleted on another phone): OK tries again and says why again.
+            await Api.Usuario.DeleteUsuarioPostAsync();
+            DeviceHost.Run(() => { Global.NavigationService.NavigateToAvaliacaoPedido(new List<EcomPedidoPesquisa> { new EcomPedidoPesquisa { cdPedido = int.Parse(cdPedido) } }); });
+            Assert.Contains("-- alert: Aviso\n", Do("tap list1#3", "tap list2#4", "tap list3#5", "tap OK"));
+            Assert.Contains("-- alert: Aviso\n", Do("answer OK", "tap OK"));
         }
 
         [Fact]
@@ -267,6 +273,11 @@ namespace ValvaLia.Tests
             Assert.Contains("-- alert: Exclusão\nDeseja Excluir esta notificação?\n-- [Sim] [Não]", tela);
             Assert.DoesNotContain(lida.Titulo, phone.Do("answer Sim"));
             Assert.DoesNotContain(await Api.Notificacao.ListaNotificacaoGetAsync(1, 20), x => x.IdNotificacao == lida.IdNotificacao);
+
+            // The end of the list reached while the notifications reload: the page stays loading.
+            var vm = (eCommerce.ViewModel.NotificacoesViewModel)DeviceHost.CurrentPage.BindingContext;
+            DeviceHost.Run(() => { vm.LoadNotificacaoCommand.Execute(null); vm.RemainingItemsThresholdReachedCommand.Execute(null); tela = phone.Screen; });
+            Assert.Contains("(loading)", tela);
         }
     }
 }

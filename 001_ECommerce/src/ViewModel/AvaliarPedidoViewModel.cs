@@ -239,22 +239,22 @@ namespace eCommerce.ViewModel
 
             PedidoAtual.dtResposta = DateTime.UtcNow;
 
-            PedidoAtual = ListaPedidos.FirstOrDefault(p => p.dtResposta == null);
+            PedidoAtual = ListaPedidos.FirstOrDefault(p => p.dtResposta == null) ?? PedidoAtual;
 
-            if (PedidoAtual != null)
+            if (PedidoAtual.dtResposta == null)
             {
                 CriaListasAvaliacao();
             }
             else
             {
 
+                if (IsBusy)
+                    return;
+
+                IsBusy = true;
+
                 try
                 {
-                    if (IsBusy)
-                        return;
-
-                    IsBusy = true;
-
                     await Api.Ecommerce.AvaliacaoPedidoPutAsync(ListaPedidos);
 
                     await Global.NavigationService.NavigateToTabMainPage(false);
@@ -273,13 +273,13 @@ namespace eCommerce.ViewModel
 
         private async void NaoAvaliarPedido()
         {
+            if (IsBusy)
+                return;
+
+            IsBusy = true;
+
             try
             {
-                if (IsBusy)
-                    return;
-
-                IsBusy = true;
-
                 await Api.Ecommerce.AvaliacaoPedidoPutAsync(ListaPedidos);
 
                 await Global.NavigationService.NavigateToTabMainPage(false);

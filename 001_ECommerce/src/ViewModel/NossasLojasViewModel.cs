@@ -77,12 +77,12 @@ namespace eCommerce.ViewModel
 
         public async Task BuscaListaFiliais()
         {
+            if (IsBusy)
+                return;
+            IsBusy = true;
+
             try
             {
-                if (IsBusy)
-                    return;
-                IsBusy = true;
-
                 var response = await Api.Lojas.ListaFiliaisGetAsync(Global.CdEmpresa);
                 if (response != null)
                     ListaFiliais = new ObservableCollection<Filial>(response);

@@ -84,9 +84,10 @@ namespace eCommerce.ViewModel
 
         public async Task TresholdReached()
         {
+            if (IsBusy) return;
+
             try
             {
-                if (IsBusy) return;
                 PaginaAtual++;
 
                 IsBusy = true;
@@ -105,6 +106,7 @@ namespace eCommerce.ViewModel
             }
             catch (Exception erro)
             {
+                PaginaAtual--;
                 await Global.MessageService.ShowMessageAsync(erro.Message, "Erro");
             }
             finally { IsBusy = false; }
@@ -112,12 +114,12 @@ namespace eCommerce.ViewModel
 
         public async Task ExcluirNotificacao(Notificacao notificacao)
         {
+            if (IsBusy) return;
+
             try
             {
                 if (await Global.MessageService.ShowMessageYesNoAsync("Deseja Excluir esta notificação?", "Exclusão"))
                 {
-                    if (IsBusy) return;
-                      
                     IsBusy = true;
                     await Api.Notificacao.ExcluirNotificacaoDeleteAsync(notificacao);
 

@@ -104,11 +104,11 @@ namespace eCommerce.ViewModel
 
         public async System.Threading.Tasks.Task TresholdReached()
         {
+            if (IsBusy)
+                return;
+
             try
             {
-                if (IsBusy)
-                    return;
-
                 PaginaAtual++;
 
                 IsBusy = true;
@@ -128,6 +128,7 @@ namespace eCommerce.ViewModel
             }
             catch (Exception ex)
             {
+                PaginaAtual--;
                 await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
             }
             finally

@@ -106,11 +106,11 @@ namespace eCommerce.ViewModel
 
         public async System.Threading.Tasks.Task TresholdReached()
         {
+            if (IsBusy)
+                return;
+
             try
             {
-                if (IsBusy)
-                    return;
-
                 PaginaAtual++;
 
                 IsBusy = true;
@@ -130,6 +130,7 @@ namespace eCommerce.ViewModel
             }
             catch (Exception ex)
             {
+                PaginaAtual--;
                 await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
             }
             finally
@@ -140,10 +141,10 @@ namespace eCommerce.ViewModel
 
         public async System.Threading.Tasks.Task CancelarBrinde(BrindeCliente brinde)
         {
+            if (IsBusy) return;
+
             try
             {
-                if (IsBusy) return;
-
                 if (brinde.CdStatus == Convert.ToInt32(StatusBrinde.JaComVoce))
                 {
                     await Global.MessageService.ShowMessageAsync("O brinde selecionado já foi retirado.", "Aviso");

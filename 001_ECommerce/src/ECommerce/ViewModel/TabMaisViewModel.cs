@@ -70,7 +70,7 @@ namespace eCommerce.ViewModel
             Validade.ErrorMsg.Text = Global.UsuarioGlobal == null || !Global.UsuarioGlobal.LiberaValidadeDias.HasValue ?
                                      "Desconto sem validade" :
                                      $"Desconto válido até: {DateTime.Today.AddDays(Global.UsuarioGlobal?.LiberaValidadeDias ?? 0):dd/MM/yy}";
-            UsaEcommerce = Global.UsuarioGlobal.UsaECOM;
+            UsaEcommerce = Global.UsuarioGlobal?.UsaECOM == true;
         }
         #endregion
 
@@ -234,12 +234,12 @@ namespace eCommerce.ViewModel
                 {
                     if (!ValidaCPFDestino())
                         return;
+                    if (IsBusy)
+                        return;
+                    IsBusy = true;
+
                     try
                     {
-                        if (IsBusy)
-                            return;
-                        IsBusy = true;
-
                         var cpfDestino = Util.Rotinas.RetiraCaracteresNaoNumericos(CPFDestino?.Entry?.Text);
 
                         var cliDestino = await Api.Cliente.ClientePorCPFGetAsync(Global.CdEmpresa, cpfDestino);
@@ -302,13 +302,13 @@ namespace eCommerce.ViewModel
 
         private async Task DarDesconto()
         {
+            if (IsBusy)
+                return;
+
+            IsBusy = true;
+
             try
             {
-                if (IsBusy)
-                    return;
-
-                IsBusy = true;
-
                 var cpf = Util.Rotinas.RetiraCaracteresNaoNumericos(CPFDestino?.Entry?.Text);
 
                 await Api.Descontos.CompartilhaDescontoGetAsync(cpf);

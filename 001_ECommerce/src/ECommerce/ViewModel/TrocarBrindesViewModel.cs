@@ -114,11 +114,11 @@ namespace eCommerce.ViewModel
 
         public async Task TresholdReached()
         {
+            if (IsBusy)
+                return;
+
             try
             {
-                if (IsBusy)
-                    return;
-
                 if (this.PaginaAtual == 0)
                     return;
 
@@ -141,6 +141,7 @@ namespace eCommerce.ViewModel
             }
             catch (Exception ex)
             {
+                this.PaginaAtual--;
                 await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
             }
             finally
@@ -151,11 +152,11 @@ namespace eCommerce.ViewModel
 
         public async Task TrocarBrinde(BrindeEmpresa brinde)
         {
+            if (IsBusy)
+                return;
+
             try
             {
-                if (IsBusy)
-                    return;
-
                 if (QtSaldo < brinde.QtPontos && QtSaldo != null)
                 {
                     await Global.MessageService.ShowMessageAsync($"Saldo de {TxtPontos.ToLower()} insuficiente.", "Brinde");

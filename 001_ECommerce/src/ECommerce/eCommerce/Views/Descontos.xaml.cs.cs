@@ -44,6 +44,12 @@ namespace eCommerce.Views
                 lblmsg2.IsVisible = true;
                 lblmsg.Text = "Você possui descontos ativos";
             }
+            else
+            {
+                lblmsg2.IsVisible = false;
+                lblmsg.Text = "Você ainda não possui descontos ativos";
+            }
+            frameDescontoFixo.IsVisible = gridPercentual.IsVisible = gridValor.IsVisible = lblmsg3.IsVisible = boxview.IsVisible = false;
             //resultado == 0 trata o que acontece qu ausuario nao possui nenhum desconto
             switch (resultado)
             {

@@ -125,6 +125,7 @@ namespace eCommerce.ViewModel
 
             catch (Exception ex)
             {
+                PaginaAtual--;
                 await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
             }
             finally

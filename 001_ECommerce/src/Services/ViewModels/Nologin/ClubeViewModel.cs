@@ -147,13 +147,13 @@ namespace eCommerce.ViewModel
 					if (!ValidaCPFDestino())
 						return;
 
+					if (IsBusy)
+						return;
+
+					IsBusy = true;
+
 					try
 					{
-						if (IsBusy)
-							return;
-
-						IsBusy = true;
-
 						var cpf = Rotinas.RetiraCaracteresNaoNumericos(CPFDestino?.Entry?.Text);
 						var cliente = await Api.Cliente.ClientePorCPFGetAsync(Global.CdEmpresa, cpf);
 						NomeClienteDestino = cliente?.NomeCompleto ?? cliente?.Nome ?? "Sem Nome Cadastrado";
@@ -193,7 +193,13 @@ namespace eCommerce.ViewModel
 				return false;
 			}
 
-			var valorConvertido = Convert.ToInt32(valor);
+			if (!int.TryParse(valor, out var valorConvertido))
+			{
+				Pontos.ErrorMsg.Text = "Informe um valor inteiro.";
+				Pontos.ErrorMsg.IsVisible = true;
+				return false;
+			}
+
 			if (Convert.ToInt32(valorConvertido) <= 0)
 			{
 				Pontos.ErrorMsg.Text = $"Informe um valor maior que zero.";
@@ -240,16 +246,16 @@ namespace eCommerce.ViewModel
 
 		private async Task Compartilhar()
 		{
+			if (IsBusy)
+				return;
+
+			IsBusy = true;
+
 			try
 			{
 				var cliente = Rotinas.RetiraCaracteresNaoNumericos(CPFDestino?.Entry?.Text);
 				var valor = Pontos?.Entry?.Text;
 				var valorConvertido = Convert.ToInt32(valor);
-
-				if (IsBusy)
-					return;
-
-				IsBusy = true;
 				
 				QtSaldo = await Api.Cliente.CompartilhaPontosGetAsync(valorConvertido, cliente);
 
@@ -277,13 +283,13 @@ namespace eCommerce.ViewModel
 
 		private async Task ExecuteLoadCommand()
 		{
+			if (IsBusy)
+				return;
+
+			IsBusy = true;
+
 			try
 			{
-				if (IsBusy)
-					return;
-
-				IsBusy = true;
-
 				//OBTENDO O SALDO DE PONTOS
 				int result = await Api.Usuario.UsuarioSaldoGetAsync();
 				QtSaldo = result;
