@@ -145,6 +145,9 @@ namespace ValvaLia.Tests
             Assert.Contains("Arroz branco tipo 1 5 kg", tela);
             Assert.Contains("Leite integral 1 L", tela);
             Assert.Equal(2, Itens(tela, "list1"));
+
+            Do("tap MostrarFiltrosCommand", "check Promoção", "check \"Laticínios e frios\"", "check \"Sem Glúten\"");
+            Assert.Contains("list list1: (empty)", Do("tap Filtrar"));
         }
 
         [Fact]
@@ -158,7 +161,14 @@ namespace ValvaLia.Tests
             Assert.Equal(1, Itens(tela, "list1"));
 
             Assert.Contains("list list1: (empty)", Do("tap \"list1#1 FavoritarCommand\""));
+            Do("tap MostrarFiltrosCommand");
+            Assert.Contains("list list1: (empty)", Do("tap LimparFiltro_Clicked"));
             Assert.Empty(await Api.Ecommerce.ListaProdutosGetAsync(Ambiente.CdEmpresa, 1, new EcomFiltro { Favorito = true }));
+
+            Do("tap Produtos", "tap \"listViewProdutos#1 FavoritarCommand\"", "tap \"listViewProdutos#4 FavoritarCommand\"");
+            Assert.Equal(2, Itens(Do("tap Favoritos"), "list1"));
+            Do("tap MostrarFiltrosCommand", "check Hortifrúti", "check \"Low Carb\"", "check \"Cacau Sul\"");
+            Assert.Contains("list list1: (empty)", Do("tap Filtrar"));
         }
 
         [Fact]

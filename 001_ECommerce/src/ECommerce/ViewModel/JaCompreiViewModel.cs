@@ -326,7 +326,7 @@ namespace eCommerce.ViewModel
 
                 if (Global.EcomFiltro?.Tipos?.Count() > 0)
                 {
-                    var produtos = new List<EcomProduto>();
+                    List<EcomProduto> produtos = null;
 
                     foreach (var item in Global.EcomFiltro.Tipos)
                     {
@@ -353,7 +353,7 @@ namespace eCommerce.ViewModel
                                         #region Já Comprei
 
                                         case FiltrosTipoItens.Comprei:
-                                            if (produtos.Count() > 0)
+                                            if (produtos != null)
                                                 produtos = produtos.Where(t => t.Comprado).ToList();
                                             else
                                                 produtos = _listaProdutosOriginal.Where(t => t.Comprado).ToList();
@@ -364,7 +364,7 @@ namespace eCommerce.ViewModel
                                         #region Em Promoção
 
                                         case FiltrosTipoItens.Promocao:
-                                            if (produtos.Count() > 0)
+                                            if (produtos != null)
                                                 produtos = produtos.Where(t => t.InPromocao).ToList();
                                             else
                                                 produtos = _listaProdutosOriginal.Where(t => t.InPromocao).ToList();
@@ -375,7 +375,7 @@ namespace eCommerce.ViewModel
                                         #region Meus Favoritos
 
                                         case FiltrosTipoItens.Favoritos:
-                                            if (produtos.Count() > 0)
+                                            if (produtos != null)
                                                 produtos = produtos.Where(t => t.Favorito == true).ToList();
                                             else
                                                 produtos = _listaProdutosOriginal.Where(t => t.Favorito == true).ToList();
@@ -389,7 +389,7 @@ namespace eCommerce.ViewModel
 
                             #region "Categorias"
                             case FiltrosTipo.Categorias:
-                                if (produtos.Count() > 0)
+                                if (produtos != null)
                                     produtos = produtos.Join(item.FiltrosItens, produto => produto.Categoria?.Trim(), categoria => categoria.Nome.Trim(), (produto, categoria) => new { produto, categoria }).Where(b => b.categoria.Checked).Select(b => b.produto).ToList();
                                 else
                                     produtos = _listaProdutosOriginal.Join(item.FiltrosItens, produto => produto.Categoria?.Trim(), categoria => categoria.Nome.Trim(), (produto, categoria) => new { produto, categoria }).Where(b => b.categoria.Checked).Select(b => b.produto).ToList();
@@ -398,7 +398,7 @@ namespace eCommerce.ViewModel
 
                             #region "Restrições"
                             case FiltrosTipo.Restricao:
-                                if (produtos.Count() > 0)
+                                if (produtos != null)
                                     produtos = produtos
                                         .SelectMany(produto => produto.Restricoes, (produto, produtorestricao) => new { produto, produtorestricao })
                                         .Join(item.FiltrosItens, b => b.produtorestricao.Trim(), restricao => restricao.Nome.Trim(), (b, restricao) => new { b, restricao })
@@ -413,7 +413,7 @@ namespace eCommerce.ViewModel
 
                             #region "Buscar por País"
                             case FiltrosTipo.Pais:
-                                if (produtos.Count() > 0)
+                                if (produtos != null)
                                     produtos = produtos.Join(item.FiltrosItens, produto => produto.Pais, pais => pais.Nome, (produto, pais) => new { produto, pais }).Where(b => b.pais.Checked).Select(b => b.produto).ToList();
                                 else
                                     produtos = _listaProdutosOriginal.Join(item.FiltrosItens, produto => produto.Pais, pais => pais.Nome, (produto, pais) => new { produto, pais }).Where(b => b.pais.Checked).Select(b => b.produto).ToList();
@@ -422,7 +422,7 @@ namespace eCommerce.ViewModel
 
                             #region "Marcas"    
                             case FiltrosTipo.Marcas:
-                                if (produtos.Count() > 0)
+                                if (produtos != null)
                                     produtos = produtos.Join(item.FiltrosItens, produto => produto.Marca?.Trim(), marcas => marcas.Nome.Trim(), (produto, marcas) => new { produto, marcas }).Where(b => b.marcas.Checked).Select(b => b.produto).ToList();
                                 else
                                     produtos = _listaProdutosOriginal.Join(item.FiltrosItens, produto => produto.Marca?.Trim(), marcas => marcas.Nome.Trim(), (produto, marcas) => new { produto, marcas }).Where(b => b.marcas.Checked).Select(b => b.produto).ToList();

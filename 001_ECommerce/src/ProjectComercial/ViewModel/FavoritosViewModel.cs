@@ -138,6 +138,7 @@ namespace eCommerce.ViewModel
                 {
                     await Api.Ecommerce.ExcluirFavoritoDeleteAsync(Global.CdEmpresa, produto.CdProduto);
                     ListaProdutos.Remove(produto);
+                    _listaProdutosOriginal.Remove(produto);
                 }
                 catch (Exception)
                 {
@@ -292,7 +293,7 @@ namespace eCommerce.ViewModel
                 TemFiltro = false;
                 if (Global.EcomFiltro != null && Global.EcomFiltro.Tipos?.Count() > 0)
                 {
-                    var listaProdutoAux = new List<EcomProduto>();
+                    List<EcomProduto> listaProdutoAux = null;
                     foreach (var item in Global.EcomFiltro.Tipos)
                     {
                         if (item.FiltrosItens.Count(m => m.Checked) > 0)
@@ -306,19 +307,19 @@ namespace eCommerce.ViewModel
                                         switch (item2.Codigo)
                                         {
                                             case FiltrosTipoItens.MaisComprados:
-                                                if (listaProdutoAux.Count() > 0)
+                                                if (listaProdutoAux != null)
                                                     listaProdutoAux = listaProdutoAux.Where(t => t.Comprado).ToList();
                                                 else
                                                     listaProdutoAux = _listaProdutosOriginal.Where(t => t.Comprado).ToList();
                                                 break;
                                             case FiltrosTipoItens.Promocoes:
-                                                if (listaProdutoAux.Count() > 0)
+                                                if (listaProdutoAux != null)
                                                     listaProdutoAux = listaProdutoAux.Where(t => t.InPromocao).ToList();
                                                 else
                                                     listaProdutoAux = _listaProdutosOriginal.Where(t => t.InPromocao).ToList();
                                                 break;
                                             case FiltrosTipoItens.Favoritos:
-                                                if (listaProdutoAux.Count() > 0)
+                                                if (listaProdutoAux != null)
                                                     listaProdutoAux = listaProdutoAux.Where(t => t.Favorito).ToList();
                                                 else
                                                     listaProdutoAux = _listaProdutosOriginal.Where(t => t.Favorito).ToList();
@@ -327,7 +328,7 @@ namespace eCommerce.ViewModel
                                     }
                                     break;
                                 case FiltrosTipo.Categorias:
-                                    if (listaProdutoAux.Count() > 0)
+                                    if (listaProdutoAux != null)
                                         listaProdutoAux = listaProdutoAux.Join(item.FiltrosItens, produto => produto.Categoria?.Trim(), categoria => categoria.Nome.Trim(),
                                             (produto, categoria) => new { produto, categoria }).Where(b => b.categoria.Checked).Select(b => b.produto).ToList();
                                     else
@@ -335,7 +336,7 @@ namespace eCommerce.ViewModel
                                             (produto, categoria) => new { produto, categoria }).Where(b => b.categoria.Checked).Select(b => b.produto).ToList();
                                     break;
                                 case FiltrosTipo.Restricoes:
-                                    if (listaProdutoAux.Count() > 0)
+                                    if (listaProdutoAux != null)
                                     {
                                         listaProdutoAux = listaProdutoAux.SelectMany(produto => produto.Restricoes, (produto, produtorestricao) => new { produto, produtorestricao }).Join(item.FiltrosItens, b => b.produtorestricao.Trim(), restricao => restricao.Nome.Trim(),
                                             (b, restricao) => new { b, restricao }).Where(b => b.restricao.Checked).Select(b => b.b.produto).ToList();
@@ -345,7 +346,7 @@ namespace eCommerce.ViewModel
                                             (b, restricao) => new { b, restricao }).Where(b => b.restricao.Checked).Select(b => b.b.produto).ToList();
                                     break;
                                 case FiltrosTipo.Paises:
-                                    if (listaProdutoAux.Count() > 0)
+                                    if (listaProdutoAux != null)
                                         listaProdutoAux = listaProdutoAux.Join(item.FiltrosItens, produto => produto.Pais, pais => pais.Nome,
                                             (produto, pais) => new { produto, pais }).Where(b => b.pais.Checked).Select(b => b.produto).ToList();
                                     else
@@ -354,7 +355,7 @@ namespace eCommerce.ViewModel
 
                                     break;
                                 case FiltrosTipo.Marcas:
-                                    if (listaProdutoAux.Count() > 0)
+                                    if (listaProdutoAux != null)
                                         listaProdutoAux = listaProdutoAux.Join(item.FiltrosItens, produto => produto.Marca?.Trim(), marcas => marcas.Nome.Trim(),
                                             (produto, marcas) => new { produto, marcas }).Where(b => b.marcas.Checked).Select(b => b.produto).ToList();
                                     else
