@@ -114,6 +114,7 @@ namespace eCommerce.ViewModel
                 }
                 catch (Exception e)
                 {
+                    produto.QtdInteira += QtdAddOrRemove;
                     await Global.MessageService.ShowMessageAsync(e.Message, "Erro");
                 }
                 finally
@@ -194,8 +195,9 @@ namespace eCommerce.ViewModel
 
                     ListaProdutos[ListaProdutos.IndexOf(produto)] = produto;
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    await Global.MessageService.ShowMessageAsync(e.Message, "Erro");
                 }
                 finally
                 {

@@ -169,6 +169,7 @@ namespace eCommerce.ViewModel
             }
             catch (System.Exception ex)
             {
+                produto.QtdInteira += QtdAddOrRemove;
                 await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
             }
             finally
@@ -250,8 +251,9 @@ namespace eCommerce.ViewModel
                 else { produto.Favorito = await Api.Ecommerce.IncluirFavoritoPostAsync(Global.CdEmpresa, produto.CdProduto); }
                 ListaProdutos[ListaProdutos.IndexOf(produto)] = produto;
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
             }
             finally
             {

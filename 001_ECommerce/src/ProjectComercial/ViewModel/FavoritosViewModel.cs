@@ -140,9 +140,9 @@ namespace eCommerce.ViewModel
                     ListaProdutos.Remove(produto);
                     _listaProdutosOriginal.Remove(produto);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-
+                    await Global.MessageService.ShowMessageAsync(e.Message, "Erro");
                 }
                 finally
                 {
@@ -187,6 +187,7 @@ namespace eCommerce.ViewModel
                 }
                 catch (Exception e)
                 {
+                    produto.QtdInteira += QtdAddOrRemove;
                     await Global.MessageService.ShowMessageAsync(e.Message, "Erro");
                 }
                 finally

@@ -485,7 +485,10 @@ namespace eCommerce.ViewModel
                     }
                     Notify(nameof(Produto));
                 }
-                catch (Exception) { }
+                catch (Exception e)
+                {
+                    await Global.MessageService.ShowMessageAsync(e.Message, "Erro");
+                }
                 finally
                 {
                     IsBusy = false;
