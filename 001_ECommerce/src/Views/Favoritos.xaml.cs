@@ -42,6 +42,8 @@ namespace eCommerce.Views
                         view.TranslateTo(x, y, 250);
                         break;
                     case Xamarin.Forms.GestureStatus.Running:
+                        x = view.TranslationX + e.TotalX;
+                        y = view.TranslationY + e.TotalY;
 
                         double maxX = -(Content.Width - view.Margin.Left - view.Margin.Right - view.Width);
                         double maxY = Content.Height - view.Margin.Top - view.Margin.Bottom - view.Height;
