@@ -257,21 +257,35 @@ namespace eCommerce.ViewModel
                         await Load();
                 }
 
-                await AtualizaCarrinho();
+                try
+                {
+                    await AtualizaCarrinho();
+                }
+                catch (Exception ex)
+                {
+                    await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
+                }
             });
             MessagingCenter.Subscribe<ContentPage, string>(this, "JaTemEnderecoCarrinho", async (sender, args) =>
             {
-                var ofertas = await Ecommerce.ListaOfertasDaTVGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0);
-                Global.TrataProdutosEntregaExpressa(ofertas);
-                if (ofertas.Count > 0)
+                try
                 {
-                    OfertasDaTVIsVisible = true;
-                    OfertasDaTV = new ObservableCollection<EcomProduto>(ofertas);
+                    var ofertas = await Ecommerce.ListaOfertasDaTVGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0);
+                    Global.TrataProdutosEntregaExpressa(ofertas);
+                    if (ofertas.Count > 0)
+                    {
+                        OfertasDaTVIsVisible = true;
+                        OfertasDaTV = new ObservableCollection<EcomProduto>(ofertas);
+                    }
+                    else
+                    {
+                        OfertasDaTVIsVisible = false;
+                        OfertasDaTV = null;
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
-                    OfertasDaTVIsVisible = false;
-                    OfertasDaTV = null;
+                    await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
                 }
             });
 
@@ -389,13 +403,13 @@ namespace eCommerce.ViewModel
 
         private async Task Load()
         {
+            if (IsBusy)
+                return;
+
+            IsBusy = true;
+
             try
             {
-                if (IsBusy)
-                    return;
-
-                IsBusy = true;
-
                 try
                 {
                     var cestas = await Api.Endereco.EnderecoCestaGetAsync();
@@ -425,7 +439,7 @@ namespace eCommerce.ViewModel
                         Device.StartTimer(TimeSpan.FromSeconds(5), () =>
                         {
                             PosicaoBanner1 = (PosicaoBanner1 + 1) % listaBanner1.Count;
-                            return true; // runs again, or false to stop
+                            return Banners1?.SequenceEqual(listaBanner1) == true; // runs while these banners are shown
                         });
                     }
                     Banners1 = new ObservableCollection<EcomBanner>(listaBanner1);
@@ -463,7 +477,7 @@ namespace eCommerce.ViewModel
                         Device.StartTimer(TimeSpan.FromSeconds(5), () =>
                         {
                             PosicaoBanner2 = (PosicaoBanner2 + 1) % listaBanner2.Count;
-                            return true; // runs again, or false to stop
+                            return Banners2?.SequenceEqual(listaBanner2) == true; // runs while these banners are shown
                         });
                     }
                     Banners2 = new ObservableCollection<EcomBanner>(listaBanner2);
@@ -496,10 +510,10 @@ namespace eCommerce.ViewModel
         }
         internal async Task AtivarPromocao(EcomProduto produto)
         {
+            if (IsBusy) return;
+            IsBusy = true;
             try
             {
-                if (IsBusy) return;
-                IsBusy = true;
                 await Ecommerce.AtivarCupomPraLojaPutAsync(produto.CdOferta, produto.CdProduto, Global.CdEmpresa);
             }
             catch (Exception ex)
