@@ -92,6 +92,13 @@ namespace ValvaLia.Tests
         [Fact]
         public void EntraPorEmailOuPorCpfESalvaOUsuario()
         {
+            Login();
+            phone.Do("type entryEmail joao@valvalia.com.br");
+            phone.Do("type entrySenha 0000");
+            var login = (eCommerce.ViewModel.LoginViewModel)DeviceHost.CurrentPage.BindingContext;
+            DeviceHost.Run(() => { login.LoginCommand.Execute(null); login.LoginCommand.Execute(null); login.LoginCommand.Execute(null); });
+            Assert.DoesNotContain("-- alert", phone.Do("answer OK"));
+
             Assert.Contains("tabs: *Início*", Entrar("joao@valvalia.com.br", "4321"));
             Assert.Equal("joao@valvalia.com.br", Salvo.Email);
 
@@ -123,7 +130,8 @@ namespace ValvaLia.Tests
         public void ConvidadoEntraEOMaisOMandaAoLogin()
         {
             Login();
-            phone.Do("tap \"Entrar como convidado\"");
+            var login = (eCommerce.ViewModel.LoginViewModel)DeviceHost.CurrentPage.BindingContext;
+            Assert.True(DeviceHost.Run(() => { login.ConvidadoLoginCommand.Execute(null); login.ConvidadoLoginCommand.Execute(null); return login.IsBusy; }));
             Assert.True(eCommerce.Global.UsuarioGlobal.IsConvidado);
             Assert.Null(Salvo);
             Assert.Contains("Convidado\nFaça seu login ou cadastre-se.", phone.Do("tap Mais"));

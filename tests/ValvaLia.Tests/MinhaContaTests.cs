@@ -52,6 +52,8 @@ namespace ValvaLia.Tests
             Assert.Contains($"Número: {cdPedido} |", tela);
             Assert.Contains("Troco para: R$ 100,00 | Pagamento: Dinheiro", tela);
             Assert.DoesNotContain("Arroz", tela);
+            var pedidos = (eCommerce.ViewModel.MeusPedidosViewModel)DeviceHost.CurrentPage.BindingContext;
+            Assert.True(DeviceHost.Run(() => { pedidos.LoadPedidoCommand.Execute(null); pedidos.RemainingItemsThresholdReachedCommand.Execute(null); return pedidos.IsBusy; }));
 
             tela = phone.Do("tap \"listaPedidos#1 Exibir detalhe\"");
             Assert.Contains("Arroz branco tipo 1 5 kg | Preço: R$ 24,90 | Qtde: 3 | Total: R$ 74,70", tela);

@@ -63,7 +63,10 @@ namespace ValvaLia.Tests
 
             Do("tap \"Entrega expressa:\"");
             Do("tap \"Retire na loja\"");
-            Assert.Contains("Retirar em:\nValvaLia Centro\n", Do("tap \"ValvaLia Centro\""));
+            var selecao = (eCommerce.ViewModel.SelecaoEnderecoViewModel)DeviceHost.CurrentPage.BindingContext;
+            var centro = selecao.Lista.Single(e => e.EnderecoNome == "ValvaLia Centro");
+            DeviceHost.Run(() => { selecao.SelecionouEnderecoCommand.Execute(centro); selecao.SelecionouEnderecoCommand.Execute(centro); selecao.SelecionouEnderecoCommand.Execute(centro); });
+            Assert.Contains("Retirar em:\nValvaLia Centro\n", Do("show"));
             Do("tap \"Retirar em:\"");
             Assert.Contains("Receber em:\nCasa\n", Do("tap Casa"));
             Assert.Equal(1, (await Api.Endereco.EnderecoCestaGetAsync()).CdFilialEcom);
@@ -97,7 +100,9 @@ namespace ValvaLia.Tests
             Assert.Contains("-- alert: Erro\nInforme os campos em vermelho", Do("tap CADASTRAR"));
             Do("answer OK");
             Do("type entryLogradouro Rua das Flores");
-            Assert.Contains("-- alert: Erro\nInfelizmente esse endereço ainda não é atendido por nenhuma de nossas lojas!", Do("tap CADASTRAR"));
+            var cadastro = (eCommerce.ViewModel.CadastroEnderecoViewModel)DeviceHost.CurrentPage.BindingContext;
+            DeviceHost.Run(() => { cadastro.CadastrarCommand.Execute(null); cadastro.CadastrarCommand.Execute(null); cadastro.CadastrarCommand.Execute(null); });
+            Assert.Contains("-- alert: Erro\nInfelizmente esse endereço ainda não é atendido por nenhuma de nossas lojas!", Do("show"));
             Assert.Contains("Sítio | Rua das Flores, 12 - Jardim Piratininga, Limeira/SP Fora da área de atendimento", Do("answer OK"));
 
             Do("back");
@@ -242,7 +247,9 @@ namespace ValvaLia.Tests
             Do("type entryValidade 1399");
             Assert.Contains("Mês invalido\nAno inválido", Do("tap PRÓXIMO"));
             Do("type entryValidade 12" + (DateTime.Today.Year + 3) % 100);
-            var tela = Do("tap PRÓXIMO");
+            var cartao = (eCommerce.ViewModel.CadastroCartaoViewModel)DeviceHost.CurrentPage.BindingContext;
+            DeviceHost.Run(() => { cartao.NextCommand.Execute(null); cartao.NextCommand.Execute(null); cartao.NextCommand.Execute(null); });
+            var tela = Do("show");
             Assert.Contains("collectionView#1 ANA SOUZA | **** **** **** 8884", tela);
 
             Do("pick \"list1#1 Escolha um horário\" 1");
@@ -341,9 +348,12 @@ namespace ValvaLia.Tests
             Assert.Contains("Entrega | Receber em Casa", tela);
             Assert.Contains("Valor total | R$ 134,40", tela);
             Assert.Contains("Pagamento | Dinheiro - Em espécie", tela);
-            tela = Do("tap CONFIRMAR");
+            var confirmar = (Button)((Page)DeviceHost.CurrentPage).FindByName("btnFinalizar");
+            DeviceHost.Run(() => { confirmar.SendClicked(); confirmar.SendClicked(); confirmar.SendClicked(); });
+            tela = Do("show");
             var pedido = await UltimoPedido();
             Assert.Contains($"Seu pedido foi efetuado com sucesso!\nN° {pedido.CdPedido}\nO seu pedido está sendo preparado para você.", tela);
+            Assert.DoesNotContain("-- alert", tela);
             Assert.Equal(150, pedido.ValorParaTroco);
             Assert.Equal(134.40m, pedido.VlTotal);
             Assert.Null(eCommerce.Global.EcomEndereco);

@@ -33,13 +33,13 @@ namespace eCommerce.Views
 
         private async void Finalizar_Clicked(object sender, EventArgs e)
         {
+            if (ActivityIndicator.IsRunning)
+                return;
+
             try
             {
-                if (!ActivityIndicator.IsVisible)
-                {
-                    ActivityIndicator.IsVisible = true;
-                    ActivityIndicator.IsRunning = true;
-                }
+                ActivityIndicator.IsVisible = true;
+                ActivityIndicator.IsRunning = true;
 
                 EcomTransacao result = null;
                 bool outstanding = false;

@@ -101,13 +101,13 @@ namespace eCommerce.ViewModel
         }
         async Task FazerLogin()
         {
+            if (IsBusy)
+                return;
+
+            IsBusy = true;
+
             try
             {
-                if (IsBusy)
-                    return;
-
-                IsBusy = true;
-
                 Global.EcomEndereco = null;
 
                 Model.Usuario usuario = await Logar(Email, Senha, CdEmpresa);
@@ -148,13 +148,13 @@ namespace eCommerce.ViewModel
         }
         async void ConvidadoLogin()
         {
+            if (IsBusy)
+                return;
+
+            IsBusy = true;
+
             try
             {
-                if (IsBusy)
-                    return;
-
-                IsBusy = true;
-
                 Global.EcomEndereco = null;
 
                 Model.Usuario UsuarioConvidado = await Api.Usuario.UsuarioPostAsync(new Model.Usuario

@@ -42,13 +42,13 @@ namespace eCommerce.ViewModel
 
         public async System.Threading.Tasks.Task BuscaPagamentos()
         {
+            if (IsBusy)
+                return;
+
+            IsBusy = true;
+
             try
             {
-                if (IsBusy)
-                    return;
-
-                IsBusy = true;
-
                 var pagamentos = await Api.Ecommerce.ListaCartoesGetAsync();
 
                 Lista = new ObservableCollection<Cartao>(pagamentos);
@@ -65,13 +65,13 @@ namespace eCommerce.ViewModel
 
         public async System.Threading.Tasks.Task ExcluirCartao(Cartao cartao)
         {
+            if (IsBusy)
+                return;
+
             try
             {
                 if (await Global.MessageService.ShowMessageYesNoAsync(cartao.Numero, "Deseja Excluir o cartão?"))
                 {
-                    if (IsBusy)
-                        return;
-
                     IsBusy = true;
 
                     await Api.Ecommerce.ExcluirCartaoDeleteAsync(cartao);

@@ -59,13 +59,13 @@ namespace eCommerce.ViewModel
 
         async System.Threading.Tasks.Task ExcluirEndereco(Endereco endereco)
         {
+            if (IsBusy)
+                return;
+
             try
             {
                 if (await Global.MessageService.ShowMessageYesNoAsync(endereco.NomeEndereco, "Deseja Excluir o Endereço?"))
                 {
-                    if (IsBusy)
-                        return;
-
                     IsBusy = true;
 
                     await Api.Endereco.ExcluirEnderecoDeleteAsync(endereco);
@@ -88,13 +88,13 @@ namespace eCommerce.ViewModel
 
         public async System.Threading.Tasks.Task BuscaEnderecos()
         {
+            if (IsBusy)
+                return;
+
+            IsBusy = true;
+
             try
             {
-                if (IsBusy)
-                    return;
-
-                IsBusy = true;
-
                 var enderecos = await Api.Endereco.EnderecosCliente_v2_GetAsync();
 
                 ListaEnderecos = new ObservableCollection<Endereco>(enderecos);

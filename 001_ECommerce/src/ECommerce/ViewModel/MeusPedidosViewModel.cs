@@ -178,11 +178,11 @@ namespace eCommerce.ViewModel
 
         public async System.Threading.Tasks.Task PedidoTresholdReached()
         {
+            if (IsBusy)
+                return;
+
             try
             {
-                if (IsBusy)
-                    return;
-
                 PaginaAtual++;
 
                 IsBusy = true;
@@ -305,11 +305,11 @@ namespace eCommerce.ViewModel
 
         async Task CriarNovoCarrinho(bool mantemItens)
         {
+            if (IsBusy) return;
+            IsBusy = true;
+
             try
             {
-                if (IsBusy) return;
-                IsBusy = true;
-
                 var ctxCarrinho = new
                 {
                     cdOperacao = Pedido.CdEmpresa,

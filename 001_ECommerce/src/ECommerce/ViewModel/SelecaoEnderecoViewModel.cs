@@ -49,6 +49,9 @@ namespace eCommerce.ViewModel
 
         private async Task SelecionouEndereco(EcomCEP endereco)
         {
+            if (IsBusy)
+                return;
+
             try
             {
                 if (endereco.CdFilialEcom == 0)
@@ -56,8 +59,6 @@ namespace eCommerce.ViewModel
                     await Global.MessageService.ShowMessageAsync("Infelizmente esse endereço ainda não é atendido por nenhuma de nossas lojas!","Erro");
                     return;
                 }
-                if (IsBusy)
-                    return;
 
                 IsBusy = true;
 
@@ -172,13 +173,13 @@ namespace eCommerce.ViewModel
 
         private async Task BuscaEnderecos()
         {
+            if (IsBusy)
+                return;
+
+            IsBusy = true;
+
             try
             {
-                if (IsBusy)
-                    return;
-
-                IsBusy = true;
-
                 if (_IsConvidado)
                 {
                     _enderecos = await Api.Endereco.EnderecosVisitanteGetAsync(Global.CdEmpresa);

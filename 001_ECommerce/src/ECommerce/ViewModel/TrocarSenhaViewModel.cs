@@ -75,6 +75,9 @@ namespace eCommerce.ViewModel
         #region | Métodos privados
         private async Task AlterarSenha()
         {
+            if (IsBusy)
+                return;
+
             try
             {
 
@@ -93,8 +96,6 @@ namespace eCommerce.ViewModel
                 if (NovaSenha == SenhaAntiga)
                     throw new Exception("A senha nova não pode ser igual a antiga!");
 
-                if (IsBusy)
-                    return;
                 IsBusy = true;
 
                 var senhaAntigaCrip = Rotinas.SHA1(SenhaAntiga);

@@ -158,12 +158,12 @@ namespace eCommerce.ViewModel
 
         private async Task Cadastrar()
         {
+            if (IsBusy)
+                return;
+            IsBusy = true;
+
             try
             {
-                if (IsBusy)
-                    return;
-                IsBusy = true;
-
                 await Api.Ecommerce.CartaoPostAsync(Global.EcomEndereco.CdFilialEcom,Cartao);
                 await Global.NavigationService.NavigateToFecharUltimaPage();
             }

@@ -105,12 +105,12 @@ namespace eCommerce.ViewModel
 
         private async Task Cadastrar()
         {
+            if (IsBusy)
+                return;
+            IsBusy = true;
+
             try
             {
-                if (IsBusy)
-                    return;
-                IsBusy = true;
-
                 if (EnderecoValido())
                 {
                     Model.Endereco end;
