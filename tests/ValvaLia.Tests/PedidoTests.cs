@@ -87,6 +87,10 @@ namespace ValvaLia.Tests
             Assert.Contains("-- alert: Erro\nInforme a cidade", Do("tap CADASTRAR"));
             Do("answer OK");
             Do("type NomeEndereco Sítio");
+            Do("pick pickerEstado SP");
+            Do("pick pickerEstado PR");
+            Assert.Contains("-- alert: Erro\nInforme a cidade", Do("tap CADASTRAR"));
+            Do("answer OK");
             var cep = (Entry)((Page)DeviceHost.CurrentPage).FindByName("entryCep");
             Do("type entryCep 1348000");
             Assert.Equal(Color.Red, cep.TextColor);

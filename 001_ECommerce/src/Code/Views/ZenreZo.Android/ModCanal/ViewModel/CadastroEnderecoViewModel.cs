@@ -36,13 +36,10 @@ namespace eCommerce.ViewModel
         {
             get { return municipio; }
             set {
-                if (value != null)
-                {
-                    municipio = value;
-                    Notify("Municipio");
-                    endereco.Cidade = municipio?.NmMunicipio;
-                    endereco.CdMunicipio = municipio?.CdMunicipio;
-                }                
+                municipio = value;
+                Notify("Municipio");
+                endereco.Cidade = municipio?.NmMunicipio;
+                endereco.CdMunicipio = municipio?.CdMunicipio;
             }
         }
         public ObservableCollection<Model.Estado> ListaEstados { get { return listaEstados; } set { listaEstados = value; Notify("ListaEstados");} }
