@@ -347,7 +347,7 @@ namespace ValvaLia.Tests
                 Assert.Contains("-- alert: Erro\n" + mensagem, Do("tap \"FINALIZAR COMPRA\""));
                 Do("answer OK");
             }
-            Do("type \"Troco para quanto?\" 150");
+            Do("type \"Troco para quanto?\" 150.50");
             var tela = Do("tap \"FINALIZAR COMPRA\"");
             Assert.Contains("Entrega | Receber em Casa", tela);
             Assert.Contains("Valor total | R$ 134,40", tela);
@@ -358,7 +358,7 @@ namespace ValvaLia.Tests
             var pedido = await UltimoPedido();
             Assert.Contains($"Seu pedido foi efetuado com sucesso!\nN° {pedido.CdPedido}\nO seu pedido está sendo preparado para você.", tela);
             Assert.DoesNotContain("-- alert", tela);
-            Assert.Equal(150, pedido.ValorParaTroco);
+            Assert.Equal(150.50m, pedido.ValorParaTroco);
             Assert.Equal(134.40m, pedido.VlTotal);
             Assert.Null(eCommerce.Global.EcomEndereco);
             Assert.Equal(0, await Api.Ecommerce.QtdItensCarrinhoGetAsync());

@@ -2,6 +2,7 @@ using eCommerce.CustomRenderes;
 using Util;
 using eCommerce.ViewModel;
 using System;
+using System.Globalization;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
@@ -72,7 +73,9 @@ namespace eCommerce.Views
 
         private void EntryTroco_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (decimal.TryParse(Rotinas.RetiraCaracteresNaoNumericos(entryTroco.Text), out decimal valor))
+            // O texto é lido como o binding do campo o lê em VlTroco (ponto decimal), e um valor igual não é gravado de novo,
+            // o que trocaria o texto que está sendo digitado (ex.: "150.") pelo valor sem o separador.
+            if (decimal.TryParse(entryTroco.Text, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal valor) && valor != agendamentoViewModel.VlTroco)
             {
                 agendamentoViewModel.VlTroco = valor;
             }
