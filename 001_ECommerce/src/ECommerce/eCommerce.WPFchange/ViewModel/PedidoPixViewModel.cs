@@ -56,8 +56,15 @@ namespace eCommerce.ViewModel
 
         public async void ConfirmaPagPix()
         {
-            var transacao = await Api.Ecommerce.ConfirmaPagamentoPixEfetivado(this.CdFilialEcom, this.CdPedido);
-            this.VlPagoPix = transacao.ValorPago.GetValueOrDefault();
+            try
+            {
+                var transacao = await Api.Ecommerce.ConfirmaPagamentoPixEfetivado(this.CdFilialEcom, this.CdPedido);
+                this.VlPagoPix = transacao.ValorPago.GetValueOrDefault();
+            }
+            catch (Exception)
+            {
+                // Sem resposta o pedido segue aguardando o pagamento: o timer da página consulta de novo.
+            }
         }
 
 

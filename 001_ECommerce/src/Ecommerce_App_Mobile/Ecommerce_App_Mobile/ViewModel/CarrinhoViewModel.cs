@@ -155,6 +155,7 @@ namespace eCommerce.ViewModel
             }
             catch (Exception ex)
             {
+                produto.QtdInteira += 1;
                 await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
             }
             finally
@@ -247,7 +248,7 @@ namespace eCommerce.ViewModel
                         TextoFrete = $"Falta {Carrinho.VlFaltaFreteGratis:C2} para frete grátis.";
                 }
 
-                if (Carrinho.Itens.Count == 0)
+                if (Carrinho.Itens == null || Carrinho.Itens.Count == 0)
                 {
                     await Global.NavigationService.NavigateToFecharUltimaPage();
                 }

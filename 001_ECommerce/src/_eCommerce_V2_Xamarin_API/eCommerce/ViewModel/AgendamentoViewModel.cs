@@ -522,6 +522,10 @@ namespace eCommerce.ViewModel
                     HabilitaCupom = true;
                     MostraCupomResposta = false;
                 }
+                else
+                {
+                    await Global.MessageService.ShowMessageAsync(e.Message, "Erro");
+                }
             }
 
             IsBusy = false;
@@ -559,7 +563,7 @@ namespace eCommerce.ViewModel
                 PagamentoPix = listaPagamentoOpcionaisPix != null ? listaPagamentoOpcionaisPix.FirstOrDefault(x => x.CdFormaPagamento == 70) : null;
                 PagamentoTemPix = PagamentoPix != null;
 
-                PagamentoOnLine = (ListaPagamentosOriginal.Count(p => p.Online) > 0) || (listaPagamentoOpcionaisPix.Count(p => p.Online) > 0);
+                PagamentoOnLine = (ListaPagamentosOriginal.Count(p => p.Online) > 0) || (listaPagamentoOpcionaisPix?.Count(p => p.Online) > 0);
 
                 PagamentoNaEntrega = ListaPagamentosOriginal.Count(p => !p.Online) > 0;
 
