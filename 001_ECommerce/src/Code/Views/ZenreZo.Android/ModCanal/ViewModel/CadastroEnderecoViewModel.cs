@@ -36,13 +36,10 @@ namespace eCommerce.ViewModel
         {
             get { return municipio; }
             set {
-                if (value != null)
-                {
-                    municipio = value;
-                    Notify("Municipio");
-                    endereco.Cidade = municipio?.NmMunicipio;
-                    endereco.CdMunicipio = municipio?.CdMunicipio;
-                }                
+                municipio = value;
+                Notify("Municipio");
+                endereco.Cidade = municipio?.NmMunicipio;
+                endereco.CdMunicipio = municipio?.CdMunicipio;
             }
         }
         public ObservableCollection<Model.Estado> ListaEstados { get { return listaEstados; } set { listaEstados = value; Notify("ListaEstados");} }
@@ -105,12 +102,12 @@ namespace eCommerce.ViewModel
 
         private async Task Cadastrar()
         {
+            if (IsBusy)
+                return;
+            IsBusy = true;
+
             try
             {
-                if (IsBusy)
-                    return;
-                IsBusy = true;
-
                 if (EnderecoValido())
                 {
                     Model.Endereco end;
