@@ -28,7 +28,7 @@ namespace eCommerce.Views
                 favoritosViewModel.LoadCommand.Execute(null);
             }
         }
-        double x, y;
+        double x, y, inicioX, inicioY;
         void PanGestureRecognizer_PanUpdated(System.Object sender, Xamarin.Forms.PanUpdatedEventArgs e)
         {
             var view = sender as Frame;
@@ -37,13 +37,13 @@ namespace eCommerce.Views
                 switch (e.StatusType)
                 {
                     case Xamarin.Forms.GestureStatus.Started:
-                        x = view.TranslationX + e.TotalX;
-                        y = view.TranslationY + e.TotalY;
+                        x = inicioX = view.TranslationX + e.TotalX;
+                        y = inicioY = view.TranslationY + e.TotalY;
                         view.TranslateTo(x, y, 250);
                         break;
                     case Xamarin.Forms.GestureStatus.Running:
-                        x = view.TranslationX + e.TotalX;
-                        y = view.TranslationY + e.TotalY;
+                        x = inicioX + e.TotalX;
+                        y = inicioY + e.TotalY;
 
                         double maxX = -(Content.Width - view.Margin.Left - view.Margin.Right - view.Width);
                         double maxY = Content.Height - view.Margin.Top - view.Margin.Bottom - view.Height;

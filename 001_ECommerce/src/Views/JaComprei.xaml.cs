@@ -29,6 +29,8 @@ namespace eCommerce.Views
 
         double x;
         double y;
+        double inicioX;
+        double inicioY;
 
         private void PanGestureRecognizer_PanUpdated(object sender, PanUpdatedEventArgs e)
         {
@@ -37,10 +39,16 @@ namespace eCommerce.Views
 
             switch (e.StatusType)
             {
+                case GestureStatus.Started:
+                    {
+                        inicioX = animateFrame.TranslationX;
+                        inicioY = animateFrame.TranslationY;
+                    }
+                    break;
                 case GestureStatus.Running:
                     {
-                        x = animateFrame.TranslationX + e.TotalX;
-                        y = animateFrame.TranslationY + e.TotalY;
+                        x = inicioX + e.TotalX;
+                        y = inicioY + e.TotalY;
 
                         animateFrame.TranslateTo(x, y);
                     }
