@@ -45,8 +45,11 @@ namespace ValvaLia.Tests
         [Fact]
         public async Task BannerAbreSeusProdutosOuOSite()
         {
-            await Entrar();
-            var tela = Do("tap \"list1#1 ClicouBannerCommand\"");
+            await Entrar(false);
+            Assert.StartsWith("== Entrega ==", Do("tap \"list1#1 ClicouBannerCommand\""));
+            Assert.StartsWith("== TabMainPage ==", Do("back"));
+            Do("tap \"list1#1 ClicouBannerCommand\"");
+            var tela = Do("tap collectionView#1");
             Assert.StartsWith("== Produtos ==", tela);
             Assert.All(await Api.Banners.ListaProdutosGetAsync(Ambiente.CdEmpresa, 1, 1), p => Assert.Contains(p.NmProduto, tela));
             Assert.Contains("#2 1 | Maçã gala (kg)", Do("tap \"#2 AdicionarProdutosCommand\""));

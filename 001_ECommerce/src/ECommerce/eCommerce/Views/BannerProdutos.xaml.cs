@@ -22,7 +22,8 @@ namespace eCommerce.Views
 
         protected override void OnAppearing()
         {
-            bannerProdutosViewModel.LoadCommand.Execute(null);
+            if (primeiraVez || Global.EcomEndereco != null)
+                bannerProdutosViewModel.LoadCommand.Execute(null);
 
             if (!primeiraVez && Global.EcomEndereco == null)
             {
