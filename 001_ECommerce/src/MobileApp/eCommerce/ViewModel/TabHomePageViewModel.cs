@@ -257,14 +257,7 @@ namespace eCommerce.ViewModel
                         await Load();
                 }
 
-                try
-                {
-                    await AtualizaCarrinho();
-                }
-                catch (Exception ex)
-                {
-                    await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
-                }
+                await AtualizaCarrinho();
             });
             MessagingCenter.Subscribe<ContentPage, string>(this, "JaTemEnderecoCarrinho", async (sender, args) =>
             {
@@ -307,8 +300,15 @@ namespace eCommerce.ViewModel
         {
             if (!_IsConvidado)
             {
-                QtdItensNoCarrinho = await Api.Ecommerce.QtdItensCarrinhoGetAsync();
-                ValorCarrinho = await Api.Ecommerce.CarrinhoValorTotalGetAsync();
+                try
+                {
+                    QtdItensNoCarrinho = await Api.Ecommerce.QtdItensCarrinhoGetAsync();
+                    ValorCarrinho = await Api.Ecommerce.CarrinhoValorTotalGetAsync();
+                }
+                catch (Exception ex)
+                {
+                    await Global.MessageService.ShowMessageAsync(ex.Message, "Erro");
+                }
             }
         }
 
