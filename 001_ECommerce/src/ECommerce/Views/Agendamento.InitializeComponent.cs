@@ -22,15 +22,15 @@ namespace eCommerce.Views
             Title = "Agendamento";
 
             var templatePagamentoOnLine = new DataTemplate();
-            ((IDataTemplate)templatePagamentoOnLine).LoadTemplate = new l { parentValues = new object[] { templatePagamentoOnLine, this }, root = this }.LoadDataTemplate;
+            ((IDataTemplate)templatePagamentoOnLine).LoadTemplate = new PagamentoOnLineTemplate { parentValues = new object[] { templatePagamentoOnLine, this }, root = this }.LoadDataTemplate;
             Resources.Add("PagamentoOnLine", templatePagamentoOnLine);
 
             var templatePagamentoNaEntrega = new DataTemplate();
-            ((IDataTemplate)templatePagamentoNaEntrega).LoadTemplate = new n { parentValues = new object[] { templatePagamentoNaEntrega, this }, root = this }.LoadDataTemplate;
+            ((IDataTemplate)templatePagamentoNaEntrega).LoadTemplate = new PagamentoNaEntregaTemplate { parentValues = new object[] { templatePagamentoNaEntrega, this }, root = this }.LoadDataTemplate;
             Resources.Add("PagamentoNaEntrega", templatePagamentoNaEntrega);
 
             var templatePagamentoOnlinePix = new DataTemplate();
-            ((IDataTemplate)templatePagamentoOnlinePix).LoadTemplate = new q { parentValues = new object[] { templatePagamentoOnlinePix, this }, root = this }.LoadDataTemplate;
+            ((IDataTemplate)templatePagamentoOnlinePix).LoadTemplate = new PagamentoOnlinePixTemplate { parentValues = new object[] { templatePagamentoOnlinePix, this }, root = this }.LoadDataTemplate;
             Resources.Add("PagamentoOnlinePix", templatePagamentoOnlinePix);
 
             Resources.Add(recursosConversores);
@@ -99,7 +99,7 @@ namespace eCommerce.Views
             stackAgenda.SetBinding(BindableLayout.ItemsSourceProperty, "ListaAgendamento", BindingMode.TwoWay);
             stackAgenda.SetBinding(VisualElement.IsVisibleProperty, "PossuiAgenda");
             var templateAgenda = new DataTemplate();
-            ((IDataTemplate)templateAgenda).LoadTemplate = new s
+            ((IDataTemplate)templateAgenda).LoadTemplate = new AgendaTemplate
             {
                 parentValues = new object[] { templateAgenda, stackAgenda, scrollAgenda, stackConteudo, scrollConteudo, stackStatus, gridPrincipal, this },
                 root = this

@@ -26,25 +26,25 @@ namespace eCommerce.Views
         }
 
         // Pagamento on-line: cartões salvos
-        private sealed class l : Template
+        private sealed class PagamentoOnLineTemplate : Template
         {
             internal object LoadDataTemplate() => root.CriarTemplateFormaPagamento().CreateContent();
         }
 
         // Pagamento na entrega: grupo com os cartões aceitos
-        private sealed class n : Template
+        private sealed class PagamentoNaEntregaTemplate : Template
         {
             internal object LoadDataTemplate() => new GrupoTemplate { parentValues = parentValues, root = root }.LoadDataTemplate();
         }
 
         // Pix: o corpo é Agendamento.xaml
-        private sealed class q : Template
+        private sealed class PagamentoOnlinePixTemplate : Template
         {
             internal object LoadDataTemplate() => new ContentPage().LoadFromXaml(typeof(Agendamento)).Content;
         }
 
         // Dia de entrega com as janelas de horário
-        private sealed class s : Template
+        private sealed class AgendaTemplate : Template
         {
             internal object LoadDataTemplate() => root.CriarTemplateDia().CreateContent();
         }

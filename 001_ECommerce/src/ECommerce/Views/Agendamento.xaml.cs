@@ -168,10 +168,10 @@ namespace eCommerce.Views
 
         private void TapGestureRecognizer_Tapped_2(object sender, EventArgs e)
         {
-            var stack = sender as Frame;
-            if (stack != null)
+            var frame = sender as Frame;
+            if (frame != null)
             {
-                foreach (var item in stack.Children)
+                foreach (var item in frame.Children)
                 {
                     if (item is Grid grid)
                     {

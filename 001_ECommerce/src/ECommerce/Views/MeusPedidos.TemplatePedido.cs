@@ -6,7 +6,7 @@ namespace eCommerce.Views
 {
     public partial class MeusPedidos : ContentPage
     {
-        private sealed partial class bm
+        private sealed partial class PedidoTemplate
         {
             internal object LoadDataTemplate()
             {
@@ -291,7 +291,7 @@ namespace eCommerce.Views
                 // Order items
                 var itemsLayout = new StackLayout();
                 itemsLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Itens", BindingMode.TwoWay));
-                var itemTemplate = new bn();
+                var itemTemplate = new PedidoItemTemplate();
                 var dataTemplate = new DataTemplate(itemTemplate.LoadDataTemplate);
                 var itemParents = new object[parentValues.Length + 5];
                 Array.Copy(parentValues, 0, itemParents, 5, parentValues.Length);

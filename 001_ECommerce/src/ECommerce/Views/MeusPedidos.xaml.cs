@@ -25,7 +25,7 @@ namespace eCommerce.Views
         public MeusPedidos()
         {
             InitializeComponent();
-            listaPedidos.ItemTemplate = new DataTemplate(new bm { parentValues = new object[] { listaPedidos, this }, root = this }.LoadDataTemplate);
+            listaPedidos.ItemTemplate = new DataTemplate(new PedidoTemplate { parentValues = new object[] { listaPedidos, this }, root = this }.LoadDataTemplate);
             meusPedidosViewModel = new MeusPedidosViewModel();
             BindingContext = meusPedidosViewModel;
         }

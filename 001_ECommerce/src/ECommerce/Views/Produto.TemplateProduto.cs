@@ -5,9 +5,9 @@ namespace eCommerce.Views
 {
     public partial class Produto : ContentView
     {
-        DataTemplate LoadDataTemplate()
+        DataTemplate CriarTemplateProduto()
         {
-            var data = new DataTemplate(() =>
+            return new DataTemplate(() =>
             {
                 var pageProduto = FindByName("pageProduto");
 
@@ -83,14 +83,14 @@ namespace eCommerce.Views
                 Grid.SetColumn(qtdItensCarrinho, 0);
                 Grid.SetRowSpan(qtdItensCarrinho, 3);
 
-                var tg = new DataTrigger(typeof(Frame))
+                var tgSemItens = new DataTrigger(typeof(Frame))
                 {
                     Binding = new Binding("QtCarrinhoInteira", BindingMode.TwoWay),
                     Value = "0",
                     Setters = { new Setter { Property = VisualElement.IsVisibleProperty, Value = false } }
                 };
 
-                qtdItensCarrinho.Triggers.Add(tg);
+                qtdItensCarrinho.Triggers.Add(tgSemItens);
 
                 var qtdItensLbl = new Label
                 {
@@ -153,7 +153,7 @@ namespace eCommerce.Views
                                 },
                 };
 
-                var tg2 = new DataTrigger(typeof(Label))
+                var tgSemPromocao = new DataTrigger(typeof(Label))
                 {
                     Binding = new Binding("InPromocao"),
                     Value = "false",
@@ -163,7 +163,7 @@ namespace eCommerce.Views
                     }
                 };
 
-                lblPrecoDe.Triggers.Add(tg2);
+                lblPrecoDe.Triggers.Add(tgSemPromocao);
 
                 grid.Children.Add(lblPrecoDe);
 
@@ -194,14 +194,14 @@ namespace eCommerce.Views
                                 },
                 };
 
-                var tg3 = new DataTrigger(typeof(Label))
+                var tgEmPromocao = new DataTrigger(typeof(Label))
                 {
                     Binding = new Binding("InPromocao"),
                     Value = "true",
                     Setters = { new Setter { Property = VisualElement.IsVisibleProperty, Value = true } }
                 };
 
-                precoPorLbl.Triggers.Add(tg3);
+                precoPorLbl.Triggers.Add(tgEmPromocao);
 
                 grid.Children.Add(precoPorLbl);
 
@@ -222,14 +222,14 @@ namespace eCommerce.Views
                 Grid.SetColumn(frameBotoes, 2);
                 Grid.SetColumnSpan(frameBotoes, 2);
 
-                var tg4 = new DataTrigger(typeof(Frame))
+                var tgIndisponivel = new DataTrigger(typeof(Frame))
                 {
                     Binding = new Binding("inExibeFrameIndisponivel", BindingMode.TwoWay),
                     Value = "true",
                     Setters = { new Setter { Property = VisualElement.IsVisibleProperty, Value = false } }
                 };
 
-                frameBotoes.Triggers.Add(tg4);
+                frameBotoes.Triggers.Add(tgIndisponivel);
 
                 var buttonsGrid = new Grid
                 {
@@ -410,8 +410,6 @@ namespace eCommerce.Views
 
                 return new ViewCell { View = gridCelula };
             });
-
-            return data;
         }
     }
 }

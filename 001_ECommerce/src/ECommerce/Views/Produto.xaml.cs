@@ -21,7 +21,7 @@ namespace eCommerce.Views
             _IsConvidado = isConvidado;
             InitializeComponent();
             BindableLayout.SetItemTemplate((StackLayout)scrollViewSecao.Content, CriarTemplateCategoria());
-            listViewProdutos.ItemTemplate = LoadDataTemplate();
+            listViewProdutos.ItemTemplate = CriarTemplateProduto();
             produtoViewModel = new ProdutoViewModel(_IsConvidado);
             BindingContext = produtoViewModel;
         }

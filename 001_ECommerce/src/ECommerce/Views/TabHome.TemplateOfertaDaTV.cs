@@ -7,7 +7,7 @@ namespace eCommerce.Views
 
     public partial class TabHome : ContentView
     {
-		private object LoadDataTemplate()
+		private object CreateOfertaDaTVItem()
 		{
 			var rootLayout = new StackLayout();
 			var pageInicio = FindByName("pageInicio");

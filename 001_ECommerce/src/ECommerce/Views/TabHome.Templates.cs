@@ -8,7 +8,7 @@ namespace eCommerce.Views
         private object CarregarTemplateBanner2() => CreateBannerTemplate().CreateContent();
 
         // Ofertas da TV: o cartão do produto
-        private object CarregarTemplateOferta() => LoadDataTemplate();
+        private object CarregarTemplateOferta() => CreateOfertaDaTVItem();
 
         // Cupons para a loja: o cartão com "Ativar oferta"
         private object CarregarTemplateCupom() => CreateOfertaItem();
