@@ -39,7 +39,7 @@ namespace eCommerce.Views
         {
             layoutHeader.IsVisible = true;
 
-            if (resultado > 0)
+            if (resultado > Model.Descontos.SituacaoDesconto.nenhum)
             {
                 lblmsg2.IsVisible = true;
                 lblmsg.Text = "Você possui descontos ativos";

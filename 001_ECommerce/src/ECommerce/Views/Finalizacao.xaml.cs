@@ -41,7 +41,7 @@ namespace eCommerce.Views
                 ActivityIndicator.IsVisible = true;
                 ActivityIndicator.IsRunning = true;
 
-                EcomTransacao result = null;
+                EcomTransacao transacaoPix = null;
                 bool outstanding = false;
                 if (_carrinho.Pagamento.Online)
                 {
@@ -50,23 +50,22 @@ namespace eCommerce.Views
                         string fingerprint = null;
                         if (Global.ClearSale != null)
                         {
-                            string result2 = Global.ClearSale.GenerateSessionId();
-                            Global.ClearSale.CollectDeviceInformation(result2);
-                            fingerprint = result2;
+                            string idSessao = Global.ClearSale.GenerateSessionId();
+                            Global.ClearSale.CollectDeviceInformation(idSessao);
+                            fingerprint = idSessao;
                         }
 
                         if (_beneficio == null)
                         {
                             _beneficio = await Ecommerce.CalculaBeneficiosPostAsync(null);
                         }
-                        decimal value = _beneficio?.VlReserva ?? _carrinho?.VlReserva ?? _carrinho.Valor;
                         EcomTransacao transacao = new EcomTransacao
                         {
-                            Valor = value,
+                            Valor = _beneficio?.VlReserva ?? _carrinho?.VlReserva ?? _carrinho.Valor,
                             QtParcelas = QtdParcelas,
                             CodigoPedido = _carrinho.CdPedido.ToString(),
                             NumeroPedido = _carrinho.CdPedido.ToString(),
-                            cdOrigem = (byte)1,
+                            cdOrigem = 1,
                             Fingerprint = fingerprint
                         };
 
@@ -78,8 +77,8 @@ namespace eCommerce.Views
                             CodigoSeguranca = _carrinho.Pagamento.CodigoSeguranca
                         };
 
-                        EcomTransacao transacao2 = await Ecommerce.EnviaTransacaoPostAsync(Global.EcomEndereco.CdFilialEcom, transacao);
-                        outstanding = string.IsNullOrEmpty(transacao2?.NSU);
+                        EcomTransacao transacaoEnviada = await Ecommerce.EnviaTransacaoPostAsync(Global.EcomEndereco.CdFilialEcom, transacao);
+                        outstanding = string.IsNullOrEmpty(transacaoEnviada?.NSU);
                     }
                     else if (_carrinho.Pagamento.CdFormaPagamento == 70)
                     {
@@ -95,7 +94,7 @@ namespace eCommerce.Views
                             QtParcelas = QtdParcelas,
                             CodigoPedido = _carrinho.CdPedido.ToString(),
                             NumeroPedido = _carrinho.CdPedido.ToString(),
-                            cdOrigem = (byte)2,
+                            cdOrigem = 2,
                             PIX = pix
                         };
 
@@ -106,9 +105,8 @@ namespace eCommerce.Views
                             CodigoSeguranca = _carrinho.Pagamento.CodigoSeguranca
                         };
 
-                        EcomTransacao transacao2 = await Ecommerce.EnviaTransacaoPixPostAsync(Global.EcomEndereco?.CdFilialEcom ?? 0, transacao);
-                        result = transacao2;
-                        outstanding = string.IsNullOrEmpty(result?.NSU);
+                        transacaoPix = await Ecommerce.EnviaTransacaoPixPostAsync(Global.EcomEndereco?.CdFilialEcom ?? 0, transacao);
+                        outstanding = string.IsNullOrEmpty(transacaoPix?.NSU);
                     }
                 }
 
@@ -127,7 +125,7 @@ namespace eCommerce.Views
                     CdJanela = _carrinho.Entrega?.CdJanela,
                     HrCombinada = _carrinho.Entrega?.DtInicio,
                     HrCombinadaFim = _carrinho.Entrega?.DtFim,
-                    cdOrigem = (byte)1,
+                    cdOrigem = 1,
                     Beneficios = _beneficio?.Beneficios,
                     EntregaExpressa = _carrinho.inEntregaExpressa
                 };
@@ -137,7 +135,7 @@ namespace eCommerce.Views
                 {
                     Global.EcomEndereco = null;
                     FecharModal_Clicked(null, null);
-                    await Global.NavigationService.NavigateToPedidoPix(_carrinho.CdPedido, result, _carrinho.CdFilialEcom);
+                    await Global.NavigationService.NavigateToPedidoPix(_carrinho.CdPedido, transacaoPix, _carrinho.CdFilialEcom);
                 }
                 else
                 {
@@ -145,7 +143,7 @@ namespace eCommerce.Views
                     FecharModal_Clicked(null, null);
                     await Application.Current.MainPage.Navigation.PushAsync(new PedidoFinalizado(_carrinho.CdPedido, outstanding));
                 }
-                result = null;
+                transacaoPix = null;
             }
             catch (Exception ex)
             {

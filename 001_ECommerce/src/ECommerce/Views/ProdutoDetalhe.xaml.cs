@@ -25,7 +25,7 @@ namespace eCommerce.Views
 
             if (produto.QtDisponivelInteiro > 0 && produto.inPermiteAdicionarRemoverProduto == true)
             {
-                numeros.AddRange(Enumerable.Range(0, Math.Min(Convert.ToInt32(99), Convert.ToInt32(produto.QtDisponivelInteiro)) + 1));
+                numeros.AddRange(Enumerable.Range(0, Math.Min(99, produto.QtDisponivelInteiro) + 1));
 
                 CustomPickerQtd.ItemsSource = numeros;
                 CustomPickerQtd.SelectedItem = produto.QtdInteira;

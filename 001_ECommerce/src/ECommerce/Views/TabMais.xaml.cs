@@ -187,8 +187,7 @@ namespace eCommerce.Views
 
         private async void ExcluirConta_Tapped(object sender, EventArgs e)
         {
-            Model.Usuario usuario = Global.UsuarioGlobal;
-            await Global.NavigationService.NavigateToExcluirContaInformativo(usuario);
+            await Global.NavigationService.NavigateToExcluirContaInformativo(Global.UsuarioGlobal);
         }
 
         private async void CupomVerde_Tapped(object sender, EventArgs e)
