@@ -291,8 +291,7 @@ namespace eCommerce.ViewModel
 			try
 			{
 				//OBTENDO O SALDO DE PONTOS
-				int result = await Api.Usuario.UsuarioSaldoGetAsync();
-				QtSaldo = result;
+				QtSaldo = await Api.Usuario.UsuarioSaldoGetAsync();
 
 				//CARREGA INFORMAÇÕES DE GRUPOS DE BRINDES
 				var grupos = await Api.Brindes.ListaBrindesGruposGetAsync(Global.CdEmpresa);

@@ -178,7 +178,7 @@ namespace eCommerce.ViewModel
                         {
                             await Api.Ecommerce.AlterarProdutoPutAsync(produto);
 
-                            produto.QtCarrinho -= 1 * (produto.Fracionamento == 0 ? 1.0M : produto.Fracionamento);
+                            produto.QtCarrinho -= QtdAddOrRemove * (produto.Fracionamento == 0 ? 1.0M : produto.Fracionamento);
                         }
                         ListaProdutos[ListaProdutos.IndexOf(produto)] = produto;
                         MessagingCenter.Send<ViewModelBase, EcomProduto>(this, "AtualizarCarrinho", produto);

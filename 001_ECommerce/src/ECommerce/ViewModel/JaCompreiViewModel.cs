@@ -103,14 +103,14 @@ namespace eCommerce.ViewModel
                 {
                     if (produto.CdProduto > 0)
                     {
-                        var prod = _listaProdutosOriginal.FirstOrDefault(new System.Func<EcomProduto, bool>(p => p.CdProduto == produto.CdProduto));
+                        var prod = _listaProdutosOriginal.FirstOrDefault(p => p.CdProduto == produto.CdProduto);
                         if (prod != null)
                         {
                             prod.QtPedido = produto.QtPedido;
                             prod.QtCarrinho = produto.QtPedido; //Pega a quantidade do Carrinho da pagina de detalhe.
                             _listaProdutosOriginal[_listaProdutosOriginal.IndexOf(prod)] = prod;
 
-                            var item = ListaProdutos.FirstOrDefault(new System.Func<EcomProduto, bool>(p => p.CdProduto == prod.CdProduto));
+                            var item = ListaProdutos.FirstOrDefault(p => p.CdProduto == prod.CdProduto);
                             if (item != null)
                                 ListaProdutos[ListaProdutos.IndexOf(item)] = prod;
                         }
@@ -157,9 +157,9 @@ namespace eCommerce.ViewModel
                         await Api.Ecommerce.AlterarProdutoPutAsync(produto);
 
                         if (produto.Fracionamento == 0)
-                            produto.QtCarrinho -= 1;
+                            produto.QtCarrinho -= QtdAddOrRemove;
                         else
-                            produto.QtCarrinho -= (1 * produto.Fracionamento);
+                            produto.QtCarrinho -= (QtdAddOrRemove * produto.Fracionamento);
                     }
 
                     ListaProdutos[ListaProdutos.IndexOf(produto)] = produto;
@@ -211,9 +211,9 @@ namespace eCommerce.ViewModel
                 await Api.Ecommerce.EnviarProdutoPostAsync(produto, Global.EcomEndereco.CdFilialEcom);
 
                 if (produto.Fracionamento == 0)
-                    produto.QtCarrinho += 1;
+                    produto.QtCarrinho += QtdAddOrRemove;
                 else
-                    produto.QtCarrinho += (1 * produto.Fracionamento);
+                    produto.QtCarrinho += (QtdAddOrRemove * produto.Fracionamento);
 
                 produto.QtPedido = produto.QtCarrinho;
 
@@ -284,8 +284,7 @@ namespace eCommerce.ViewModel
                     Comprado = true
                 };
 
-                var lista = await Api.Ecommerce.ListaProdutosGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0, filtro);
-                this._listaProdutosOriginal = lista;
+                this._listaProdutosOriginal = await Api.Ecommerce.ListaProdutosGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0, filtro);
 
                 Global.TrataProdutosEntregaExpressa(_listaProdutosOriginal.ToList(), false, 0);
 
@@ -433,7 +432,7 @@ namespace eCommerce.ViewModel
                         }
                     }
 
-                    if (TemFiltro || (int)Global.EcomFiltro.Ordenacao > 0)
+                    if (TemFiltro || Global.EcomFiltro.Ordenacao > Ordenacao.Padrao)
                     {
                         if (TemFiltro)
                             ListaProdutos = new ObservableCollection<EcomProduto>(produtos.Distinct());

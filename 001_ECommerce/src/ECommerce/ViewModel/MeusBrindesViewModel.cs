@@ -162,8 +162,7 @@ namespace eCommerce.ViewModel
                 {
                     IsBusy = true;
 
-                    int qtBrindes = await Api.Brindes.RetornaBrindesGetAsync(brinde.Numero);
-                    QtSaldo = qtBrindes;
+                    QtSaldo = await Api.Brindes.RetornaBrindesGetAsync(brinde.Numero);
 
                     Lista.FirstOrDefault(b => b.Numero == brinde.Numero).DataRetorno = DateTime.Now;
 

@@ -235,8 +235,7 @@ namespace eCommerce.ViewModel
                     {
                         Promocao = true
                     };
-                    var listaProdutos = await Api.Ecommerce.ListaProdutosGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0, filtro);
-                    _listaProdutosOriginal = listaProdutos;
+                    _listaProdutosOriginal = await Api.Ecommerce.ListaProdutosGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0, filtro);
                     Global.TrataProdutosEntregaExpressa((_listaProdutosOriginal).ToList(), false, 0);
                     ListaProdutos = new ObservableCollection<EcomProduto>(_listaProdutosOriginal);
                 }

@@ -30,8 +30,7 @@ namespace eCommerce.ViewModel
         {
             try
             {
-                var texto = await Api.Ecommerce.MenusRodapeOpcaoHtmlGetAsync(Global.CdEmpresa, Global.UsuarioGlobal.CdMenuOpcaoPoliticaPrivacidade);
-                this.Texto = texto;
+                this.Texto = await Api.Ecommerce.MenusRodapeOpcaoHtmlGetAsync(Global.CdEmpresa, Global.UsuarioGlobal.CdMenuOpcaoPoliticaPrivacidade);
             }
             catch (Exception e)
             {

@@ -357,11 +357,11 @@ namespace eCommerce.ViewModel
                         // Verifica a existencia do fracionamento para fazer o calculo de atualização do valor do carrinho
                         if (Produto.Fracionamento == 0)
                         {
-                            Produto.QtCarrinho = (decimal)Produto.QtdInteira;
+                            Produto.QtCarrinho = Produto.QtdInteira;
                         }
                         else
                         {
-                            Produto.QtCarrinho = ((decimal)Produto.QtdInteira * Produto.Fracionamento);
+                            Produto.QtCarrinho = (Produto.QtdInteira * Produto.Fracionamento);
                         }
 
                         MessagingCenter.Send<ViewModelBase, EcomProduto>(this, "AtualizarCarrinho", Produto);

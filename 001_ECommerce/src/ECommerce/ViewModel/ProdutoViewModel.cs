@@ -391,9 +391,9 @@ namespace eCommerce.ViewModel
                             await Api.Ecommerce.AlterarProdutoPutAsync(produto);
 
                             if (produto.Fracionamento == 0)
-                                produto.QtCarrinho -= 1;
+                                produto.QtCarrinho -= QtdAddOrRemove;
                             else
-                                produto.QtCarrinho -= 1 * produto.Fracionamento;
+                                produto.QtCarrinho -= QtdAddOrRemove * produto.Fracionamento;
 
                         }
                         ListaProdutosFiltrada[ListaProdutosFiltrada.IndexOf(produto)] = produto;
@@ -454,9 +454,9 @@ namespace eCommerce.ViewModel
                         await Api.Ecommerce.EnviarProdutoPostAsync(produto, Global.EcomEndereco.CdFilialEcom);
 
                         if (produto.Fracionamento == 0)
-                            produto.QtCarrinho += 1;
+                            produto.QtCarrinho += QtdAddOrRemove;
                         else
-                            produto.QtCarrinho += 1 * produto.Fracionamento;
+                            produto.QtCarrinho += QtdAddOrRemove * produto.Fracionamento;
 
                         produto.QtPedido = produto.QtCarrinho;
 
@@ -529,8 +529,7 @@ namespace eCommerce.ViewModel
                     var listaCategorias = await Api.Categorias.ListaCategoriasGetAsync(Global.CdEmpresa);
                     ListaCategorias = new ObservableCollection<Model.Categoria>(listaCategorias);
                 }
-                var listaProdutos = await Api.Ecommerce.ListaOfertasDaTVGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0);
-                _listaProdutosOriginal = listaProdutos;
+                _listaProdutosOriginal = await Api.Ecommerce.ListaOfertasDaTVGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0);
                 Global.TrataProdutosEntregaExpressa(_listaProdutosOriginal.ToList(), false);
                 ListaProdutosFiltrada = new ObservableCollection<Model.EcomProduto>(_listaProdutosOriginal.Where(x=> x.Preco > 0));
                 ExibirMensagemOfertas = ListaProdutosFiltrada.Count() > 0;
@@ -564,8 +563,7 @@ namespace eCommerce.ViewModel
                 Global.EcomFiltro = null;
                 _listaProdutosOriginal.Clear();
                 ListaProdutosFiltrada.Clear();                
-                var listaProdutos = await Api.Categorias.ListaProdutoSubCategoriasGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0, _cdEcomSubCategoria);
-                _listaProdutosOriginal = listaProdutos;
+                _listaProdutosOriginal = await Api.Categorias.ListaProdutoSubCategoriasGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0, _cdEcomSubCategoria);
                 Global.TrataProdutosEntregaExpressa(_listaProdutosOriginal.ToList(), false);
                 ListaProdutosFiltrada = new ObservableCollection<Model.EcomProduto>(_listaProdutosOriginal);
                 NaoAchouProduto = ListaProdutosFiltrada.Count() == 0;
@@ -610,8 +608,7 @@ namespace eCommerce.ViewModel
                 {
                     Produto = searchBarText
                 };
-                var listaProdutos = await Api.Ecommerce.ListaProdutosGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0, filtro);
-                _listaProdutosOriginal = listaProdutos;
+                _listaProdutosOriginal = await Api.Ecommerce.ListaProdutosGetAsync(Global.CdEmpresa, Global.EcomEndereco?.CdFilialEcom ?? 0, filtro);
                 Global.TrataProdutosEntregaExpressa(_listaProdutosOriginal.ToList(), false);
                 ListaProdutosFiltrada = new ObservableCollection<Model.EcomProduto>(_listaProdutosOriginal);
                 NaoAchouProduto = ListaProdutosFiltrada.Count() == 0;

@@ -21,8 +21,7 @@ namespace eCommerce.ViewModel
         {
             try
             {
-                var sobreNos = await Api.Ecommerce.MenusRodapeOpcaoHtmlGetAsync(Global.CdEmpresa, Global.UsuarioGlobal.CdMenuOpcaoSobreNos);
-                Texto = sobreNos;
+                Texto = await Api.Ecommerce.MenusRodapeOpcaoHtmlGetAsync(Global.CdEmpresa, Global.UsuarioGlobal.CdMenuOpcaoSobreNos);
             }
             catch (Exception ex)
             {

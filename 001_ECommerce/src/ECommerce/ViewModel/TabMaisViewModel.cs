@@ -167,7 +167,7 @@ namespace eCommerce.ViewModel
 
         public decimal? PrDesconto
         {
-            get => prDesconto > 0 ? prDesconto : (decimal?)0;
+            get => prDesconto > 0 ? prDesconto : 0;
             set
             {
                 prDesconto = value;

@@ -30,8 +30,7 @@ namespace eCommerce.ViewModel
                 if (menuOpcaoId == 0)
                     menuOpcaoId = (await Api.Empresa.EmpresaGetAsync(Global.CdEmpresa)).CdMenuOpcaoTermosDeUso;
                 
-                var res = await Api.Ecommerce.MenusRodapeOpcaoHtmlGetAsync(Global.CdEmpresa, menuOpcaoId);
-                Texto = res;
+                Texto = await Api.Ecommerce.MenusRodapeOpcaoHtmlGetAsync(Global.CdEmpresa, menuOpcaoId);
             }
             catch (Exception ex)
             {

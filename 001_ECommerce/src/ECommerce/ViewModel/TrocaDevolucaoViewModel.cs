@@ -26,8 +26,7 @@ namespace eCommerce.ViewModel
         {
             try
             {
-                var res = await Api.Ecommerce.MenusRodapeOpcaoHtmlGetAsync(Global.CdEmpresa, Global.UsuarioGlobal.CdMenuOpcaoTrocaDevolucao);
-                Texto = res;
+                Texto = await Api.Ecommerce.MenusRodapeOpcaoHtmlGetAsync(Global.CdEmpresa, Global.UsuarioGlobal.CdMenuOpcaoTrocaDevolucao);
             }
             catch (Exception ex)
             {

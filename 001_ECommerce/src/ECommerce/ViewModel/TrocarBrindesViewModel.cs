@@ -83,8 +83,7 @@ namespace eCommerce.ViewModel
 
             try
             {
-                var qtSaldo = await Api.Usuario.UsuarioSaldoGetAsync();
-                QtSaldo = qtSaldo;
+                QtSaldo = await Api.Usuario.UsuarioSaldoGetAsync();
 
                 if (_cdGrupo > 0)
                 {
@@ -169,8 +168,7 @@ namespace eCommerce.ViewModel
                     return;
 
                 IsBusy = true;
-                var res = await Api.Brindes.ResgataBrindesGetAsync(brinde.Codigo);
-                QtSaldo = res;
+                QtSaldo = await Api.Brindes.ResgataBrindesGetAsync(brinde.Codigo);
 
                 await Global.MessageService.ShowMessageAsync($"{brinde.Descricao} solicitado com sucesso!\n\nVá até uma de nossas lojas e retire seu brinde em um de nossos caixas!", "Brinde");
             }
