@@ -712,7 +712,7 @@ namespace eCommerce.ViewModel
                         return;
                     }
                 }
-                else if (Convert.ToBoolean(PagamentoAtual.PedeTroco))
+                else if (PagamentoAtual.PedeTroco)
                 {
                     if (VlTroco <= 0)
                     {
@@ -734,19 +734,19 @@ namespace eCommerce.ViewModel
                     }
                 }
 
-                var flPxAgenda = true;
+                var continuar = true;
                 if ((PagamentoAtual.Online) && (Carrinho?.VlReserva ?? 0) > 0  && PagamentoAtual.CdFormaPagamento != 70)
                 {
-                    var AceitarContinuar = $"Será feita uma reserva no cartão no valor de {(Carrinho?.VlReserva ?? 0):C2} para possíveis variações de peso ou substituições." +
+                    var mensagemReserva = $"Será feita uma reserva no cartão no valor de {(Carrinho?.VlReserva ?? 0):C2} para possíveis variações de peso ou substituições." +
                         $"\n\nA cobrança só será efetuada ao gerar o cupom fiscal, com o valor do cupom.";
-                    flPxAgenda = await Global.MessageService.ShowMessageYesNoAsync(AceitarContinuar, "Carrinho");
+                    continuar = await Global.MessageService.ShowMessageYesNoAsync(mensagemReserva, "Carrinho");
                     
                 }
 
-                if (flPxAgenda)
+                if (continuar)
                 {
                     Carrinho.ValorParaTroco = Convert.ToDecimal(VlTroco);
-                    Carrinho.AceitaTroca = Convert.ToBoolean(AceitaTroca);
+                    Carrinho.AceitaTroca = AceitaTroca;
                     Carrinho.Pagamento = PagamentoAtual;
                     Carrinho.Entrega = EntregaAtual;
                     Carrinho.Obs = Observacao;

@@ -299,9 +299,9 @@ namespace eCommerce.ViewModel
         {
             item.Marcada = true;
 
-            foreach (var item2 in listaAvApp)
+            foreach (var avaliacao in listaAvApp)
             {
-                item2.Marcada = item2.CdAvaliacao <= item.CdAvaliacao;
+                avaliacao.Marcada = avaliacao.CdAvaliacao <= item.CdAvaliacao;
             }
 
             AvApp = new ObservableCollection<AvaliacaoItem>(listaAvApp);
@@ -311,9 +311,9 @@ namespace eCommerce.ViewModel
         {
             item.Marcada = true;
 
-            foreach (var item2 in listaAvProdutos)
+            foreach (var avaliacao in listaAvProdutos)
             {
-                item2.Marcada = item2.CdAvaliacao <= item.CdAvaliacao;
+                avaliacao.Marcada = avaliacao.CdAvaliacao <= item.CdAvaliacao;
             }
 
             AvProdutos = new ObservableCollection<AvaliacaoItem>(listaAvProdutos);
@@ -323,9 +323,9 @@ namespace eCommerce.ViewModel
         {
             item.Marcada = true;
 
-            foreach (var item2 in listaAvEntrega)
+            foreach (var avaliacao in listaAvEntrega)
             {
-                item2.Marcada = item2.CdAvaliacao <= item.CdAvaliacao;
+                avaliacao.Marcada = avaliacao.CdAvaliacao <= item.CdAvaliacao;
             }
 
             AvEntrega = new ObservableCollection<AvaliacaoItem>(listaAvEntrega);

@@ -164,10 +164,10 @@ namespace eCommerce.ViewModel
                 }
                 else
                 {
-                    var clienteagenda = await Api.Cliente.CadastrarPostAsync(Cliente);
-                    if (clienteagenda != null)
+                    var clienteCadastrado = await Api.Cliente.CadastrarPostAsync(Cliente);
+                    if (clienteCadastrado != null)
                     {
-                        if (await Logar(clienteagenda.Email, clienteagenda.Senha, clienteagenda.CdEmpresa.Value) != null)
+                        if (await Logar(clienteCadastrado.Email, clienteCadastrado.Senha, clienteCadastrado.CdEmpresa.Value) != null)
                         {
                             await Global.NavigationService.NavigateToTabMainPage(false);
                         }

@@ -200,7 +200,7 @@ namespace eCommerce.ViewModel
 				return false;
 			}
 
-			if (Convert.ToInt32(valorConvertido) <= 0)
+			if (valorConvertido <= 0)
 			{
 				Pontos.ErrorMsg.Text = $"Informe um valor maior que zero.";
 				Pontos.ErrorMsg.IsVisible = true;
@@ -253,11 +253,11 @@ namespace eCommerce.ViewModel
 
 			try
 			{
-				var cliente = Rotinas.RetiraCaracteresNaoNumericos(CPFDestino?.Entry?.Text);
+				var cpfDestino = Rotinas.RetiraCaracteresNaoNumericos(CPFDestino?.Entry?.Text);
 				var valor = Pontos?.Entry?.Text;
 				var valorConvertido = Convert.ToInt32(valor);
 				
-				QtSaldo = await Api.Cliente.CompartilhaPontosGetAsync(valorConvertido, cliente);
+				QtSaldo = await Api.Cliente.CompartilhaPontosGetAsync(valorConvertido, cpfDestino);
 
 				await Global.MessageService.ShowMessageAsync($"Você compartilhou {valorConvertido} {TxtPontos.ToLower()} com {NomeClienteDestino}", "Compartilhar");
 

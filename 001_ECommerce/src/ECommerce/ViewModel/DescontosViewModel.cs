@@ -152,23 +152,23 @@ namespace eCommerce.ViewModel
 				var Id = cliente.CdCliente.ToString();
 				DescontoFixo = cliente.pDesconto;
 				if (DescontoFixo > 0)
-					resultado += 1;
+					resultado += (int)Model.Descontos.SituacaoDesconto.fixo;
 
-				var descAbertoValor = await Api.Descontos.GetDescontoEmAberto(Id);
+				var descontosEmAberto = await Api.Descontos.GetDescontoEmAberto(Id);
 
-				var descAbertoPercentual = descAbertoValor.FirstOrDefault(p => p.Percentual != null && p.Valor == null);
+				var descAbertoPercentual = descontosEmAberto.FirstOrDefault(p => p.Percentual != null && p.Valor == null);
 				if (descAbertoPercentual != null)
 				{
-					resultado += 2;
+					resultado += (int)Model.Descontos.SituacaoDesconto.percentual;
 					PercentualDescontoAberto = descAbertoPercentual.Percentual;
 					PercentualDescontoAbertoVencimento = descAbertoPercentual.Vencimento;
 					PercentualDescontoAbertoHistorico = string.IsNullOrEmpty(descAbertoPercentual.Historico) ? string.Empty : "\n" + descAbertoPercentual.Historico;
 				}
 				
-				var descAbertoValorReal = descAbertoValor.FirstOrDefault(p => p.Percentual == null && p.Valor != null);
+				var descAbertoValorReal = descontosEmAberto.FirstOrDefault(p => p.Percentual == null && p.Valor != null);
 				if (descAbertoValorReal != null)
 				{
-					resultado += 4;
+					resultado += (int)Model.Descontos.SituacaoDesconto.valor;
 					ValorDescontoAberto = descAbertoValorReal.Valor;
 					ValorDescontoAbertoVencimento = descAbertoValorReal.Vencimento;
 					ValorDescontoAbertoHistorico = string.IsNullOrEmpty(descAbertoValorReal.Historico) ? string.Empty : "\n" + descAbertoValorReal.Historico;
@@ -186,11 +186,11 @@ namespace eCommerce.ViewModel
 					}
 
 					// Descontos Usados
-					var lista = await Api.Descontos.ListaDescontosUsadosGetAsync(Id);
+					var descontosUsados = await Api.Descontos.ListaDescontosUsadosGetAsync(Id);
 
-					if (lista != null)
+					if (descontosUsados != null)
 					{
-						descAbertoValorReal.descontosUsados = lista.FindAll
+						descAbertoValorReal.descontosUsados = descontosUsados.FindAll
 						(
 							d =>
 								(

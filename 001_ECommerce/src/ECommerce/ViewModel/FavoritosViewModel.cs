@@ -104,10 +104,10 @@ namespace eCommerce.ViewModel
                             prod.QtCarrinho = produto.QtPedido;
                             _listaProdutosOriginal[_listaProdutosOriginal.IndexOf(prod)] = prod;
 
-                            var prod2 = ListaProdutos.FirstOrDefault(p => p.CdProduto == prod.CdProduto);
-                            if (prod2 != null)
+                            var item = ListaProdutos.FirstOrDefault(p => p.CdProduto == prod.CdProduto);
+                            if (item != null)
                             {
-                                ListaProdutos[ListaProdutos.IndexOf(prod2)] = prod;
+                                ListaProdutos[ListaProdutos.IndexOf(item)] = prod;
                             }
                         }
                     }
@@ -295,17 +295,17 @@ namespace eCommerce.ViewModel
                 if (Global.EcomFiltro != null && Global.EcomFiltro.Tipos?.Count() > 0)
                 {
                     List<EcomProduto> listaProdutoAux = null;
-                    foreach (var item in Global.EcomFiltro.Tipos)
+                    foreach (var tipo in Global.EcomFiltro.Tipos)
                     {
-                        if (item.FiltrosItens.Count(m => m.Checked) > 0)
+                        if (tipo.FiltrosItens.Count(m => m.Checked) > 0)
                         {
                             TemFiltro = true;
-                            switch (item.Codigo)
+                            switch (tipo.Codigo)
                             {
                                 case FiltrosTipo.Especial:
-                                    foreach (var item2 in item.FiltrosItens.Where(m => m.Checked))
+                                    foreach (var item in tipo.FiltrosItens.Where(m => m.Checked))
                                     {
-                                        switch (item2.Codigo)
+                                        switch (item.Codigo)
                                         {
                                             case FiltrosTipoItens.MaisComprados:
                                                 if (listaProdutoAux != null)
@@ -330,37 +330,37 @@ namespace eCommerce.ViewModel
                                     break;
                                 case FiltrosTipo.Categorias:
                                     if (listaProdutoAux != null)
-                                        listaProdutoAux = listaProdutoAux.Join(item.FiltrosItens, produto => produto.Categoria?.Trim(), categoria => categoria.Nome.Trim(),
+                                        listaProdutoAux = listaProdutoAux.Join(tipo.FiltrosItens, produto => produto.Categoria?.Trim(), categoria => categoria.Nome.Trim(),
                                             (produto, categoria) => new { produto, categoria }).Where(b => b.categoria.Checked).Select(b => b.produto).ToList();
                                     else
-                                        listaProdutoAux = _listaProdutosOriginal.Join(item.FiltrosItens, produto => produto.Categoria?.Trim(), categoria => categoria.Nome.Trim(),
+                                        listaProdutoAux = _listaProdutosOriginal.Join(tipo.FiltrosItens, produto => produto.Categoria?.Trim(), categoria => categoria.Nome.Trim(),
                                             (produto, categoria) => new { produto, categoria }).Where(b => b.categoria.Checked).Select(b => b.produto).ToList();
                                     break;
                                 case FiltrosTipo.Restricoes:
                                     if (listaProdutoAux != null)
                                     {
-                                        listaProdutoAux = listaProdutoAux.SelectMany(produto => produto.Restricoes, (produto, produtorestricao) => new { produto, produtorestricao }).Join(item.FiltrosItens, b => b.produtorestricao.Trim(), restricao => restricao.Nome.Trim(),
+                                        listaProdutoAux = listaProdutoAux.SelectMany(produto => produto.Restricoes, (produto, produtorestricao) => new { produto, produtorestricao }).Join(tipo.FiltrosItens, b => b.produtorestricao.Trim(), restricao => restricao.Nome.Trim(),
                                             (b, restricao) => new { b, restricao }).Where(b => b.restricao.Checked).Select(b => b.b.produto).ToList();
                                     }
                                     else
-                                        listaProdutoAux = _listaProdutosOriginal.SelectMany(produto => produto.Restricoes, (produto, produtorestricao) => new { produto, produtorestricao }).Join(item.FiltrosItens, b => b.produtorestricao.Trim(), restricao => restricao.Nome.Trim(),
+                                        listaProdutoAux = _listaProdutosOriginal.SelectMany(produto => produto.Restricoes, (produto, produtorestricao) => new { produto, produtorestricao }).Join(tipo.FiltrosItens, b => b.produtorestricao.Trim(), restricao => restricao.Nome.Trim(),
                                             (b, restricao) => new { b, restricao }).Where(b => b.restricao.Checked).Select(b => b.b.produto).ToList();
                                     break;
                                 case FiltrosTipo.Paises:
                                     if (listaProdutoAux != null)
-                                        listaProdutoAux = listaProdutoAux.Join(item.FiltrosItens, produto => produto.Pais, pais => pais.Nome,
+                                        listaProdutoAux = listaProdutoAux.Join(tipo.FiltrosItens, produto => produto.Pais, pais => pais.Nome,
                                             (produto, pais) => new { produto, pais }).Where(b => b.pais.Checked).Select(b => b.produto).ToList();
                                     else
-                                        listaProdutoAux = _listaProdutosOriginal.Join(item.FiltrosItens, produto => produto.Pais, pais => pais.Nome,
+                                        listaProdutoAux = _listaProdutosOriginal.Join(tipo.FiltrosItens, produto => produto.Pais, pais => pais.Nome,
                                             (produto, pais) => new { produto, pais }).Where(b => b.pais.Checked).Select(b => b.produto).ToList();
 
                                     break;
                                 case FiltrosTipo.Marcas:
                                     if (listaProdutoAux != null)
-                                        listaProdutoAux = listaProdutoAux.Join(item.FiltrosItens, produto => produto.Marca?.Trim(), marcas => marcas.Nome.Trim(),
+                                        listaProdutoAux = listaProdutoAux.Join(tipo.FiltrosItens, produto => produto.Marca?.Trim(), marcas => marcas.Nome.Trim(),
                                             (produto, marcas) => new { produto, marcas }).Where(b => b.marcas.Checked).Select(b => b.produto).ToList();
                                     else
-                                        listaProdutoAux = _listaProdutosOriginal.Join(item.FiltrosItens, produto => produto.Marca?.Trim(), marcas => marcas.Nome.Trim(),
+                                        listaProdutoAux = _listaProdutosOriginal.Join(tipo.FiltrosItens, produto => produto.Marca?.Trim(), marcas => marcas.Nome.Trim(),
                                             (produto, marcas) => new { produto, marcas }).Where(b => b.marcas.Checked).Select(b => b.produto).ToList();
                                     break;
                             }

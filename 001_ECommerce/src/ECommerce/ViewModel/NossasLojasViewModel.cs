@@ -33,13 +33,13 @@ namespace eCommerce.ViewModel
             ListaFiliais = new ObservableCollection<Filial>();
 
             //Command que abre whatsapp
-            AbreWhatsappCommand = new Command<Filial>(async (lojas) =>
+            AbreWhatsappCommand = new Command<Filial>(async (loja) =>
             {
                 try
                 {
-                    string mensagemen = "Olá, sou cliente da Loja: *" + lojas.AppNome + "* e estou com uma dúvida.\n";
+                    string mensagem = "Olá, sou cliente da Loja: *" + loja.AppNome + "* e estou com uma dúvida.\n";
 
-                    await Xamarin.Essentials.Launcher.OpenAsync(new Uri($"whatsapp://send?phone=" + lojas.WhatsAppNumero + "&text=" + mensagemen));
+                    await Xamarin.Essentials.Launcher.OpenAsync(new Uri($"whatsapp://send?phone=" + loja.WhatsAppNumero + "&text=" + mensagem));
                 }
                 catch (Exception)
                 {
@@ -48,11 +48,11 @@ namespace eCommerce.ViewModel
             });
 
             //Command que abre Telefone
-            AbreTelefoneCommand = new Command<Filial>(async (lojas) =>
+            AbreTelefoneCommand = new Command<Filial>(async (loja) =>
             {
                 try
                 {
-                    await Xamarin.Essentials.Launcher.OpenAsync(new Uri("tel:" + lojas.TelefoneNumero));
+                    await Xamarin.Essentials.Launcher.OpenAsync(new Uri("tel:" + loja.TelefoneNumero));
                 }
                 catch (Exception)
                 {
@@ -61,12 +61,12 @@ namespace eCommerce.ViewModel
             });
 
             //Command que abre E-mail
-            AbreEmailCommand = new Command<Filial>(async (lojas) =>
+            AbreEmailCommand = new Command<Filial>(async (loja) =>
             {
                 try
                 {
                     string mensagem = "";
-                    await Xamarin.Essentials.Launcher.OpenAsync(new Uri("mailto:" + lojas.EmailPedido + "?subject=Loja: " + lojas.AppNome + "&body=" + mensagem));
+                    await Xamarin.Essentials.Launcher.OpenAsync(new Uri("mailto:" + loja.EmailPedido + "?subject=Loja: " + loja.AppNome + "&body=" + mensagem));
                 }
                 catch (Exception)
                 {

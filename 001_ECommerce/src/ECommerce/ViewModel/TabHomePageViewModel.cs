@@ -244,13 +244,13 @@ namespace eCommerce.ViewModel
                 {
                     if (produto.CdProduto > 0)
                     {
-                        var p = OfertasDaTV.FirstOrDefault(p => p.CdProduto == produto.CdProduto);
-                        if (p != null)
+                        var prod = OfertasDaTV.FirstOrDefault(p => p.CdProduto == produto.CdProduto);
+                        if (prod != null)
                         {
-                            p.QtPedido = produto.QtPedido;
-                            p.QtCarrinho = produto.QtPedido;
+                            prod.QtPedido = produto.QtPedido;
+                            prod.QtCarrinho = produto.QtPedido;
 
-                            OfertasDaTV[OfertasDaTV.IndexOf(p)] = p;
+                            OfertasDaTV[OfertasDaTV.IndexOf(prod)] = prod;
                         }
                     }
                     else
@@ -291,8 +291,7 @@ namespace eCommerce.ViewModel
             if (!_IsConvidado)
             {
                 var notificacoes = await Api.Notificacao.ListaNotificacaoGetAsync(1, 20);
-                var _notificacoes = notificacoes.Where(not => !not.InLida).Select(not => not.IdNotificacao);
-                QtdNotificacoes = _notificacoes.Count();
+                QtdNotificacoes = notificacoes.Where(not => !not.InLida).Select(not => not.IdNotificacao).Count();
             }
         }
 
@@ -412,9 +411,9 @@ namespace eCommerce.ViewModel
             {
                 try
                 {
-                    var cestas = await Api.Endereco.EnderecoCestaGetAsync();
-                    if (cestas != null && cestas.CdFilialEcom > 0)
-                        Global.EcomEndereco = cestas;
+                    var enderecoCesta = await Api.Endereco.EnderecoCestaGetAsync();
+                    if (enderecoCesta != null && enderecoCesta.CdFilialEcom > 0)
+                        Global.EcomEndereco = enderecoCesta;
                 }
                 catch { }
 
