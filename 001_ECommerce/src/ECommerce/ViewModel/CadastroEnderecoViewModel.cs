@@ -88,7 +88,7 @@ namespace eCommerce.ViewModel
                 }
 
                 // Seleciona a cidade informada
-                Municipio = ListaMunicipios?.FirstOrDefault(x => x.CdMunicipio == Convert.ToInt32(cdMunicipio));
+                Municipio = ListaMunicipios?.FirstOrDefault(x => x.CdMunicipio == cdMunicipio);
             }
             catch (Exception erro)
             {
