@@ -17,10 +17,10 @@ namespace Api
             try
             {
                 string caminho = $"v2/shop/produto/empresa/{cdEmpresa}/filial/{cdFilial}/GetProdutos";
-                var serializeObject = JsonConvert.SerializeObject(filtro,
+                var json = JsonConvert.SerializeObject(filtro,
                     new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                 Servico servico = new Servico();
-                return await servico.PostAsync<List<EcomProduto>>(caminho, serializeObject);
+                return await servico.PostAsync<List<EcomProduto>>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -147,10 +147,10 @@ namespace Api
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(item);
-                string endereco = $"shop/cesta/filial/{cdFilialEcom}/PostItem";
+                var json = JsonConvert.SerializeObject(item);
+                string caminho = $"shop/cesta/filial/{cdFilialEcom}/PostItem";
                 Servico servico = new Servico();
-                return await servico.PostAsync<decimal>(endereco, caminho);
+                return await servico.PostAsync<decimal>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -162,10 +162,10 @@ namespace Api
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(item);
-                string endereco = $"v2/shop/cesta/PutItem";
+                var json = JsonConvert.SerializeObject(item);
+                string caminho = $"v2/shop/cesta/PutItem";
                 Servico servico = new Servico();
-                return await servico.PutAsync<decimal>(endereco, caminho);
+                return await servico.PutAsync<decimal>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -205,11 +205,11 @@ namespace Api
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(pedido,
+                var json = JsonConvert.SerializeObject(pedido,
                 new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                 Servico servico = new Servico();
-                string endereco = $"shop/cesta/PostPedidoComInfo";
-                return await servico.PostAsync<string>(endereco, caminho);
+                string caminho = $"shop/cesta/PostPedidoComInfo";
+                return await servico.PostAsync<string>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -217,15 +217,15 @@ namespace Api
             }
         }
 
-        public static async Task<string> IniciarCarrinhoPostAsync(EcomPedidoInfo p)
+        public static async Task<string> IniciarCarrinhoPostAsync(EcomPedidoInfo pedido)
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(p,
+                var json = JsonConvert.SerializeObject(pedido,
                 new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                 Servico servico = new Servico();
-                string endereco = $"v2/shop/cesta/PostCesta";
-                return await servico.PostAsync<string>(endereco, caminho);
+                string caminho = $"v2/shop/cesta/PostCesta";
+                return await servico.PostAsync<string>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -238,8 +238,8 @@ namespace Api
             try
             {
                 Servico servico = new Servico();
-                string endereco = $"v2/shop/cesta/GetPodeIniciarCarrinho";
-                return await servico.GetItemAsync<string>(endereco);
+                string caminho = $"v2/shop/cesta/GetPodeIniciarCarrinho";
+                return await servico.GetItemAsync<string>(caminho);
             }
             catch (Exception ex)
             {
@@ -247,15 +247,15 @@ namespace Api
             }
         }
 
-        public static async Task<string> AlterarCarrinhoPutAsync(EcomPedidoInfo p)
+        public static async Task<string> AlterarCarrinhoPutAsync(EcomPedidoInfo pedido)
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(p,
+                var json = JsonConvert.SerializeObject(pedido,
                 new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                 Servico servico = new Servico();
-                string endereco = $"v2/shop/cesta/PutCesta";
-                return await servico.PutAsync<string>(endereco, caminho);
+                string caminho = $"v2/shop/cesta/PutCesta";
+                return await servico.PutAsync<string>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -267,11 +267,11 @@ namespace Api
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(cartao,
+                var json = JsonConvert.SerializeObject(cartao,
                 new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-                string endereco = $"shop/pagamento/cartao/filial/{cdFilialEcom}/PostCartao";
+                string caminho = $"shop/pagamento/cartao/filial/{cdFilialEcom}/PostCartao";
                 Servico servico = new Servico();
-                return await servico.PostAsync<string>(endereco, caminho);
+                return await servico.PostAsync<string>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -311,10 +311,10 @@ namespace Api
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(transacao);
-                string endereco = $"shop/pagamento/cartao/filial/{cdFilialEcom}/PostTransacao";
+                var json = JsonConvert.SerializeObject(transacao);
+                string caminho = $"shop/pagamento/cartao/filial/{cdFilialEcom}/PostTransacao";
                 Servico servico = new Servico();
-                return await servico.PostAsync<EcomTransacao>(endereco, caminho);
+                return await servico.PostAsync<EcomTransacao>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -326,11 +326,11 @@ namespace Api
         {
             try
             {
-                var endereco = $"shop/pagamento/pix/filial/{cdFilialEcom}/PostTransacao";
-                var caminho = JsonConvert.SerializeObject(transacao,
+                var caminho = $"shop/pagamento/pix/filial/{cdFilialEcom}/PostTransacao";
+                var json = JsonConvert.SerializeObject(transacao,
                 new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                 Servico servico = new Servico();
-                return await servico.PostAsync<EcomTransacao>(endereco, caminho);
+                return await servico.PostAsync<EcomTransacao>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -414,11 +414,11 @@ namespace Api
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(cartao,
+                var json = JsonConvert.SerializeObject(cartao,
                     new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-                string endereco = $"shop/pagamento/cartao/DeleteCartao";
+                string caminho = $"shop/pagamento/cartao/DeleteCartao";
                 Servico servico = new Servico();
-                await servico.DeleteAsync<List<Cartao>>(endereco, caminho);
+                await servico.DeleteAsync<List<Cartao>>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -557,10 +557,10 @@ namespace Api
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(item);
-                string endereco = $"v3/shop/cesta/filial/{item.CdFilialEcom}/PostItem";
+                var json = JsonConvert.SerializeObject(item);
+                string caminho = $"v3/shop/cesta/filial/{item.CdFilialEcom}/PostItem";
                 Servico servico = new Servico();
-                return await servico.PostAsync<CarrinhoValorQuantidade>(endereco, caminho);
+                return await servico.PostAsync<CarrinhoValorQuantidade>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -572,10 +572,10 @@ namespace Api
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(item);
-                string endereco = $"v3/shop/cesta/PutItem";
+                var json = JsonConvert.SerializeObject(item);
+                string caminho = $"v3/shop/cesta/PutItem";
                 Servico servico = new Servico();
-                return await servico.PutAsync<CarrinhoValorQuantidade>(endereco, caminho);
+                return await servico.PutAsync<CarrinhoValorQuantidade>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -615,11 +615,11 @@ namespace Api
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(ecomBeneficioCliente,
+                var json = JsonConvert.SerializeObject(ecomBeneficioCliente,
                 new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-                string endereco = $"v2/shop/cesta/PostCalculaBeneficios";
+                string caminho = $"v2/shop/cesta/PostCalculaBeneficios";
                 Servico servico = new Servico();
-                return await servico.PostAsync<EcomBeneficio>(endereco, caminho);
+                return await servico.PostAsync<EcomBeneficio>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -645,10 +645,10 @@ namespace Api
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(transportadora);
-                string endereco = $"v3/shop/cesta/empresa/{cdEmpresa}/pedido/{cdPedido}/PostTransportadora";
+                var json = JsonConvert.SerializeObject(transportadora);
+                string caminho = $"v3/shop/cesta/empresa/{cdEmpresa}/pedido/{cdPedido}/PostTransportadora";
                 Servico servico = new Servico();
-                return await servico.PostAsync<EcomTransportadora>(endereco, caminho);
+                return await servico.PostAsync<EcomTransportadora>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -717,10 +717,10 @@ namespace Api
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(pesquisa);
-                string endereco = $"shop/pedido/PutAvaliaPedido";
+                var json = JsonConvert.SerializeObject(pesquisa);
+                string caminho = $"shop/pedido/PutAvaliaPedido";
                 Servico servico = new Servico();
-                return await servico.PutAsync<string>(endereco, caminho);
+                return await servico.PutAsync<string>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -733,10 +733,10 @@ namespace Api
             try
             {
                 string caminho = $"v2/shop/cesta/endereco/{cdEndereco}/mantemItens/{mantemItens}/PostCriaNovoCarrinho";
-                var forma = JsonConvert.SerializeObject(pedido,
+                var json = JsonConvert.SerializeObject(pedido,
                 new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
                 Servico servico = new Servico();
-                return await servico.PostAsync<string>(caminho, forma);                                  
+                return await servico.PostAsync<string>(caminho, json);                                  
             }
             catch (Exception ex)
             {

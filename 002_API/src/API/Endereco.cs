@@ -10,15 +10,15 @@ namespace Api
 {
     public class Endereco
     {
-        public static async Task<Model.Endereco> EnderecoPostAsync(Model.Endereco end)
+        public static async Task<Model.Endereco> EnderecoPostAsync(Model.Endereco endereco)
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(end,
+                var json = JsonConvert.SerializeObject(endereco,
                     new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-                string endereco = $"crm/Enderecos/PostEndereco";
+                string caminho = $"crm/Enderecos/PostEndereco";
                 Servico servico = new Servico();
-                return await servico.PostAsync<Model.Endereco>(endereco, caminho);
+                return await servico.PostAsync<Model.Endereco>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -26,7 +26,7 @@ namespace Api
             }
         }
 
-        public static async Task<Model.Endereco> EnderecoComIpPostAsync(Model.Endereco end, string IpCliente)
+        public static async Task<Model.Endereco> EnderecoComIpPostAsync(Model.Endereco endereco, string IpCliente)
         {
             try
             {
@@ -34,11 +34,11 @@ namespace Api
                 {
                     IpCliente = "NAO IDENTIFICADO";
                 }
-                var caminho = JsonConvert.SerializeObject(end,
+                var json = JsonConvert.SerializeObject(endereco,
                     new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-                string endereco = $"crm/Enderecos/ipcliente/"+ IpCliente+"/PostEnderecoComIp";
+                string caminho = $"crm/Enderecos/ipcliente/"+ IpCliente+"/PostEnderecoComIp";
                 Servico servico = new Servico();
-                return await servico.PostAsync<Model.Endereco>(endereco, caminho);
+                return await servico.PostAsync<Model.Endereco>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -50,10 +50,10 @@ namespace Api
         {
             try
             {
-                var caminho = JsonConvert.SerializeObject(endereco);
-                string end = $"v2/crm/enderecos/PutEndereco";
+                var json = JsonConvert.SerializeObject(endereco);
+                string caminho = $"v2/crm/enderecos/PutEndereco";
                 Servico servico = new Servico();
-                return await servico.PutAsync<Model.Endereco>(end, caminho);
+                return await servico.PutAsync<Model.Endereco>(caminho, json);
             }
             catch (Exception ex)
             {
@@ -123,9 +123,9 @@ namespace Api
         {
             try
             {
-                string end = $"v2/crm/enderecos/DeleteEndereco/{endereco.CdEndereco}";
+                string caminho = $"v2/crm/enderecos/DeleteEndereco/{endereco.CdEndereco}";
                 Servico servico = new Servico();
-                await servico.DeleteAsync(end);
+                await servico.DeleteAsync(caminho);
             }
             catch (Exception ex)
             {
@@ -141,9 +141,9 @@ namespace Api
                 {
                     IpCliente = "NAO IDENTIFICADO";
                 }
-                string end = $"v2/crm/enderecos/ipcliente/{IpCliente}/DeleteEnderecoComIp/{endereco.CdEndereco}";
+                string caminho = $"v2/crm/enderecos/ipcliente/{IpCliente}/DeleteEnderecoComIp/{endereco.CdEndereco}";
                 Servico servico = new Servico();
-                await servico.DeleteAsync(end);
+                await servico.DeleteAsync(caminho);
             }
             catch (Exception ex)
             {

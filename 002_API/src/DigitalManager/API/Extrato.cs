@@ -11,10 +11,10 @@ namespace Api
         {
             try
             {
-                string urlBase = $"crm/pontos/GetExtrato";
+                string caminho = $"crm/pontos/GetExtrato";
 
                 Servico servico = new Servico();
-                return await servico.GetAsync<Model.Extrato>(urlBase);
+                return await servico.GetAsync<Model.Extrato>(caminho);
             }
             catch (Exception)
             {
@@ -26,10 +26,10 @@ namespace Api
         {
             try
             {
-                string urlBase = $"v2/crm/pontos/GetExtrato?Pagina={pagina}&quantidadePorpagina={qtdePorPagina}";
+                string caminho = $"v2/crm/pontos/GetExtrato?Pagina={pagina}&quantidadePorpagina={qtdePorPagina}";
 
                 Servico servico = new Servico();
-                return await servico.GetAsync<Model.Extrato>(urlBase);
+                return await servico.GetAsync<Model.Extrato>(caminho);
             }
             catch (Exception)
             {

@@ -11,10 +11,10 @@ namespace Api
         {
             try
             {
-                string urlBase = $"/filiais/empresa/{cdEmpresa}/GetFiliais";
+                string caminho = $"/filiais/empresa/{cdEmpresa}/GetFiliais";
 
                 Servico servico = new Servico();
-                return await servico.GetAsync<Filial>(urlBase);
+                return await servico.GetAsync<Filial>(caminho);
             }
             catch (Exception)
             {

@@ -861,8 +861,7 @@ namespace Api
         private void RequestHeader(HttpClient client)
         {
             client.DefaultRequestHeaders.Clear();
-            string teste = $"Bearer {Global.UsuarioGlobal?.Token}";
-            client.DefaultRequestHeaders.Add("Authorization", teste);
+            client.DefaultRequestHeaders.Add("Authorization", $"Bearer {Global.UsuarioGlobal?.Token}");
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
         }
 
