@@ -83,8 +83,8 @@ namespace ValvaLia
                                 var pedidos = await Api.Ecommerce.PedidoParaAvaliacaoGetAsync();
                                 if (tipoNotificacao == "TRANSACAO")
                                 {
-                                    Model.Transacao t = await Api.Cliente.TransacaoGetAsync(new Guid(codigoNotificacao));
-                                    MainPage = new NavigationPage(new eCommerce.Views.TransacaoDetalhe(t));
+                                    Model.Transacao transacao = await Api.Cliente.TransacaoGetAsync(new Guid(codigoNotificacao));
+                                    MainPage = new NavigationPage(new eCommerce.Views.TransacaoDetalhe(transacao));
                                 }
                                 else if (pedidos != null && pedidos.Count > 0)
                                     MainPage = new NavigationPage(new eCommerce.Views.AvaliarPedido(pedidos));
