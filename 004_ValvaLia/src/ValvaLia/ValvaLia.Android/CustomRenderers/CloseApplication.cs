@@ -1,4 +1,3 @@
-using Android.App;
 using eCommerce.ViewModel.Interface;
 
 namespace ValvaLia.Droid.CustomRendereres
@@ -7,8 +6,7 @@ namespace ValvaLia.Droid.CustomRendereres
     {
         public void Close()
         {
-            var activity = (Activity)MainActivity.Instance;
-            activity.FinishAffinity();
+            MainActivity.Instance.FinishAffinity();
         }
     }
 }
