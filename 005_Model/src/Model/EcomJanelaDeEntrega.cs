@@ -15,7 +15,7 @@ namespace Model
         {
             get
             {
-                DateTime dataJanela = Convert.ToDateTime(Data).Date;
+                DateTime dataJanela = Data.Date;
                 DateTime hoje = DateTime.Now.Date;
                 if (dataJanela == hoje)
                 {

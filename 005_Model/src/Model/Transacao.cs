@@ -79,8 +79,7 @@ namespace Model
         {
             get
             {
-                var x = DateTime.Parse(dtCriacao.ToString());
-                return x.ToLocalTime();
+                return DateTime.Parse(dtCriacao.ToString()).ToLocalTime();
             }
         }
 
@@ -89,8 +88,7 @@ namespace Model
         {
             get
             {
-                var x = DateTime.Parse(dtRejeicao.ToString());
-                return x.ToLocalTime();
+                return DateTime.Parse(dtRejeicao.ToString()).ToLocalTime();
             }
         }
 
@@ -99,8 +97,7 @@ namespace Model
         {
             get
             {
-                var x = DateTime.Parse(dtConfirmacao.ToString());
-                return x.ToLocalTime();
+                return DateTime.Parse(dtConfirmacao.ToString()).ToLocalTime();
             }
         }
     }

@@ -121,7 +121,7 @@ namespace Model
                 if (Fracionamento != 1 && Fracionamento != 0)
                     QtPedido = value * Fracionamento;
                 else
-                    QtPedido = Convert.ToDecimal(value);
+                    QtPedido = value;
             }
         }
 
@@ -138,7 +138,7 @@ namespace Model
                 if (Fracionamento != 1 && Fracionamento != 0)
                     QtAtendida = value * Fracionamento;
                 else
-                    QtAtendida = Convert.ToDecimal(value);
+                    QtAtendida = value;
             }
         }
 
